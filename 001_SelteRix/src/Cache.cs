@@ -10,7 +10,7 @@
 using System;
 using System.IO;
 using System.Threading;
-using WorkingAreaShell;
+using static SelteRix.WorkingAreaShell;
 using SelteRix.Properties;
 
 namespace SelteRix

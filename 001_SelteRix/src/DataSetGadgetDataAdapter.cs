@@ -19,7 +19,7 @@ using System.Data.Odbc;
 using System.Data.OleDb;
 using SelteRixVB;
 using SelteRix.Properties;
-using WorkingAreaShell;
+using static SelteRix.WorkingAreaShell;
 
 namespace SelteRix
 {
@@ -377,7 +377,7 @@ namespace SelteRix
                 {
 
                     // passo1. Busca os dados da base original
-                    case WorkingAreaShell.ClientDataProviders.SqlNativeClientProvider:
+                    case ClientDataProviders.SqlNativeClientProvider:
                         {
                             try
                             {
@@ -408,7 +408,7 @@ namespace SelteRix
                             }
                         }
                         break;
-                    case WorkingAreaShell.ClientDataProviders.OdbcProvider:
+                    case ClientDataProviders.OdbcProvider:
                         {
                             try
                             {
@@ -475,7 +475,7 @@ namespace SelteRix
                             }
                         }
                         break;
-                    case WorkingAreaShell.ClientDataProviders.OleDbProvider:
+                    case ClientDataProviders.OleDbProvider:
                         {
                             try
                             {

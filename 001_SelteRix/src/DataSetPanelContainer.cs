@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using WorkingAreaShell;
+using static SelteRix.WorkingAreaShell;
 
 namespace SelteRix
 {

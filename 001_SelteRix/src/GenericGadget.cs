@@ -21,7 +21,7 @@ namespace SelteRix
         protected bool _SupportsRefresh;
 
         // Provê informação para o painel qual shell esta associado ao painel criado por esse gadget
-        protected WorkingAreaShell.IShell _Shell;
+        protected IShell _Shell;
 
         // Lista de objetos para criar os Paineis do Gadget
         protected PanelTemplates _Templates;   // Objetos que criam painéis
@@ -51,7 +51,7 @@ namespace SelteRix
         /// Recupera o shell associado a este gadget
         /// </summary>
         /// <value>Recupera o shell associado a este gadget</value>
-        public virtual WorkingAreaShell.IShell Shell
+        public virtual IShell Shell
         {
             get
             {

@@ -5,7 +5,7 @@
  * keep the values copied at their creation.
  */
 using System;
-using WorkingAreaShell;
+using static SelteRix.WorkingAreaShell;
 
 namespace SelteRix
 {

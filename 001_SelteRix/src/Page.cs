@@ -4,7 +4,7 @@
  * Dispose. Clear disposes the workspace and builds a fresh empty one under the same name.
  */
 using System;
-using WorkingAreaShell;
+using static SelteRix.WorkingAreaShell;
 using System.Windows.Forms;
 using System.Drawing;
 
