@@ -224,6 +224,67 @@ namespace Sage.DigitalArchive
         }
 
         /// <summary>
+        /// Opens and views a container inside a document store, offering the given categories.
+        /// Store and containers are identifed by a correlation ID, providing an user defined unique identifier
+        /// </summary>
+        /// <param name="hostHWnd">The hosting form's handle</param>
+        /// <param name="dataSource">The data source element, if an Access database the .mdb file is passed, if SQL Server, the server name is passed</param>
+        /// <param name="storeCorrelationID">The user defined document store unique identifier to look up</param>
+        /// <param name="storeCorrelationDescription">The user defined document store unique identifier's description</param>
+        /// <param name="containerCorrelationID">The user defined document store container unique identifier to look up</param>
+        /// <param name="containerCorrelationDescription">The user defined document store container unique identifier's description</param>
+        /// <param name="categories">The container's document categories, separated by '|'</param>
+        /// <returns>True if the operation succeeded</returns>
+        bool IDocStoreServices.ViewContainer(Int32 hostHWnd, String dataSource, String storeCorrelationID, String storeCorrelationDescription, String containerCorrelationID, String containerCorrelationDescription, String categories)
+        {
+            if (!m_Unlock)
+            {
+                throw new SystemException(Properties.Resources.UNLOCK_MSG);
+            }
+
+            DocStoreContainer container;
+            DocStore data = new DocStore { CorrelationID = storeCorrelationID, CorrelationDescription = storeCorrelationDescription };
+            DocStoreDataProvider dataProvider;
+            IDocStorePresenter bindPresenter;
+            DocStorePresenterProvider presenterProvider;
+
+            try
+            {
+                dataProvider = new DocStoreDataProvider(data, getDocStoreDataAdapter(dataSource));
+                if (dataProvider.Fill())
+                {
+                    data.Open(containerCorrelationID);
+                    container = data.Containers.FindByCorrelationID(containerCorrelationID);
+                    if (container == null)
+                    {
+                        container = new DocStoreContainer { CorrelationID = containerCorrelationID, CorrelationDescription = containerCorrelationDescription };
+                        data.Containers.Add(container);
+                    }
+
+                    container.Categories.Add(categories.Split(new char[] {'|'}));
+
+                    if (m_LocalID.Equals("ESP", StringComparison.OrdinalIgnoreCase))
+                    {
+                        bindPresenter = new Sage.DigitalArchive.Presenter.DefaultView.BindStorePresenter(new Win32Window(new IntPtr(hostHWnd)), new Sage.DigitalArchive.Presenter.ESPDocStoreTranslator());
+                    }
+                    else
+                    {
+                        bindPresenter = new Sage.DigitalArchive.Presenter.DefaultView.BindStorePresenter(new Win32Window(new IntPtr(hostHWnd)));
+                    }
+
+                    presenterProvider = new DocStorePresenterProvider(data, bindPresenter);
+                    presenterProvider.View(container);
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ToString() + ":" + ex.Message);
+            }
+
+            return data.IsOpen;
+        }
+
+        /// <summary>
         /// Opens and views a container item contaenr item inside a document store.
         /// Store and containers and items are identifed by a correlation ID, providing an user defined unique identifier.
         /// </summary>

@@ -1663,5 +1663,61 @@ namespace Sage.DigitalArchive.Data
         {
             return UpdateItem(item);
         }
+
+        /// <summary>
+        /// Copies the store, the container with containerCorrelationID and its items (only those
+        /// with itemCorrelationID, when one is given) into the database of toDataSource, through a
+        /// second adapter on that connection string. The items' contents are read from this
+        /// database through the store, and each copied item gets a Create row in the target log.
+        /// </summary>
+        private bool CopyStoreItems(DocStore store, string toDataSource, string containerCorrelationID, string itemCorrelationID)
+        {
+            Guid _containerGUID = FindContainerGUID(store, containerCorrelationID);
+            if (_containerGUID == Guid.Empty)
+                return false;
+
+            AccessDocStoreDataAdapter target = new AccessDocStoreDataAdapter(toDataSource);
+            try
+            {
+                store.Open(containerCorrelationID);
+                DocStoreContainer container = store.Containers.FindByGUID(_containerGUID);
+                DocStoreItems items = container.Items;
+                if (!string.IsNullOrEmpty(itemCorrelationID))
+                    items = items.FindByCorrelationID(itemCorrelationID);
+
+                if (!target.UpdateStore(store) || !target.UpdateContainer(store, container))
+                    return false;
+
+                foreach (DocStoreItem item in items)
+                {
+                    if (!target.UpdateItem(item) || !target.UpdateContents(item))
+                        return false;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(this.ToString() + ":" + e.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Copies the store with all its containers and their items into the database of
+        /// toDataSource, container by container through CopyStoreItems.
+        /// </summary>
+        private bool CopyStoreContainers(DocStore store, string toDataSource)
+        {
+            store.Open();
+            DocStoreContainer[] containers = new DocStoreContainer[store.Containers.Count];
+            store.Containers.CopyTo(containers, 0);
+
+            foreach (DocStoreContainer container in containers)
+            {
+                if (!CopyStoreItems(store, toDataSource, container.CorrelationID, null))
+                    return false;
+            }
+            return true;
+        }
     }
 }

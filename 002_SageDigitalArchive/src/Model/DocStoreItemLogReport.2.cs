@@ -7,7 +7,7 @@ using Sage.DigitalArchive.Data;
 
 namespace Sage.DigitalArchive.Model
 {
-    public class DocStoreItemLogReport
+    public partial class DocStoreItemLogReport
     {
 		public DocStoreLogTasks   LogTask { get; set; }
 		public DateTime? TaskStart { get; set; }

@@ -10,7 +10,7 @@ namespace Sage.DigitalArchive.Model
 {
     [System.Serializable]
     [System.Xml.Serialization.XmlRoot("ReportItem")]
-    public class DocStoreItemLogReport
+    public partial class DocStoreItemLogReport
     {
         /// <summary>
         /// Parameterless constructor needed by XmlSerializer; Item stays null, which ItemID

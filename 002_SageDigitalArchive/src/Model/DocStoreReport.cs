@@ -9,6 +9,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
+using Sage.DigitalArchive.Presenter;
 
 namespace Sage.DigitalArchive.Model
 {
