@@ -252,7 +252,7 @@ namespace SelteRix
             {
                 if (File.Exists(pictureFile))
                 {
-                    Image picture = Image.FromFile(pictureFile);
+                    Image picture = Image.FromStream(File.OpenRead(pictureFile));
                     PreviewPicture.Image = picture;
                 }
                 else
