@@ -27,6 +27,11 @@ namespace SelteRix
         public delegate void OnLoadingCompleted();
         public delegate void OnExecute(string linkCaption, string commandData);
 
+        /// <summary>
+        /// The HTML LoadDocument last handed to the browser (a browser without an engine keeps none).
+        /// </summary>
+        public string LoadedDocument { get; private set; }
+
         public CompanyInfoPanelContainer()
         {
             // This call is required by the Windows.Forms Form Designer.
@@ -36,6 +41,7 @@ namespace SelteRix
         public void LoadDocument(string html)
         {
             _LoadingDocument = true;
+            LoadedDocument = html;
             // html must not be null, because Trim is called on it. Whitespace-only content loads
             // about:blank, so the previous page is cleared.
             if (html.Trim() != "")

@@ -44,6 +44,11 @@ namespace SelteRix
 
         #endregion
 
+        /// <summary>
+        /// The address LoadDocument last handed to the browser (a browser without an engine keeps none).
+        /// </summary>
+        public string LoadedDocument { get; private set; }
+
         public DataSetPanelContainer()
         {
             InitializeComponent();
@@ -55,6 +60,7 @@ namespace SelteRix
             // because we want to handle postbacks.
 
             _LoadingDocument = true;
+            LoadedDocument = documentUri;
             // Navigating fires while the flag is still set, so this navigation is allowed and
             // clears the flag.
             Browser.Navigate(documentUri);

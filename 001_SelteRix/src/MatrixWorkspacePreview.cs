@@ -93,7 +93,7 @@ namespace SelteRix
 						panel.PreviewType = PreviewPanelTypes.NewPanel;
 						if (File.Exists(panelTemplateImagePath))
 						{
-							panel.Frame.Client.BackgroundImage = Image.FromFile(panelTemplateImagePath);
+							panel.Frame.Client.BackgroundImage = Image.FromStream(File.OpenRead(panelTemplateImagePath));
 						}
 					}
 					AddPanel(panel);

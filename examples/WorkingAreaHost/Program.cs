@@ -3,10 +3,13 @@
  * ShellContainer; the host fills the shell's context, answers the configuration and cache requests
  * (cached data kept as files in a folder), prints each Execute it receives and loads the page.
  * Run it from 001_SelteRix, where the Common working-area and Localization trees lie:
- *   WorkingAreaHost.exe [theme] [user=NAME] [groups=G1,G2] [cache=FOLDER]
+ *   WorkingAreaHost.exe [theme] [user=NAME] [groups=G1,G2] [cache=FOLDER] [preview[=PANEL]]
+ * preview adds the layout preview of the theme's page beside it, with PANEL highlighted.
  */
 using System;
+using System.Data.Odbc;
 using System.IO;
+using System.Xml;
 using System.Windows.Forms;
 using SelteRix;
 
@@ -17,12 +20,13 @@ namespace WorkingAreaHost
         [STAThread]
         public static void Main(string[] args)
         {
-            string theme = "", user = "maria", groups = "Users", cacheFolder = Path.Combine(Path.GetTempPath(), "WorkingAreaHostCache");
+            string theme = "", preview = null, user = "maria", groups = "Users", cacheFolder = Path.Combine(Path.GetTempPath(), "WorkingAreaHostCache");
             foreach (string arg in args)
             {
                 if (arg.StartsWith("user=")) user = arg.Substring(5);
                 else if (arg.StartsWith("groups=")) groups = arg.Substring(7);
                 else if (arg.StartsWith("cache=")) cacheFolder = arg.Substring(6);
+                else if (arg.StartsWith("preview")) preview = arg.Substring(Math.Min(arg.Length, 8));
                 else theme = arg;
             }
             Application.EnableVisualStyles();
@@ -34,6 +38,7 @@ namespace WorkingAreaHost
             container.Dock = DockStyle.Fill;
             form.Controls.Add(container);
             form.Shown += delegate { container.Shell.Load(theme, false); };
+            if (preview != null) form.Shown += delegate { form.Controls.Add(CreatePreview(container, theme, preview)); };
             Application.Run(form);
         }
 
@@ -59,6 +64,19 @@ namespace WorkingAreaHost
             context.LicenseInfo.ContractType = "2";
             context.LicenseInfo.ContractExpirationDate = DateTime.Now.AddYears(1).ToShortDateString();
             Directory.CreateDirectory(cacheFolder);
+            // The company's database (SQLite, figures of 2026), built anew from the shipped script, read through ODBC.
+            string database = Path.Combine(cacheFolder, "DEMO.db");
+            File.Delete(database);
+            context.CompanyInfo.ClientDataProvider = ClientDataProviders.OdbcProvider;
+            context.CompanyInfo.ConnectionString = "Driver=SQLite3;Database=" + database;
+            context.CompanyInfo.CurrentYear = 2026;
+            context.CompanyInfo.Logo = Path.GetFullPath(Path.Combine("Files", "Empresa", "Logo.png"));
+            using (OdbcConnection connection = new OdbcConnection(context.CompanyInfo.ConnectionString))
+            {
+                connection.Open();
+                foreach (string statement in File.ReadAllText(Path.Combine("Files", "Empresa", "DEMO.sql")).Split(';'))
+                    if (statement.Trim() != "") new OdbcCommand(statement, connection).ExecuteNonQuery();
+            }
             container.RequestConfiguration += delegate(out string configuration) { configuration = ""; };
             container.RequestCachedData += delegate(string panelId, out string cachedData)
             {
@@ -74,6 +92,22 @@ namespace WorkingAreaHost
                 Console.WriteLine("Execute: caption=" + linkCaption + " id=" + commandId + " data=" + commandData);
             };
             return container;
+        }
+
+        /// <summary>The layout preview of the theme's page, as the page file gives it, with the panel named highlight marked as the new one.</summary>
+        public static PreviewContainer CreatePreview(ShellContainer container, string theme, string highlight)
+        {
+            XmlDocument configuration = new XmlDocument();
+            configuration.Load(Path.Combine(container.Shell.Context.PathInfo.BaseWorkingAreaFilesPath, container.Shell.Context.ApplicationInfo.ApplicationPrefix() + ".WorkingAreaShell.xml"));
+            XmlNode page = configuration.SelectSingleNode("//WorkingArea[@NavigationBarId='" + (theme == "" ? "Default" : theme) + "']/Pages/Page");
+            foreach (XmlElement panel in page.SelectNodes("Panel[General/@Name='" + highlight + "']"))
+                panel.SetAttribute("Highlighted", "true");
+            PreviewContainer preview = new PreviewContainer();
+            preview.Dock = DockStyle.Right;
+            preview.Width = 320;
+            preview.Workspace.Shell = container.Shell;
+            preview.Workspace.LoadPreview(page.OuterXml);
+            return preview;
         }
     }
 }
