@@ -102,6 +102,9 @@ namespace SelteRix
         public void Dispose()
         {
             _ResourcesManager.Clear();
+            // The shell rebuilds the shared localizer only when the language differs, so a
+            // disposed (emptied) one must not match any language.
+            _LanguageCode = null;
         }
     }
 }

@@ -18,6 +18,7 @@ namespace SelteRix
         private IContainer components;
         private WebBrowser NewsBrowser;
         private bool _LoadingNews;
+        private string _NewsHtml;
 
         public delegate void OnLoadingCompleted();
 
@@ -68,8 +69,18 @@ namespace SelteRix
             // The flag lets exactly one navigation, the one for the new document text, go ahead;
             // Navigating resets it.
             _LoadingNews = true;
+            _NewsHtml = feedUri;
 			NewsBrowser.DocumentText = feedUri;
 		}
+
+        /// <summary>
+        /// The HTML last handed to the browser by LoadNews (null before the first); kept here
+        /// because a WebBrowser without a rendering engine, as under Mono, keeps no document.
+        /// </summary>
+        public string NewsHtml
+        {
+            get { return _NewsHtml; }
+        }
 
 		private void FeedBrowser_Navigating(object sender, WebBrowserNavigatingEventArgs e)
 		{

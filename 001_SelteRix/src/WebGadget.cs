@@ -65,7 +65,7 @@ namespace SelteRix
                 // The error is kept instead of thrown, because an exception here would end the
                 // background thread without reaching any handler; the blank page replaces the
                 // failed one.
-                _WebException = new WebGadgetException("Erro ao navegar para o site " + _Panel.SiteUrl, ex);
+                _WebException = new WebGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorNavigatingSite, _Panel.SiteUrl), ex);
                 _Panel.LoadSite("about:blank");
             }
         }

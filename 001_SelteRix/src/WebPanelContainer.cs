@@ -12,6 +12,7 @@ namespace SelteRix
     {
         System.Windows.Forms.WebBrowser WebBrowser;
         System.ComponentModel.Container components = null;
+        string _SiteUri;
 
         public event OnLoadingCompleted LoadingCompleted;
         public event OnExecute Execute;
@@ -26,7 +27,17 @@ namespace SelteRix
 
         public void LoadSite(string siteUri)
         {
+            _SiteUri = siteUri;
             WebBrowser.Navigate(siteUri);
+        }
+
+        /// <summary>
+        /// The address last handed to the browser by LoadSite (null before the first); kept here
+        /// because a WebBrowser without a rendering engine, as under Mono, keeps no address.
+        /// </summary>
+        public string SiteUri
+        {
+            get { return _SiteUri; }
         }
 
         void WebBrowser_Navigating(object sender, System.Windows.Forms.WebBrowserNavigatingEventArgs e)

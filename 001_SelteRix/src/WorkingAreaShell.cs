@@ -1019,6 +1019,7 @@ namespace SelteRix
             ErrorBuildingChartView = 0x4e2f,
             ErrorBuildingListView = 0x4e30,
             ErrorBuildingLinksView = 0x4e31,
+            ErrorNavigatingSite = 0x4e32,
         }
     }
 }
