@@ -1,0 +1,499 @@
+/*
+ * Stand-in for Microsoft SQL Server for this project's tests and hosts: one database (Initial Catalog)
+ * kept as the SQLite file <dataFolder>/<name>.sqlite. Batches run on SQLite statement by statement;
+ * CREATE PROCEDURE definitions are kept in the table _standin_procedures of that file and their
+ * bodies run on SQLite with the call's @parameters bound.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    /// <summary>A failure reported to the client as an ERROR token (a SqlException there).</summary>
+    public sealed class TdsError : Exception
+    {
+        public readonly int Number;
+
+        public TdsError(int number, string message) : base(message)
+        {
+            Number = number;
+        }
+    }
+
+    /// <summary>The rows of one SELECT with each column's name and declared type ("" for expressions).</summary>
+    internal sealed class ResultSet
+    {
+        public string[] Names;
+        public string[] Types;
+        public readonly List<object[]> Rows = new List<object[]>();
+    }
+
+    /// <summary>What one statement gives back: a result set and/or a row count (DONE token).</summary>
+    internal sealed class StatementResult
+    {
+        public ResultSet Rows;
+        public ushort Command;
+        public long Count;
+        public bool Counted;
+    }
+
+    /// <summary>A parameter a client sends with an RPC call.</summary>
+    internal sealed class SentParameter
+    {
+        public string Name;
+        public object Value;
+        public bool UseDefault;
+    }
+
+    internal sealed class SqlDatabase : IDisposable
+    {
+        private const string ProcTable = "_standin_procedures";
+        private const RegexOptions Opt = RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant;
+        private const string NamePattern = @"((?:\[[^\]]+\]|[\w#$]+)(?:\.(?:\[[^\]]+\]|[\w#$]+))*)";
+        private static readonly Regex ProcHead = new Regex(@"^(?:CREATE\s+(?:OR\s+ALTER\s+)?|ALTER\s+)PROC(?:EDURE)?\s+" + NamePattern, Opt);
+        private static readonly Regex DropProc = new Regex(@"^(?:IF\b.*?\b)?DROP\s+PROC(?:EDURE)?\s+(?:IF\s+EXISTS\s+)?" + NamePattern + @"\s*$", Opt);
+        private static readonly Regex SetOption = new Regex(@"^SET\s+(\w+)\s*(\w*)", Opt);
+        private static readonly Regex Attach = new Regex(@"^ATTACH\s+(?:DATABASE\s+)?(.+?)\s+AS\s+(.+)$", Opt);
+        private static readonly Regex ParamDecl = new Regex(@"^\s*(@\w+)\s+(?:AS\s+)?(.+?)\s*(?:=\s*(.*?))?\s*(?:\b(?:OUTPUT|OUT|READONLY)\b\s*)?$", Opt);
+        private static readonly Regex OuterBegin = new Regex(@"^BEGIN\b(?!\s+(?:TRAN|TRANSACTION|DEFERRED|IMMEDIATE|EXCLUSIVE)\b)", Opt);
+        private static readonly Regex OuterEnd = new Regex(@"\bEND\s*;?\s*$", Opt);
+        private static readonly Regex TriggerHead = new Regex(@"^\s*CREATE\s+(?:TEMP\w*\s+)?TRIGGER\b", Opt);
+
+        private readonly string folder;
+        private readonly SqliteConnection connection;
+
+        public readonly string Name;
+
+        /// <summary>SET NOCOUNT ON: DONE tokens carry no row counts.</summary>
+        public bool NoCount;
+
+        public SqlDatabase(string folder, string name)
+        {
+            this.folder = folder;
+            Name = name;
+            connection = new SqliteConnection("Data Source=" + PathOf(name));
+            connection.Open();
+            Run("CREATE TABLE IF NOT EXISTS " + ProcTable + " (Name TEXT PRIMARY KEY COLLATE NOCASE, Params TEXT, Body TEXT)", null, null);
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
+        }
+
+        private string PathOf(string name)
+        {
+            return Path.Combine(folder, name + ".sqlite");
+        }
+
+        /// <summary>Runs a SQL batch: one procedure definition, or statements separated by ';'.</summary>
+        public void RunBatch(string text, List<StatementResult> results)
+        {
+            string sql = StripTrivia(text);
+            Match head = ProcHead.Match(sql);
+            if (head.Success)
+            {
+                DefineProcedure(Unquote(head.Groups[1].Value), sql.Substring(head.Length));
+                return;
+            }
+            RunStatements(sql, null, results);
+        }
+
+        /// <summary>Runs a stored procedure with the parameters of an RPC call and the procedure's defaults.</summary>
+        public void RunProcedure(string name, List<SentParameter> sent, List<StatementResult> results)
+        {
+            name = Unquote(name);
+            string paramText = null, body = null;
+            using (SqliteCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT Params, Body FROM " + ProcTable + " WHERE Name = @Name";
+                command.Parameters.Add(new SqliteParameter("@Name", name));
+                using (SqliteDataReader reader = command.ExecuteReader())
+                {
+                    if (reader.Read())
+                    {
+                        paramText = reader.GetString(0);
+                        body = reader.GetString(1);
+                    }
+                }
+            }
+            if (body == null)
+            {
+                throw new TdsError(2812, "Could not find stored procedure '" + name + "'.");
+            }
+            List<string[]> declared = ParseParameters(paramText);
+            Dictionary<string, object> args = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < sent.Count; i++)
+            {
+                string[] decl = string.IsNullOrEmpty(sent[i].Name) ? (i < declared.Count ? declared[i] : null)
+                    : declared.Find(d => string.Equals(d[0], sent[i].Name, StringComparison.OrdinalIgnoreCase));
+                if (decl == null)
+                {
+                    throw new TdsError(8145, sent[i].Name + " is not a parameter for procedure " + name + ".");
+                }
+                // A parameter sent without a value (the client's "use default" flag) takes the declared default, else NULL.
+                object value = sent[i].UseDefault && decl[2] != null ? Literal(decl[2]) : sent[i].Value;
+                args[decl[0]] = Coerce(value, decl[1]);
+            }
+            foreach (string[] decl in declared)
+            {
+                if (!args.ContainsKey(decl[0]))
+                {
+                    if (decl[2] == null)
+                    {
+                        throw new TdsError(201, "Procedure or function '" + name + "' expects parameter '" + decl[0] + "', which was not supplied.");
+                    }
+                    args[decl[0]] = Coerce(Literal(decl[2]), decl[1]);
+                }
+            }
+            bool noCount = NoCount;
+            try
+            {
+                RunStatements(body, args, results);
+            }
+            finally
+            {
+                NoCount = noCount;
+            }
+        }
+
+        /// <summary>After a failed request: ends an open transaction and detaches databases left attached.</summary>
+        public void CleanUp()
+        {
+            try
+            {
+                Run("ROLLBACK", null, null);
+            }
+            catch (TdsError)
+            {
+            }
+            List<StatementResult> list = new List<StatementResult>();
+            Run("PRAGMA database_list", null, list);
+            foreach (object[] row in list[0].Rows.Rows)
+            {
+                string alias = Convert.ToString(row[1]);
+                if (alias != "main" && alias != "temp")
+                {
+                    Run("DETACH DATABASE \"" + alias + "\"", null, null);
+                }
+            }
+        }
+
+        private void DefineProcedure(string name, string rest)
+        {
+            Match asWord = Regex.Match(Mask(rest), @"\bAS\b", Opt);
+            if (!asWord.Success)
+            {
+                throw new TdsError(102, "Incorrect syntax near '" + name + "': AS expected.");
+            }
+            string paramText = rest.Substring(0, asWord.Index).Trim();
+            if (paramText.StartsWith("(") && paramText.EndsWith(")"))
+            {
+                paramText = paramText.Substring(1, paramText.Length - 2);
+            }
+            ParseParameters(paramText);
+            string body = StripTrivia(rest.Substring(asWord.Index + 2));
+            Match end = OuterEnd.Match(Mask(body));
+            if (OuterBegin.IsMatch(body) && end.Success)
+            {
+                body = body.Substring(5, end.Index - 5);
+            }
+            Dictionary<string, object> args = new Dictionary<string, object> { { "@Name", name }, { "@Params", paramText }, { "@Body", body } };
+            Run("INSERT OR REPLACE INTO " + ProcTable + " (Name, Params, Body) VALUES (@Name, @Params, @Body)", args, null);
+        }
+
+        /// <summary>Each declared parameter as { @name, type, default literal or null }.</summary>
+        private static List<string[]> ParseParameters(string text)
+        {
+            List<string[]> list = new List<string[]>();
+            string mask = Mask(text);
+            int depth = 0, start = 0;
+            for (int i = 0; i <= mask.Length; i++)
+            {
+                char c = i < mask.Length ? mask[i] : ',';
+                depth += c == '(' ? 1 : c == ')' ? -1 : 0;
+                if (c != ',' || depth != 0)
+                {
+                    continue;
+                }
+                string piece = text.Substring(start, i - start);
+                start = i + 1;
+                if (piece.Trim().Length == 0)
+                {
+                    continue;
+                }
+                Match m = ParamDecl.Match(piece);
+                if (!m.Success)
+                {
+                    throw new TdsError(102, "Incorrect syntax near '" + piece.Trim() + "'.");
+                }
+                list.Add(new[] { m.Groups[1].Value, m.Groups[2].Value.Trim().ToLowerInvariant(), m.Groups[3].Success ? m.Groups[3].Value.Trim() : null });
+            }
+            return list;
+        }
+
+        /// <summary>The value of a default: NULL, a quoted string or a number.</summary>
+        private static object Literal(string text)
+        {
+            long integer;
+            double real;
+            if (text.Equals("NULL", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            Match quoted = Regex.Match(text, @"^N?'(.*)'$", Opt);
+            if (quoted.Success)
+            {
+                return quoted.Groups[1].Value.Replace("''", "'");
+            }
+            if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer))
+            {
+                return integer;
+            }
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out real))
+            {
+                return real;
+            }
+            return text;
+        }
+
+        /// <summary>The value SQLite stores for a parameter: Guid as lowercase text, datetime as text, bit and int as integer.</summary>
+        private static object Coerce(object value, string type)
+        {
+            Guid guid;
+            if (value == null || value is DBNull)
+            {
+                return DBNull.Value;
+            }
+            if (value is string && type.StartsWith("uniqueidentifier") && Guid.TryParse((string)value, out guid))
+            {
+                value = guid;
+            }
+            if (value is Guid)
+            {
+                return ((Guid)value).ToString("D");
+            }
+            if (value is DateTime)
+            {
+                return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            }
+            if (value is bool)
+            {
+                return (bool)value ? 1L : 0L;
+            }
+            if (value is int || value is short || value is byte)
+            {
+                return Convert.ToInt64(value);
+            }
+            return value;
+        }
+
+        private void RunStatements(string sql, Dictionary<string, object> args, List<StatementResult> results)
+        {
+            foreach (string piece in Split(sql))
+            {
+                string statement = StripTrivia(piece);
+                if (statement.Length == 0)
+                {
+                    continue;
+                }
+                Match m = SetOption.Match(statement);
+                if (m.Success)
+                {
+                    // T-SQL session options; SQLite has no SET statement. Only NOCOUNT changes what is returned.
+                    if (m.Groups[1].Value.Equals("NOCOUNT", StringComparison.OrdinalIgnoreCase))
+                    {
+                        NoCount = m.Groups[2].Value.Equals("ON", StringComparison.OrdinalIgnoreCase);
+                    }
+                    continue;
+                }
+                m = DropProc.Match(statement);
+                if (m.Success)
+                {
+                    Run("DELETE FROM " + ProcTable + " WHERE Name = @Name", new Dictionary<string, object> { { "@Name", Unquote(m.Groups[1].Value) } }, null);
+                    continue;
+                }
+                m = Attach.Match(statement);
+                if (m.Success)
+                {
+                    statement = AttachByName(m, args);
+                }
+                Run(statement, args, results);
+            }
+        }
+
+        /// <summary>ATTACH of a plain database name (no path) attaches that database of this stand-in.</summary>
+        private string AttachByName(Match attach, Dictionary<string, object> args)
+        {
+            string expr = attach.Groups[1].Value.Trim();
+            object value = null;
+            if (expr.StartsWith("@") && args != null && args.ContainsKey(expr))
+            {
+                value = args[expr];
+            }
+            else if (Regex.IsMatch(expr, @"^N?'.*'$", Opt))
+            {
+                value = Literal(expr);
+            }
+            string target = value as string;
+            if (string.IsNullOrEmpty(target) || target == ":memory:" || target.IndexOfAny(new[] { '/', '\\' }) >= 0)
+            {
+                return attach.Value;
+            }
+            return "ATTACH DATABASE '" + PathOf(target).Replace("'", "''") + "' AS " + attach.Groups[2].Value;
+        }
+
+        /// <summary>Runs one SQLite statement and records its result set and/or row count.</summary>
+        private void Run(string sql, Dictionary<string, object> args, List<StatementResult> results)
+        {
+            using (SqliteCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                if (args != null)
+                {
+                    foreach (KeyValuePair<string, object> arg in args)
+                    {
+                        command.Parameters.Add(new SqliteParameter(arg.Key, arg.Value ?? DBNull.Value));
+                    }
+                }
+                try
+                {
+                    using (SqliteDataReader reader = command.ExecuteReader())
+                    {
+                        StatementResult result = new StatementResult();
+                        if (reader.FieldCount > 0)
+                        {
+                            ResultSet rows = new ResultSet { Names = new string[reader.FieldCount], Types = new string[reader.FieldCount] };
+                            for (int i = 0; i < reader.FieldCount; i++)
+                            {
+                                rows.Names[i] = reader.GetName(i);
+                                rows.Types[i] = reader.GetDataTypeName(i) ?? "";
+                            }
+                            while (reader.Read())
+                            {
+                                object[] row = new object[reader.FieldCount];
+                                for (int i = 0; i < row.Length; i++)
+                                {
+                                    row[i] = reader.GetValue(i);
+                                }
+                                rows.Rows.Add(row);
+                            }
+                            result.Rows = rows;
+                            result.Command = 0xC1;
+                            result.Count = rows.Rows.Count;
+                            result.Counted = !NoCount;
+                        }
+                        else
+                        {
+                            // SQLite keeps the last DML count through DDL, so only DML statements report one.
+                            Match verb = Regex.Match(sql, @"^(INSERT|REPLACE|UPDATE|DELETE)\b", Opt);
+                            if (verb.Success)
+                            {
+                                string v = verb.Groups[1].Value.ToUpperInvariant();
+                                result.Command = (ushort)(v == "UPDATE" ? 0xC5 : v == "DELETE" ? 0xC4 : 0xC3);
+                                result.Count = reader.RecordsAffected;
+                                result.Counted = !NoCount;
+                            }
+                        }
+                        if (results != null && (result.Rows != null || result.Counted))
+                        {
+                            results.Add(result);
+                        }
+                    }
+                }
+                catch (SqliteException e)
+                {
+                    throw new TdsError(50000, e.Message.Replace("\r\n", " ").Trim());
+                }
+                catch (FormatException e)
+                {
+                    throw new TdsError(241, "Conversion failed: " + e.Message);
+                }
+            }
+        }
+
+        /// <summary>The statements of a text, split at ';' outside quotes, comments and CREATE TRIGGER ... END.</summary>
+        private static List<string> Split(string sql)
+        {
+            List<string> list = new List<string>();
+            string mask = Mask(sql);
+            int start = 0;
+            for (int i = 0; i < mask.Length; i++)
+            {
+                if (mask[i] == ';')
+                {
+                    string piece = mask.Substring(start, i - start);
+                    if (!TriggerHead.IsMatch(piece) || Regex.IsMatch(piece, @"\bEND\s*$", Opt))
+                    {
+                        list.Add(sql.Substring(start, i - start));
+                        start = i + 1;
+                    }
+                }
+            }
+            list.Add(sql.Substring(start));
+            return list;
+        }
+
+        /// <summary>The text without leading whitespace and comments, and without trailing whitespace.</summary>
+        private static string StripTrivia(string sql)
+        {
+            string mask = Mask(sql);
+            int i = 0;
+            while (i < mask.Length && char.IsWhiteSpace(mask[i]))
+            {
+                i++;
+            }
+            return sql.Substring(i).TrimEnd();
+        }
+
+        /// <summary>A copy of the text with comments blanked and quoted parts (strings, [names]) filled with '_'.</summary>
+        private static string Mask(string sql)
+        {
+            char[] mask = sql.ToCharArray();
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                int end;
+                char fill = '_';
+                if (c == '\'' || c == '"' || c == '[' || c == '`')
+                {
+                    end = sql.IndexOf(c == '[' ? ']' : c, i + 1);
+                }
+                else if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+                {
+                    end = sql.IndexOf('\n', i) - 1;
+                    end = end < 0 ? sql.Length - 1 : end;
+                    fill = ' ';
+                }
+                else if (c == '/' && i + 1 < sql.Length && sql[i + 1] == '*')
+                {
+                    end = sql.IndexOf("*/", i + 2);
+                    end = end < 0 ? sql.Length - 1 : end + 1;
+                    fill = ' ';
+                }
+                else
+                {
+                    continue;
+                }
+                end = end < 0 ? sql.Length - 1 : end;
+                for (int j = i; j <= end; j++)
+                {
+                    mask[j] = fill;
+                }
+                i = end;
+            }
+            return new string(mask);
+        }
+
+        /// <summary>A procedure's name without brackets and schema: [dbo].[CDOC_X] is CDOC_X.</summary>
+        private static string Unquote(string name)
+        {
+            string[] parts = name.Split('.');
+            return parts[parts.Length - 1].Trim('[', ']', ' ');
+        }
+    }
+}
