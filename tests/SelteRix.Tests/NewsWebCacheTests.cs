@@ -69,6 +69,14 @@ namespace SelteRix.Tests
             return news.NewsHtml;
         }
 
+        /// <summary>A text of the shipped Localization file.</summary>
+        static string Text(string name)
+        {
+            XmlDocument localization = new XmlDocument();
+            localization.Load(Path.Combine(TestPaths.SelteRixFolder, "Sage/2070/UI/Resources/Localization.PTG.xml"));
+            return localization.SelectSingleNode("//Resource[@Name='" + name + "']/@ResString").Value;
+        }
+
         static PanelFrame FrameOf(Control panelContainer)
         {
             Control c = panelContainer;
@@ -129,6 +137,22 @@ namespace SelteRix.Tests
         }
 
         [Fact]
+        public void RefreshButtonTooltipTellsTheCacheTimesInTheLocalizedTexts()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                NewsHtml(container);
+                PanelFrame frame = FrameOf(WorkingAreaTests.Find<NewsPanelContainer>(container).Single());
+                string tip;
+                ((PanelFrame.OnRequestCacheInformation)TestPaths.GetField(frame, "RequestCacheInformation"))(out tip);
+                // Fetched just now with UpdateFrequency 4h.
+                Assert.StartsWith(Text("LastUpdated") + " " + DateTime.Now.ToString("dd-MM-yyyy"), tip);
+                Assert.EndsWith(".\n" + Text("CacheWillBeUpdated") + " 4 " + Text("Hour") + "s.", tip);
+            }
+        }
+
+        [Fact]
         public void UnreachableFeedShowsTheLocalizedErrorWhileTheWebPanelStays()
         {
             _Server.Dispose();
@@ -144,9 +168,7 @@ namespace SelteRix.Tests
                 typeof(WebBrowser).GetMethod("OnDocumentCompleted", BindingFlags.Instance | BindingFlags.NonPublic)
                     .Invoke(browser, new object[] { new WebBrowserDocumentCompletedEventArgs(new Uri("about:blank")) });
 
-                XmlDocument localization = new XmlDocument();
-                localization.Load(Path.Combine(TestPaths.SelteRixFolder, "Sage/2070/UI/Resources/Localization.PTG.xml"));
-                string expected = localization.SelectSingleNode("//Resource[@Name='ErrorLoadingNews']/@ResString").Value;
+                string expected = Text("ErrorLoadingNews");
                 Control error = FrameOf(news).Controls.Find("ErrorDescription", true)[0];
                 Assert.True(TestPaths.WaitFor(() => error.Text == expected));
                 Assert.True(error.Visible);
