@@ -1,0 +1,158 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace SelteRix.Tests
+{
+    /// <summary>
+    /// The Data working area (DataSet and CompanyInfo panels) and the layout preview as the example host
+    /// shows them, on the demo company database the host builds from Files/Empresa/DEMO.sql (SQLite, ODBC).
+    /// Mono's WebBrowser has no engine: the tests read what the panels hand to it, and where a step needs
+    /// the browser's own events (a page loaded, a link clicked) they raise them as the browser would.
+    /// </summary>
+    public class DataCompanyPreviewTests : IDisposable
+    {
+        readonly string _CacheFolder = Path.Combine(Path.GetTempPath(), "DataCompanyPreviewTests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_CacheFolder)) Directory.Delete(_CacheFolder, true);
+        }
+
+        /// <summary>Opens the host's window over the shipped files (or the given stored configuration) on the Data page.</summary>
+        ShellContainer Open(Form form, string configuration = null)
+        {
+            TestPaths.UseShippedTree();
+            ShellContainer container = WorkingAreaHost.Program.CreateContainer("maria", "Users", _CacheFolder);
+            if (configuration != null)
+                container.RequestConfiguration += delegate(out string stored) { stored = configuration; };
+            container.Dock = DockStyle.Fill;
+            form.Size = new Size(1000, 700);
+            form.Controls.Add(container);
+            form.Show();
+            container.Shell.Load("Data", false);
+            return container;
+        }
+
+        static PanelFrame Frame(Control container, string title)
+        {
+            return WorkingAreaTests.Find<PanelFrame>(container).Single(f => f.Name == title);
+        }
+
+        /// <summary>The page a DataSet panel handed to its browser, once it has (about:blank after an error).</summary>
+        static string DataSetHtml(Control container, string title)
+        {
+            DataSetPanelContainer panel = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, title)).Single();
+            Assert.True(TestPaths.WaitFor(() => panel.LoadedDocument != null, 20000));
+            return panel.LoadedDocument == "about:blank" ? panel.LoadedDocument : File.ReadAllText(new Uri(panel.LoadedDocument).LocalPath);
+        }
+
+        static void RaiseBrowserEvent(Control panel, string method, EventArgs args)
+        {
+            WebBrowser browser = WorkingAreaTests.Find<WebBrowser>(panel).Single();
+            typeof(WebBrowser).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(browser, new object[] { args });
+        }
+
+        [Fact]
+        public void DataSetPagesHoldTheQueryRowsChartValuesAndMenuLinksByOdbcAndByCom()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                // ODBC route: this year's (@Year) sales per client, biggest first; the chart as "category;value" lines.
+                string odbc = DataSetHtml(container, "Vendas por cliente");
+                Assert.Contains("\nConstruções Atlântico, Lda.;5120.75\nOficina do Norte, S.A.;2310.00\nPapelaria Central, Lda.;1220.00\nMercearia Sol Nascente;219.00</script>", odbc);
+                Assert.Contains("<a href=\"sage:DEMO.Vendas.Cliente;C001/Papelaria Central, Lda.\">Papelaria Central, Lda.</a></td><td align=\"right\">3</td><td align=\"right\">" + 1220.ToString("N2") + "</td>", odbc);
+                Assert.Contains("href=\"sage:DEMO.Vendas.Fatura\">Nova fatura</a>", odbc);
+                // COM route (SelteRixVB's data adapter): the last five documents, a pie with the client as description.
+                string com = DataSetHtml(container, "Últimos documentos");
+                Assert.Contains("\nFT 7;5120.75;;;;Construções Atlântico, Lda.\nNC 6;-45.50;;;;Papelaria Central, Lda.", com);
+                Assert.Contains("<tr><td align=\"\">NC 6</td><td align=\"\">02-04-2026</td><td align=\"right\">" + (-45.5).ToString("N2") + "</td></tr>", com);
+                Assert.Contains("href=\"sage:DEMO.Vendas.Documentos\">Documentos de venda</a>", com);
+            }
+        }
+
+        [Fact]
+        public void CompanyInfoHtmlHoldsTheCompanyFieldsAndItsLinksReachTheHost()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                CompanyInfoPanelContainer panel = WorkingAreaTests.Find<CompanyInfoPanelContainer>(container).Single();
+                Assert.True(TestPaths.WaitFor(() => panel.LoadedDocument != null));
+                string html = panel.LoadedDocument;
+                Assert.Contains(">Empresa de Demonstração, Lda.</a></div>", html);
+                Assert.Contains("<div class=\"detail\">Rua do Comércio 10, 1100-148 Lisboa</div>", html);
+                Assert.Contains("Contribuinte: 501234567", html);
+                Assert.Contains("<img src=\"" + Path.Combine(TestPaths.SelteRixFolder, "Files", "Empresa", "Logo.png") + "\"", html);
+                Assert.Contains("href=\"sage:DEMO.Empresa.Utilizadores/Utilizadores\"", html);
+
+                // The browser navigates to the document it was given, then to the clicked link.
+                TextWriter console = Console.Out;
+                StringWriter printed = new StringWriter();
+                Console.SetOut(TextWriter.Synchronized(printed));
+                try
+                {
+                    RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri("about:blank"), ""));
+                    RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri("sage:DEMO.Empresa.Utilizadores/Utilizadores"), ""));
+                    TestPaths.WaitFor(() => printed.ToString().Contains("Execute"), 3000);
+                }
+                finally { Console.SetOut(console); }
+                Assert.Contains("Execute: caption=Utilizadores id= data=DEMO.Empresa.Utilizadores", printed.ToString());
+            }
+        }
+
+        [Fact]
+        public void ThePreviewShowsThePagesPanelsWithTheHighlightedOnesThumbnail()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                PreviewContainer preview = WorkingAreaHost.Program.CreatePreview(container, "Data", "Empresa");
+                form.Controls.Add(preview);
+                PreviewPanelFrame[] frames = WorkingAreaTests.Find<PreviewPanelFrame>(preview).ToArray();
+                Assert.Equal(new[] { "Vendas por cliente", "Empresa", "Últimos documentos" }, frames.Take(3).Select(f => f.Name));
+                Assert.Equal(new[] { Color.LightGray, Color.White, Color.LightGray }, frames.Take(3).Select(f => f.Client.BackColor));
+                Assert.NotNull(frames[1].Client.BackgroundImage);
+                Assert.Null(frames[0].Client.BackgroundImage);
+                // The sales panel spans two rows of the first column; the other cells of the page are free.
+                Assert.Equal(frames[1].Top, frames[0].Top);
+                Assert.Equal(frames[2].Top + frames[2].Height, frames[0].Top + frames[0].Height);
+                Assert.Equal(12, frames.Skip(3).Count(f => f.Client.BackColor == Color.DarkGray));
+            }
+        }
+
+        [Fact]
+        public void ADataSetCommandWithASyntaxErrorShowsThatPanelsLocalizedErrorWhileTheOthersStay()
+        {
+            XmlDocument page = new XmlDocument();
+            page.Load(Path.Combine(TestPaths.SelteRixFolder, "Files", "UI", "WorkingArea", "DEMO.PTG.WorkingAreaShell.xml"));
+            ((XmlElement)page.SelectSingleNode("//Parameter[@Name='Localidade']")).SetAttribute("Value", "Lisboa'");
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form, page.OuterXml);
+                Assert.Equal("about:blank", DataSetHtml(container, "Vendas por cliente"));
+                Assert.Contains("FT 9", DataSetHtml(container, "Últimos documentos"));
+                string[] titles = { "Vendas por cliente", "Empresa", "Últimos documentos" };
+                foreach (string title in titles)
+                    RaiseBrowserEvent(Frame(container, title), "OnDocumentCompleted", new WebBrowserDocumentCompletedEventArgs(new Uri("about:blank")));
+
+                Label error = (Label)TestPaths.GetField(Frame(container, "Vendas por cliente"), "ErrorDescription");
+                Assert.True(error.Visible);
+                Assert.Equal("Erro ao obter os dados.", error.Text);
+                ErrorProvider icon = (ErrorProvider)TestPaths.GetField(Frame(container, "Vendas por cliente"), "PanelErrorProvider");
+                Assert.Contains("[SQLite]", icon.GetError((Control)TestPaths.GetField(Frame(container, "Vendas por cliente"), "Title")));
+                foreach (string title in titles.Skip(1))
+                {
+                    Assert.False(((Label)TestPaths.GetField(Frame(container, title), "ErrorDescription")).Visible);
+                    Assert.True(WorkingAreaTests.Find<UserControl>(Frame(container, title)).First().Visible);
+                }
+            }
+        }
+    }
+}
