@@ -34,7 +34,7 @@ namespace SBUtils
             bool first = true;
             foreach (byte b in OID)
             {
-                value = (value << 7) | (ulong)(b & 0x7F);
+                value = (value << 7) | (uint)(b & 0x7F);
                 if ((b & 0x80) != 0)
                     continue;
                 if (first)

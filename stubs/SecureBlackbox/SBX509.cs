@@ -137,10 +137,6 @@ namespace SBX509
             {
                 return SB_PEM_ERROR_INVALID_PASSWORD;
             }
-            catch (Org.BouncyCastle.Security.PasswordException)
-            {
-                return SB_PEM_ERROR_INVALID_PASSWORD;
-            }
             catch (InvalidCipherTextException)
             {
                 return SB_PEM_ERROR_INVALID_PASSWORD;

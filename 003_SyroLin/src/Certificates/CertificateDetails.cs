@@ -82,7 +82,7 @@ namespace SyroLin.Certificates
         {
             ListViewItem item = new ListViewItem(name);
             // The list shows the value on one line; the box below shows it whole.
-            item.SubItems.Add(value.Replace("\r\n", "; "));
+            item.SubItems.Add(value.TrimEnd('\r', '\n').Replace("\r\n", "; "));
             item.Tag = value;
             FieldList.Items.Add(item);
         }
