@@ -17,7 +17,8 @@ namespace SelteRix.Tests
     /// </summary>
     public class NewsWebCacheTests : IDisposable
     {
-        // Mono reads http_proxy once, at the process's first web request: one port for all tests.
+        // Mono reads http_proxy once, when the process first asks for the default proxy: one port
+        // for all tests, and the default proxy read again in case another test asked first.
         static readonly int Port = FreePort();
         readonly FeedServer _Server;
         readonly string _CacheFolder = Path.Combine(Path.GetTempPath(), "NewsWebCacheTests-" + Guid.NewGuid().ToString("N"));
@@ -25,6 +26,7 @@ namespace SelteRix.Tests
         static NewsWebCacheTests()
         {
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
+            WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
         }
 
         public NewsWebCacheTests()
