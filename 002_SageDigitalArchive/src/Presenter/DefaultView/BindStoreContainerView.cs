@@ -97,8 +97,10 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         }
         void bindStoreContainerViewControl1_FilterItem(object sender, FilterItemEventArgs e)
         {
-            // Forwards the control's filter request to the owner, with this form as the sender.
-            FilterItemEventHandler(this, e);
+            // Forwards the control's filter request to the owner, with this form as the sender; a
+            // form already filtered has no subscriber and ignores it.
+            if (FilterItemEventHandler != null)
+                FilterItemEventHandler(this, e);
         }
 
         ViewItemEventHandler ViewItemEventHandler;

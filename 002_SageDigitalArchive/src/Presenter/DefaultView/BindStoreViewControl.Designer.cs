@@ -120,6 +120,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             rowsDefaultCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
             rowsDefaultCellStyle.Padding = new System.Windows.Forms.Padding(0, 3, 0, 3);
             this.containersDataGridView.RowsDefaultCellStyle = rowsDefaultCellStyle;
+            // Tall enough for the padded text, which grids that do not grow their rows (Mono's) hide.
+            this.containersDataGridView.RowTemplate.Height = 30;
             this.containersDataGridView.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.containersDataGridView.Size = new System.Drawing.Size(666, 176);
             this.containersDataGridView.TabIndex = 10;
