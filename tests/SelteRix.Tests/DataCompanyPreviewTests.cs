@@ -58,6 +58,28 @@ namespace SelteRix.Tests
             typeof(WebBrowser).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(browser, new object[] { args });
         }
 
+        /// <summary>What the host prints while the action runs, once it has printed an Execute.</summary>
+        static string Printed(Action action)
+        {
+            TextWriter console = Console.Out;
+            StringWriter printed = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try
+            {
+                action();
+                TestPaths.WaitFor(() => printed.ToString().Contains("Execute"), 3000);
+                return printed.ToString();
+            }
+            finally { Console.SetOut(console); }
+        }
+
+        /// <summary>A click on a link of the panel's page: the browser navigates to the page it was given, then to the link.</summary>
+        static void Click(Control panel, string loaded, string link)
+        {
+            RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri(loaded), ""));
+            RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri(link), ""));
+        }
+
         [Fact]
         public void DataSetPagesHoldTheQueryRowsChartValuesAndMenuLinksByOdbcAndByCom()
         {
@@ -69,6 +91,9 @@ namespace SelteRix.Tests
                 Assert.Contains("\nConstruções Atlântico, Lda.;5120.75\nOficina do Norte, S.A.;2310.00\nPapelaria Central, Lda.;1220.00\nMercearia Sol Nascente;219.00</script>", odbc);
                 Assert.Contains("<a href=\"sage:DEMO.Vendas.Cliente;C001/Papelaria Central, Lda.\">Papelaria Central, Lda.</a></td><td align=\"right\">3</td><td align=\"right\">" + 1220.ToString("N2") + "</td>", odbc);
                 Assert.Contains("href=\"sage:DEMO.Vendas.Fatura\">Nova fatura</a>", odbc);
+                DataSetPanelContainer sales = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, "Vendas por cliente")).Single();
+                Assert.Contains("Execute: caption=Papelaria Central, Lda. id= data=DEMO.Vendas.Cliente;C001",
+                    Printed(() => Click(sales, sales.LoadedDocument, "sage:DEMO.Vendas.Cliente;C001/Papelaria Central, Lda.")));
                 // COM route (SelteRixVB's data adapter): the last five documents, a pie with the client as description.
                 string com = DataSetHtml(container, "Últimos documentos");
                 Assert.Contains("\nFT 7;5120.75;;;;Construções Atlântico, Lda.\nNC 6;-45.50;;;;Papelaria Central, Lda.", com);
@@ -91,19 +116,8 @@ namespace SelteRix.Tests
                 Assert.Contains("Contribuinte: 501234567", html);
                 Assert.Contains("<img src=\"" + Path.Combine(TestPaths.SelteRixFolder, "Files", "Empresa", "Logo.png") + "\"", html);
                 Assert.Contains("href=\"sage:DEMO.Empresa.Utilizadores/Utilizadores\"", html);
-
-                // The browser navigates to the document it was given, then to the clicked link.
-                TextWriter console = Console.Out;
-                StringWriter printed = new StringWriter();
-                Console.SetOut(TextWriter.Synchronized(printed));
-                try
-                {
-                    RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri("about:blank"), ""));
-                    RaiseBrowserEvent(panel, "OnNavigating", new WebBrowserNavigatingEventArgs(new Uri("sage:DEMO.Empresa.Utilizadores/Utilizadores"), ""));
-                    TestPaths.WaitFor(() => printed.ToString().Contains("Execute"), 3000);
-                }
-                finally { Console.SetOut(console); }
-                Assert.Contains("Execute: caption=Utilizadores id= data=DEMO.Empresa.Utilizadores", printed.ToString());
+                Assert.Contains("Execute: caption=Utilizadores id= data=DEMO.Empresa.Utilizadores",
+                    Printed(() => Click(panel, "about:blank", "sage:DEMO.Empresa.Utilizadores/Utilizadores")));
             }
         }
 
@@ -127,15 +141,37 @@ namespace SelteRix.Tests
             }
         }
 
-        [Fact]
-        public void ADataSetCommandWithASyntaxErrorShowsThatPanelsLocalizedErrorWhileTheOthersStay()
+        /// <summary>The stored page with the sales panel's Localidade parameter set to value.</summary>
+        static string PageWithLocalidade(string value)
         {
             XmlDocument page = new XmlDocument();
             page.Load(Path.Combine(TestPaths.SelteRixFolder, "Files", "UI", "WorkingArea", "DEMO.PTG.WorkingAreaShell.xml"));
-            ((XmlElement)page.SelectSingleNode("//Parameter[@Name='Localidade']")).SetAttribute("Value", "Lisboa'");
+            ((XmlElement)page.SelectSingleNode("//Parameter[@Name='Localidade']")).SetAttribute("Value", value);
+            return page.OuterXml;
+        }
+
+        [Fact]
+        public void APanelParameterFiltersTheQueryAndAnEmptyResultShowsTheNoDataTextWithTheMenuLinks()
+        {
             using (Form form = new Form())
             {
-                ShellContainer container = Open(form, page.OuterXml);
+                string porto = DataSetHtml(Open(form, PageWithLocalidade("Porto")), "Vendas por cliente");
+                Assert.Contains("<script type=\"text/plain\" id=\"ChartData\">\nOficina do Norte, S.A.;2310.00</script>", porto);
+            }
+            using (Form form = new Form())
+            {
+                string braga = DataSetHtml(Open(form, PageWithLocalidade("Braga")), "Vendas por cliente");
+                Assert.Contains("<div class=\"nodata\">Não existem dados para apresentar.</div>", braga);
+                Assert.Contains("href=\"sage:DEMO.Vendas.Clientes\">Clientes</a>", braga);
+            }
+        }
+
+        [Fact]
+        public void ADataSetCommandWithASyntaxErrorShowsThatPanelsLocalizedErrorWhileTheOthersStay()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form, PageWithLocalidade("Lisboa'"));
                 Assert.Equal("about:blank", DataSetHtml(container, "Vendas por cliente"));
                 Assert.Contains("FT 9", DataSetHtml(container, "Últimos documentos"));
                 string[] titles = { "Vendas por cliente", "Empresa", "Últimos documentos" };
