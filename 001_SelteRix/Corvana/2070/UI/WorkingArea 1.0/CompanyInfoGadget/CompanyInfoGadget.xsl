@@ -8,7 +8,6 @@
   <xsl:template match="/CompanyInfo">
     <html>
       <head>
-        <meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
         <style type="text/css">
           body { margin: 4px; font-family: Tahoma, Arial; font-size: 8pt; background: #ece9d8; }
           .name { font-weight: bold; font-size: 9pt; }
