@@ -57,6 +57,7 @@ namespace SqlServerStandIn
         private static readonly Regex ProcHead = new Regex(@"^(?:CREATE\s+(?:OR\s+ALTER\s+)?|ALTER\s+)PROC(?:EDURE)?\s+" + NamePattern, Opt);
         private static readonly Regex DropProc = new Regex(@"^(?:IF\b.*?\b)?DROP\s+PROC(?:EDURE)?\s+(?:IF\s+EXISTS\s+)?" + NamePattern + @"\s*$", Opt);
         private static readonly Regex SetOption = new Regex(@"^SET\s+(\w+)\s*(\w*)", Opt);
+        private static readonly Regex Detach = new Regex(@"^DETACH\s+(?:DATABASE\s+)?\[?(\w+)\]?\s*$", Opt);
         private static readonly Regex Attach = new Regex(@"^ATTACH\s+(?:DATABASE\s+)?(.+?)\s+AS\s+(.+)$", Opt);
         private static readonly Regex ParamDecl = new Regex(@"^\s*(@\w+)\s+(?:AS\s+)?(.+?)\s*(?:=\s*(.*?))?\s*(?:\b(?:OUTPUT|OUT|READONLY)\b\s*)?$", Opt);
         private static readonly Regex OuterBegin = new Regex(@"^BEGIN\b(?!\s+(?:TRAN|TRANSACTION|DEFERRED|IMMEDIATE|EXCLUSIVE)\b)", Opt);
@@ -107,25 +108,14 @@ namespace SqlServerStandIn
         public void RunProcedure(string name, List<SentParameter> sent, List<StatementResult> results)
         {
             name = Unquote(name);
-            string paramText = null, body = null;
-            using (SqliteCommand command = connection.CreateCommand())
-            {
-                command.CommandText = "SELECT Params, Body FROM " + ProcTable + " WHERE Name = @Name";
-                command.Parameters.Add(new SqliteParameter("@Name", name));
-                using (SqliteDataReader reader = command.ExecuteReader())
-                {
-                    if (reader.Read())
-                    {
-                        paramText = reader.GetString(0);
-                        body = reader.GetString(1);
-                    }
-                }
-            }
-            if (body == null)
+            List<StatementResult> found = new List<StatementResult>();
+            Run("SELECT Params, Body FROM " + ProcTable + " WHERE Name = @Name", new Dictionary<string, object> { { "@Name", name } }, found);
+            if (found[0].Rows.Rows.Count == 0)
             {
                 throw new TdsError(2812, "Could not find stored procedure '" + name + "'.");
             }
-            List<string[]> declared = ParseParameters(paramText);
+            string body = (string)found[0].Rows.Rows[0][1];
+            List<string[]> declared = ParseParameters((string)found[0].Rows.Rows[0][0]);
             Dictionary<string, object> args = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < sent.Count; i++)
             {
@@ -294,6 +284,7 @@ namespace SqlServerStandIn
 
         private void RunStatements(string sql, Dictionary<string, object> args, List<StatementResult> results)
         {
+            HashSet<string> selfAliases = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (string piece in Split(sql))
             {
                 string statement = StripTrivia(piece);
@@ -318,18 +309,33 @@ namespace SqlServerStandIn
                     continue;
                 }
                 m = Attach.Match(statement);
-                if (m.Success)
+                string target = m.Success ? AttachedName(m.Groups[1].Value.Trim(), args) : null;
+                if (target != null && target.Equals(Name, StringComparison.OrdinalIgnoreCase))
                 {
-                    statement = AttachByName(m, args);
+                    // SQLite cannot write to a file attached to itself: the alias names this database's own tables.
+                    selfAliases.Add(m.Groups[2].Value.Trim().Trim('[', ']', '"'));
+                    continue;
+                }
+                if (target != null)
+                {
+                    statement = "ATTACH DATABASE '" + PathOf(target).Replace("'", "''") + "' AS " + m.Groups[2].Value;
+                }
+                m = Detach.Match(statement);
+                if (m.Success && selfAliases.Remove(m.Groups[1].Value))
+                {
+                    continue;
+                }
+                foreach (string alias in selfAliases)
+                {
+                    statement = Regex.Replace(statement, @"(?<![\w.])\[?" + Regex.Escape(alias) + @"\]?\s*\.", "main.", Opt);
                 }
                 Run(statement, args, results);
             }
         }
 
-        /// <summary>ATTACH of a plain database name (no path) attaches that database of this stand-in.</summary>
-        private string AttachByName(Match attach, Dictionary<string, object> args)
+        /// <summary>The database an ATTACH names when its expression is a plain name (no path), else null.</summary>
+        private static string AttachedName(string expr, Dictionary<string, object> args)
         {
-            string expr = attach.Groups[1].Value.Trim();
             object value = null;
             if (expr.StartsWith("@") && args != null && args.ContainsKey(expr))
             {
@@ -340,11 +346,7 @@ namespace SqlServerStandIn
                 value = Literal(expr);
             }
             string target = value as string;
-            if (string.IsNullOrEmpty(target) || target == ":memory:" || target.IndexOfAny(new[] { '/', '\\' }) >= 0)
-            {
-                return attach.Value;
-            }
-            return "ATTACH DATABASE '" + PathOf(target).Replace("'", "''") + "' AS " + attach.Groups[2].Value;
+            return string.IsNullOrEmpty(target) || target == ":memory:" || target.IndexOfAny(new[] { '/', '\\' }) >= 0 ? null : target;
         }
 
         /// <summary>Runs one SQLite statement and records its result set and/or row count.</summary>

@@ -217,10 +217,7 @@ namespace SqlServerStandIn
                 return;
             }
             WriteEnvChange(w, 1, name, "master");
-            w.Write((byte)0xE3);
-            w.Write((ushort)8);
-            w.Write((byte)7);
-            w.Write((byte)Collation.Length);
+            w.Write(new byte[] { 0xE3, 8, 0, 7, 5 }); // collation
             w.Write(Collation);
             w.Write((byte)0);
             if (requested >= 512 && requested <= 32767)
@@ -484,19 +481,12 @@ namespace SqlServerStandIn
             w.Write(0u);
         }
 
-        /// <summary>One RPC parameter's TYPE_INFO and value, as a .NET value (null for NULL).</summary>
+        /// <summary>One RPC parameter's TYPE_INFO and value as a .NET value (null for NULL); SqlClient sends the nullable types.</summary>
         private static object ReadValue(PayloadReader r)
         {
             byte type = r.U8();
             switch (type)
             {
-                case 0x30: return r.U8();
-                case 0x34: return (short)r.U16();
-                case 0x38: return r.I32();
-                case 0x7F: return r.I64();
-                case 0x32: return r.U8() != 0;
-                case 0x3E: return BitConverter.Int64BitsToDouble(r.I64());
-                case 0x3D: return SqlEpoch.AddDays(r.I32()).AddMilliseconds(Math.Round(r.U32() * 10 / 3.0));
                 case 0x24: case 0x26: case 0x68: case 0x6D: case 0x6F:
                     r.U8();
                     int length = r.U8();
@@ -665,39 +655,14 @@ namespace SqlServerStandIn
             this.position = position;
         }
 
-        public bool AtEnd { get { return position >= data.Length; } }
-
-        public byte Peek { get { return data[position]; } }
-
-        public byte U8()
-        {
-            return Bytes(1)[0];
-        }
-
-        public ushort U16()
-        {
-            return BitConverter.ToUInt16(Bytes(2), 0);
-        }
-
-        public int I32()
-        {
-            return BitConverter.ToInt32(Bytes(4), 0);
-        }
-
-        public uint U32()
-        {
-            return BitConverter.ToUInt32(Bytes(4), 0);
-        }
-
-        public long I64()
-        {
-            return BitConverter.ToInt64(Bytes(8), 0);
-        }
-
-        public string Text(int characters)
-        {
-            return Encoding.Unicode.GetString(Bytes(characters * 2));
-        }
+        public bool AtEnd => position >= data.Length;
+        public byte Peek => data[position];
+        public byte U8() => Bytes(1)[0];
+        public ushort U16() => BitConverter.ToUInt16(Bytes(2), 0);
+        public int I32() => BitConverter.ToInt32(Bytes(4), 0);
+        public uint U32() => BitConverter.ToUInt32(Bytes(4), 0);
+        public long I64() => BitConverter.ToInt64(Bytes(8), 0);
+        public string Text(int characters) => Encoding.Unicode.GetString(Bytes(characters * 2));
 
         /// <summary>USHORT length, then the bytes; 0xFFFF is NULL.</summary>
         public byte[] Bytes16()
