@@ -9,7 +9,6 @@
  *   SecurityHost validate FILE.pdf ...  print whether each file's signatures are valid
  */
 using System;
-using System.Windows.Forms;
 using SyroLin;
 using SyroLin.Certificates;
 
@@ -20,7 +19,6 @@ namespace SecurityHost
         [STAThread]
         private static int Main(string[] args)
         {
-            Application.EnableVisualStyles();
             ICertificateManager certificates = new CertificateManager();
             ISecurity signer = new PDFSigner();
             string command = args.Length > 0 ? args[0] : "";
