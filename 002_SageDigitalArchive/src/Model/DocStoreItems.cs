@@ -266,8 +266,8 @@ namespace Sage.DigitalArchive.Model
 			{
 				// Joins the directory of the file actually read with the name from
 				// originalFileName. For example, fileName C:\Tmp\x1.tmp and originalFileName
-				// scan.pdf give C:\Tmp\scan.pdf.
-				result.DocSource = Path.GetDirectoryName(fileName) + @"\" + Path.GetFileName(originalFileName);
+				// scan.pdf give C:\Tmp\scan.pdf; a null or empty originalFileName keeps x1.tmp.
+				result.DocSource = Path.GetDirectoryName(fileName) + @"\" + Path.GetFileName(string.IsNullOrEmpty(originalFileName) ? fileName : originalFileName);
 				// Add raises ItemAdded, so on a bound list the item is linked here and saved when
 				// IsNew.
 				Add(result);

@@ -10,7 +10,8 @@ BEGIN
 	ATTACH DATABASE @ToDBName AS ToDB;
 	INSERT INTO ToDB.CDOC_DocStores (GUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStores s
-	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStores t WHERE t.GUID = s.GUID);
+	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStores t WHERE t.GUID = s.GUID)
+		AND EXISTS (SELECT GUID FROM CDOC_DocStoreContainers c WHERE c.StoreGUID = s.GUID AND c.CorrelationID = @ContainerCorrelationID);
 	INSERT INTO ToDB.CDOC_DocStoreContainers (GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStoreContainers c
 	WHERE c.StoreGUID = @StoreGUID AND c.CorrelationID = @ContainerCorrelationID
