@@ -5,8 +5,8 @@
  *   DigitalArchiveHost <SQLServer|Access> <connection string> <copy target> [files to import...]
  *
  * The copy target is what the data layer takes as the other database: for SQL Server the name of a
- * second database on the same server, for Access its connection string. Without files, two small
- * sample documents (a text and a picture) are written to a temporary folder and imported.
+ * second database on the same server, for Access its connection string. Without files, three small
+ * sample documents (two texts and a picture) are written to a temporary folder and imported.
  */
 using System;
 using System.Data.SqlClient;
@@ -44,8 +44,8 @@ namespace DigitalArchiveHost
 
             for (int i = 0; i < files.Length; i++)
             {
-                // Every second document belongs to invoice FT 2, the others to FT 1.
-                string item = i % 2 == 0 ? "FT 1" : "FT 2";
+                // The documents belong to invoices FT 1, FT 2 and (the third and later) FT 3.
+                string item = "FT " + Math.Min(i + 1, 3);
                 Print("ImportItem " + Path.GetFileName(files[i]) + " as " + item,
                     services.ImportItem(0, dataSource, Store, StoreDescription, Container, ContainerDescription, item, "Fatura " + item.Substring(3), files[i], null));
             }
@@ -61,8 +61,8 @@ namespace DigitalArchiveHost
                 ? new SqlConnectionStringBuilder(dataSource) { InitialCatalog = copyTarget }.ConnectionString
                 : copyTarget;
             Print("Create (copy target " + copyTarget + ")", services.Create(0, targetSource));
-            Print("CopyStoreContainers", services.CopyStoreContainers(0, dataSource, copyTarget, Store));
             Print("CopyStoreItems C001 FT 1A", services.CopyStoreItems(0, dataSource, copyTarget, Store, Container, "FT 1A"));
+            Print("CopyStoreContainers", services.CopyStoreContainers(0, dataSource, copyTarget, Store));
             Print("CopyStoreItems unknown container", services.CopyStoreItems(0, dataSource, copyTarget, Store, "C999", null));
 
             // The windows open only on an unlocked instance; a locked one refuses the call.
@@ -92,8 +92,9 @@ namespace DigitalArchiveHost
         {
             string folder = Path.Combine(Path.GetTempPath(), "DigitalArchiveHost");
             Directory.CreateDirectory(folder);
-            string text = Path.Combine(folder, "fatura1.txt"), picture = Path.Combine(folder, "fatura2.png");
+            string text = Path.Combine(folder, "fatura1.txt"), picture = Path.Combine(folder, "fatura2.png"), text3 = Path.Combine(folder, "fatura3.txt");
             File.WriteAllText(text, "Fatura 1\r\nTotal: 100,00 EUR\r\n");
+            File.WriteAllText(text3, "Fatura 3\r\nTotal: 42,50 EUR\r\n");
             using (Bitmap bitmap = new Bitmap(200, 100))
             using (Graphics g = Graphics.FromImage(bitmap))
             {
@@ -101,7 +102,7 @@ namespace DigitalArchiveHost
                 g.FillEllipse(Brushes.DarkBlue, 20, 20, 160, 60);
                 bitmap.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
             }
-            return new[] { text, picture };
+            return new[] { text, picture, text3 };
         }
     }
 }
