@@ -149,6 +149,10 @@ namespace SqlServerStandIn
                     resetRequested = (status & 0x18) != 0;
                     lock (server.Gate)
                     {
+                        if (resetRequested && database != null)
+                        {
+                            database.NoCount = false; // the session's SET options go back to their defaults
+                        }
                         Handle(type, payload);
                     }
                 }
@@ -334,12 +338,7 @@ namespace SqlServerStandIn
             BinaryWriter w = new BinaryWriter(new MemoryStream());
             if (resetRequested)
             {
-                // RESETCONNECTIONACK; the session's SET options go back to their defaults.
-                w.Write(new byte[] { 0xE3, 3, 0, 18, 0, 0 });
-                if (database != null)
-                {
-                    database.NoCount = false;
-                }
+                w.Write(new byte[] { 0xE3, 3, 0, 18, 0, 0 }); // RESETCONNECTIONACK
             }
             return w;
         }
