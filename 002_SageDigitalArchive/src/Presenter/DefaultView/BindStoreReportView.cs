@@ -28,6 +28,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         private Button refreshButton = new Button();
         private Button printButton = new Button();
         private Button closeButton = new Button();
+        private Panel topPanel = new Panel();
 
         /// <summary>
         /// The report's HTML as last built and given to the browser.
@@ -85,10 +86,10 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
 
         void InitializeComponent()
         {
+            filterLabel.AutoSize = true;
             filterLabel.Location = new Point(8, 13);
-            filterLabel.Size = new Size(60, 13);
-            filterLabel.TextAlign = ContentAlignment.MiddleRight;
             filterListDropDown.Location = new Point(70, 8);
+            filterListDropDown.Size = new Size(180, 26);
             filterListDropDown.ContextStrip = filterContextMenuStrip;
             filterListDropDown.LinkClicked += delegate { OnRefreshReport(); };
 
@@ -105,12 +106,15 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             closeButton.Size = new Size(80, 23);
             closeButton.Click += delegate { Close(); };
 
-            reportWebBrowser.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            reportWebBrowser.Location = new Point(8, 38);
-            reportWebBrowser.Size = new Size(680, 420);
+            topPanel.Dock = DockStyle.Top;
+            topPanel.Size = new Size(696, 38);
+            topPanel.Controls.AddRange(new Control[] { filterLabel, filterListDropDown, refreshButton, printButton, closeButton });
+            reportWebBrowser.Dock = DockStyle.Fill;
 
+            AutoScaleDimensions = new SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new Size(696, 466);
-            Controls.AddRange(new Control[] { filterLabel, filterListDropDown, refreshButton, printButton, closeButton, reportWebBrowser });
+            Controls.AddRange(new Control[] { reportWebBrowser, topPanel });
             CancelButton = closeButton;
             StartPosition = FormStartPosition.CenterParent;
         }
