@@ -69,6 +69,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             this.importButton.Click += new EventHandler(importButton_Click);
             this.reportButton.Click += new EventHandler(reportButton_Click);
             this.importFileDialog.FileOk += new System.ComponentModel.CancelEventHandler(importFileDialog_FileOk);
+            this.Disposed += new EventHandler(BindStoreContainerViewControl_Disposed);
         }
 
         public void Bind(DocStoreContainer container, IDocStoreTranslator translator)
@@ -83,6 +84,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             _itemCorrelationDescription = itemCorrelationDescription;
             _translator = translator;
             _watcher = new DocSourceWatcher(container);
+            _watcher.DocSourceChanged += new DocSourceWatcher.DocSourceChangedEventHandler(watcher_DocSourceChanged);
 
             this.linkTextLabel.Text = DefaultDocStoreTranslator.Translate(translator, linkTextLabel.Text, linkTextLabel.Text) + ":";
             this.ContainerLinkTextLabel.Text = container.LinkText;
@@ -115,6 +117,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         internal void OnViewItem()
         {
             this.ViewItem(this, new ViewItemEventArgs(_currentItem));
+            refreshItems();
         }
 
         internal void OnFilterItem()
@@ -124,12 +127,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
 
         internal void OnRemoveItem()
         {
-            DocStoreItem item = _currentItem;
-            this.RemoveItem(this, new RemoveItemEventArgs(item));
-
-            // A removed document's copy is no longer watched.
-            if (_editedItems.Contains(item))
-                watchEditedItems();
+            this.RemoveItem(this, new RemoveItemEventArgs(_currentItem));
         }
 
         /// <summary>
@@ -403,8 +401,32 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void store_ContainersListChanged(object sender, ContainersListChangedEventArgs e)
         {
             // Item lists report their changes with their container.
-            if (e.Container == _container)
-                refreshItems();
+            if (e.Container != _container)
+                return;
+
+            // A removed document's copy is no longer watched, wherever it was removed.
+            if (_editedItems.Exists(delegate(DocStoreItem i) { return _container.Items.FindByGUID(i.GUID) == null; }))
+                watchEditedItems();
+
+            refreshItems();
+        }
+
+        /// <summary>
+        /// Runs on the watcher's thread, so it leaves the screen alone: the watcher keeps the change
+        /// in HasChanges, and OnCheckDirty acts on it when the form is activated.
+        /// </summary>
+        void watcher_DocSourceChanged(object sender, ItemEventArgs e)
+        {
+            Console.WriteLine(this.ToString() + ": " + e.Item.DocEditSource + " changed");
+        }
+
+        void BindStoreContainerViewControl_Disposed(object sender, EventArgs e)
+        {
+            if (_watcher != null)
+                _watcher.Clear();
+
+            if (_container != null)
+                _container.Store.ContainersListChanged -= new ContainersListChangedEventHandler(store_ContainersListChanged);
         }
 
         void selectItem(DocStoreItem item)
