@@ -226,6 +226,24 @@ namespace SageDigitalArchive.Tests
         }
 
         [Fact]
+        public void ExportForEditing_KeepsANewerCopy_AndUpdateRefusesAnOlderFileUnlessConfirmed()
+        {
+            string cs = Archive("screens-keep", "C001|FT 1|k1.txt");
+            string copy = Path.Combine(Path.GetTempPath(), "k1.txt");
+            File.WriteAllText(copy, "cópia mais recente");
+            Form form = ViewContainer(Fill(cs), "C001");
+
+            Answer(() => Click(form, "itemsDataGridView", "DocNameColumn", "k1.txt", "EditItemColumn"), DialogResult.Yes, DialogResult.No);
+            Assert.Contains("é mais recente", _asked[1]);
+            Assert.Equal("cópia mais recente", File.ReadAllText(copy));
+
+            File.SetLastWriteTime(copy, new DateTime(2020, 1, 1));
+            Answer(() => Click(form, "itemsDataGridView", "DocNameColumn", "k1.txt", "UpdateItemColumn"), DialogResult.No);
+            Assert.Contains("O documento arquivado 'k1.txt'", _asked[2]);
+            Assert.Equal("conteúdo de k1.txt", Contents(Stored(cs, "C001", "k1.txt")));
+        }
+
+        [Fact]
         public void CheckDirty_OffersToUpdateFromACopyChangedSinceItsExport()
         {
             string cs = Archive("screens-dirty", "C001|FT 1|d1.txt");
