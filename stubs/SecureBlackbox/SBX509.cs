@@ -141,6 +141,11 @@ namespace SBX509
             {
                 return SB_PEM_ERROR_INVALID_PASSWORD;
             }
+            catch (PemException) when (text.Contains("ENCRYPTED"))
+            {
+                // An encrypted key that does not decode after decryption: the password is wrong.
+                return SB_PEM_ERROR_INVALID_PASSWORD;
+            }
             catch (SecurityUtilityException)
             {
                 return SB_PEM_ERROR_UNKNOWN_CIPHER;
