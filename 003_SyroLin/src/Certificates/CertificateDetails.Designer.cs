@@ -44,7 +44,7 @@ namespace SyroLin.Certificates
             // ColumnValue
             // 
             this.ColumnValue.Text = "Valor";
-            this.ColumnValue.Width = 250;
+            this.ColumnValue.Width = 360;
             // 
             // FieldValue
             // 
