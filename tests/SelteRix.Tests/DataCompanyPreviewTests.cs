@@ -103,6 +103,31 @@ namespace SelteRix.Tests
         }
 
         [Fact]
+        public void TheSqlNativeClientRouteRunsTheGeneralCommandOnTheSqlServerStandIn()
+        {
+            using (SqlServerStandIn.TdsServer server = new SqlServerStandIn.TdsServer(Path.Combine(_CacheFolder, "sql"), 0))
+            using (Form form = new Form())
+            {
+                server.Start();
+                string connectionString = "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Empresa;User ID=sa;Password=x;";
+                using (System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(connectionString))
+                {
+                    connection.Open();
+                    new System.Data.SqlClient.SqlCommand(File.ReadAllText(Path.Combine(TestPaths.SelteRixFolder, "Files", "Empresa", "DEMO.sql")), connection).ExecuteNonQuery();
+                }
+                TestPaths.UseShippedTree();
+                ShellContainer container = WorkingAreaHost.Program.CreateContainer("maria", "Users", _CacheFolder);
+                container.Shell.Context.CompanyInfo.ClientDataProvider = ClientDataProviders.SqlNativeClientProvider;
+                container.Shell.Context.CompanyInfo.ConnectionString = connectionString;
+                container.Dock = DockStyle.Fill;
+                form.Controls.Add(container);
+                form.Show();
+                container.Shell.Load("Data", false);
+                Assert.Contains("\nConstruções Atlântico, Lda.;5120.75\nOficina do Norte, S.A.;2310.00\nPapelaria Central, Lda.;1220.00\nMercearia Sol Nascente;219.00</script>", DataSetHtml(container, "Vendas por cliente"));
+            }
+        }
+
+        [Fact]
         public void CompanyInfoHtmlHoldsTheCompanyFieldsAndItsLinksReachTheHost()
         {
             using (Form form = new Form())
