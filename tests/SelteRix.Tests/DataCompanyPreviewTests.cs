@@ -58,21 +58,6 @@ namespace SelteRix.Tests
             typeof(WebBrowser).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(browser, new object[] { args });
         }
 
-        /// <summary>What the host prints while the action runs, once it has printed an Execute.</summary>
-        static string Printed(Action action)
-        {
-            TextWriter console = Console.Out;
-            StringWriter printed = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(printed));
-            try
-            {
-                action();
-                TestPaths.WaitFor(() => printed.ToString().Contains("Execute"), 3000);
-                return printed.ToString();
-            }
-            finally { Console.SetOut(console); }
-        }
-
         /// <summary>A click on a link of the panel's page: the browser navigates to the page it was given, then to the link.</summary>
         static void Click(Control panel, string loaded, string link)
         {
@@ -93,7 +78,7 @@ namespace SelteRix.Tests
                 Assert.Contains("href=\"sage:DEMO.Vendas.Fatura\">Nova fatura</a>", odbc);
                 DataSetPanelContainer sales = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, "Vendas por cliente")).Single();
                 Assert.Contains("Execute: caption=Papelaria Central, Lda. id= data=DEMO.Vendas.Cliente;C001",
-                    Printed(() => Click(sales, sales.LoadedDocument, "sage:DEMO.Vendas.Cliente;C001/Papelaria Central, Lda.")));
+                    WorkingAreaTests.Printed(() => Click(sales, sales.LoadedDocument, "sage:DEMO.Vendas.Cliente;C001/Papelaria Central, Lda."), "Execute"));
                 // COM route (SelteRixVB's data adapter): the last five documents, a pie with the client as description.
                 string com = DataSetHtml(container, "Últimos documentos");
                 Assert.Contains("\nFT 7;5120.75;;;;Construções Atlântico, Lda.\nNC 6;-45.50;;;;Papelaria Central, Lda.", com);
@@ -142,7 +127,7 @@ namespace SelteRix.Tests
                 Assert.Contains("<img src=\"" + Path.Combine(TestPaths.SelteRixFolder, "Files", "Empresa", "Logo.png") + "\"", html);
                 Assert.Contains("href=\"sage:DEMO.Empresa.Utilizadores/Utilizadores\"", html);
                 Assert.Contains("Execute: caption=Utilizadores id= data=DEMO.Empresa.Utilizadores",
-                    Printed(() => Click(panel, "about:blank", "sage:DEMO.Empresa.Utilizadores/Utilizadores")));
+                    WorkingAreaTests.Printed(() => Click(panel, "about:blank", "sage:DEMO.Empresa.Utilizadores/Utilizadores"), "Execute"));
             }
         }
 

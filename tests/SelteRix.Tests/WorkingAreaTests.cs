@@ -39,7 +39,7 @@ namespace SelteRix.Tests
         }
 
         /// <summary>Runs the action while capturing what the host prints, until a line with expected appears.</summary>
-        static string Printed(Action action, string expected)
+        internal static string Printed(Action action, string expected)
         {
             TextWriter old = Console.Out;
             StringWriter output = new StringWriter();
