@@ -2,7 +2,8 @@
  * Signs and validates PDF files with iTextSharp. Signing looks the certificate up by its hex serial
  * number in the local machine "MY" store, takes its private key, and adds a signature to the file
  * in place (as an incremental update, so earlier signatures stay valid). Validation reports whether
- * the file carries signatures and every one of them verifies.
+ * the file carries signatures, every one of them verifies, and the last one covers the whole file
+ * (nothing was appended after it).
  */
 using System.Collections.Generic;
 using System.IO;
@@ -79,7 +80,7 @@ namespace SyroLin
                         return false;
                     }
                 }
-                return true;
+                return fields.SignatureCoversWholeDocument(names[names.Count - 1]);
             }
             finally
             {

@@ -72,24 +72,28 @@ namespace SyroLin.Tests
         }
 
         [Fact]
-        public void ChooseByDigitalSignature_ListsOnlyThoseAndReturnsChosenSerial()
+        public void ChooseByDigitalSignature_ListsOnlyThoseEvenOfOneName_AndReturnsChosenSerial()
         {
             Import(MakePfx(), "segredo");
             Import(MakePem(), "");
+            // A renewed certificate: the same common name, another serial.
+            OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout c.key -out c.crt -days 30 -set_serial 0x5A03 -subj \"/CN=Assinante Teste\" -addext keyUsage=digitalSignature");
+            OpenSsl("pkcs12 -export -inkey c.key -in c.crt -out c.pfx -passout pass:segredo");
+            Import(Path.Combine(_dir, "c.pfx"), "segredo");
             CertificateManager manager = new CertificateManager();
             List<string> listed = null;
 
-            string chosen = Drive(() => manager.ChooseCertificateByKeyUsage(KeyUsage.DigitalSignature), form =>
+            string[] chosen = new[] { 0, 1 }.Select(i => Drive(() => manager.ChooseCertificateByKeyUsage(KeyUsage.DigitalSignature), form =>
             {
                 TreeView tree = (TreeView)form.Controls.Find("CertificatesTree", true)[0];
                 listed = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToList();
-                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                tree.SelectedNode = tree.Nodes[0].Nodes[i];
                 Click(form, "ButtonConfirm");
-            });
+            })).ToArray();
             string cancelled = Drive(() => manager.ChooseCertificateByKeyUsage(KeyUsage.DigitalSignature), form => Click(form, "ButtonCancel"));
 
-            Assert.Equal(new[] { "Assinante Teste" }, listed);
-            Assert.Equal("5A01", chosen);
+            Assert.Equal(new[] { "Assinante Teste", "Assinante Teste" }, listed);
+            Assert.Equal(new[] { "5A01", "5A03" }, chosen.OrderBy(c => c));
             Assert.Equal("", cancelled);
         }
 
@@ -114,11 +118,13 @@ namespace SyroLin.Tests
             Assert.Equal("CN=Assinante Teste, O=SyroLin", fields["Requerente"]);
             Assert.Equal("Digital signature, Non-repudation", fields["Utilização da chave"]);
             Assert.Equal("RFC822 Name=assinante@example.com", fields["Nome alternativo do requerente"]);
+            Assert.Equal("URI=http://ocsp.example.com,http://ca.example.com/ca.crt; Access Method=1.3.6.1.5.5.7.48.1, 1.3.6.1.5.5.7.48.2",
+                fields["Acesso às informações da autoridade"]);
             Assert.Equal("Certificado não encontrado!", notFound);
         }
 
         [Fact]
-        public void SignThenValidate_IsValid_AndChangedCopyIsNot()
+        public void SignThenValidate_IsValid_AndChangedOrAppendedCopyIsNot()
         {
             Import(MakePfx(), "segredo");
             string pdf = MakePdf();
@@ -133,6 +139,17 @@ namespace SyroLin.Tests
             bytes[at] = (byte)'E';
             File.WriteAllBytes(changed, bytes);
             Assert.False(signer.Validate(changed));
+
+            // An incremental update appended after signing leaves the signature's own range intact.
+            string appended = Path.Combine(_dir, "appended.pdf");
+            using (FileStream output = File.Create(appended))
+            {
+                PdfStamper stamper = new PdfStamper(new PdfReader(pdf), output, '\0', true);
+                stamper.GetOverContent(1).Rectangle(100, 100, 50, 50);
+                stamper.GetOverContent(1).Fill();
+                stamper.Close();
+            }
+            Assert.False(signer.Validate(appended));
         }
 
         [Fact]
@@ -198,7 +215,8 @@ namespace SyroLin.Tests
         {
             OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout a.key -out a.crt -days 30 -set_serial 0x5A01"
                 + " -subj \"/CN=Assinante Teste/O=SyroLin\" -addext \"keyUsage=critical,digitalSignature,nonRepudiation\""
-                + " -addext \"subjectAltName=email:assinante@example.com\"");
+                + " -addext \"subjectAltName=email:assinante@example.com\""
+                + " -addext \"authorityInfoAccess=OCSP;URI:http://ocsp.example.com,caIssuers;URI:http://ca.example.com/ca.crt\"");
             OpenSsl("pkcs12 -export -inkey a.key -in a.crt -out a.pfx -passout pass:segredo");
             return Path.Combine(_dir, "a.pfx");
         }

@@ -216,10 +216,9 @@ namespace SyroLin.Certificates
                     TElX509Certificate cert = new TElX509Certificate();
                     // Each hit is cloned into a new TElX509Certificate object before it is kept.
                     CertificateStore.get_Certificates(index++).Clone(cert, false);
-                    // The common name is the key, so results come back sorted by it. Two matches
-                    // that share a common name make SortedList.Add throw ArgumentException, which
-                    // ends the search.
-                    certs.Add(cert.SubjectName.CommonName, cert);
+                    // The common name is the key, so results come back sorted by it. The count
+                    // of earlier hits keeps two matches that share a common name apart.
+                    certs.Add(cert.SubjectName.CommonName + "\t" + certs.Count, cert);
                     // FindNext returns the next match index or -1, and -1 ends the loop.
                     index = CertificateStore.FindNext(searcher);
                 }

@@ -211,6 +211,7 @@ namespace SyroLin.Certificates
                 GetGeneralName(ref Hash, Ext.get_AccessDescriptions(i).AccessLocation, "Access Location.");
                 SMeth = AddSt(SMeth, SBUtils.__Global.OIDToStr(Ext.get_AccessDescriptions(i).AccessMethod), ", ");
             }
+            result = AddSt(GetHashTableText(ref Hash), "Access Method=" + SMeth, "\r\n");
             return result;
         }
         /// <summary>
