@@ -737,8 +737,8 @@ namespace Sage.DigitalArchive
 
         #region Protected members
         /// <summary>
-        /// False until unlockAPI sees a matching key; only ViewStore and the nine-argument
-        /// ViewItems read it.
+        /// False until unlockAPI sees a matching key; only ViewStore, the seven-argument
+        /// ViewContainer and the nine-argument ViewItems read it.
         /// </summary>
         bool m_Unlock = false;
         /// <summary>

@@ -2,12 +2,15 @@
  * Stand-in for Microsoft SQL Server for this project's tests and hosts: one database (Initial Catalog)
  * kept as the SQLite file <dataFolder>/<name>.sqlite. Batches run on SQLite statement by statement;
  * CREATE PROCEDURE definitions are kept in the table _standin_procedures of that file and their
- * bodies run on SQLite with the call's @parameters bound.
+ * bodies run on SQLite with the call's @parameters bound. The T-SQL the project's scripts use is
+ * translated: IF OBJECT_ID(...) IS NULL CREATE TABLE, DECLARE and SET of a text built with + and
+ * QUOTENAME, EXEC sp_executesql, dbo. names and [db].dbo.<table> (that database's file attached by name).
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -54,15 +57,18 @@ namespace SqlServerStandIn
         private const string ProcTable = "_standin_procedures";
         private const RegexOptions Opt = RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant;
         private const string NamePattern = @"((?:\[[^\]]+\]|[\w#$]+)(?:\.(?:\[[^\]]+\]|[\w#$]+))*)";
-        private static readonly Regex ProcHead = new Regex(@"^(?:CREATE\s+(?:OR\s+ALTER\s+)?|ALTER\s+)PROC(?:EDURE)?\s+" + NamePattern, Opt);
-        private static readonly Regex DropProc = new Regex(@"^(?:IF\b.*?\b)?DROP\s+PROC(?:EDURE)?\s+(?:IF\s+EXISTS\s+)?" + NamePattern + @"\s*$", Opt);
+        private static readonly Regex ProcHead = new Regex(@"^CREATE\s+PROC(?:EDURE)?\s+" + NamePattern, Opt);
+        private static readonly Regex DropProc = new Regex(@"^(?:IF\b.*?\b)?DROP\s+PROC(?:EDURE)?\s+" + NamePattern + @"\s*$", Opt);
         private static readonly Regex SetOption = new Regex(@"^SET\s+(\w+)\s*(\w*)", Opt);
-        private static readonly Regex Detach = new Regex(@"^DETACH\s+(?:DATABASE\s+)?\[?(\w+)\]?\s*$", Opt);
-        private static readonly Regex Attach = new Regex(@"^ATTACH\s+(?:DATABASE\s+)?(.+?)\s+AS\s+(.+)$", Opt);
-        private static readonly Regex ParamDecl = new Regex(@"^\s*(@\w+)\s+(?:AS\s+)?(.+?)\s*(?:=\s*(.*?))?\s*(?:\b(?:OUTPUT|OUT|READONLY)\b\s*)?$", Opt);
-        private static readonly Regex OuterBegin = new Regex(@"^BEGIN\b(?!\s+(?:TRAN|TRANSACTION|DEFERRED|IMMEDIATE|EXCLUSIVE)\b)", Opt);
+        private static readonly Regex ParamDecl = new Regex(@"^\s*(@\w+)\s+(?:AS\s+)?(.+?)\s*(?:=\s*(.*?))?\s*$", Opt);
+        private static readonly Regex OuterBegin = new Regex(@"^BEGIN\b", Opt);
         private static readonly Regex OuterEnd = new Regex(@"\bEND\s*;?\s*$", Opt);
-        private static readonly Regex TriggerHead = new Regex(@"^\s*CREATE\s+(?:TEMP\w*\s+)?TRIGGER\b", Opt);
+        private static readonly Regex CreateIfMissing = new Regex(@"^IF\s+OBJECT_ID\s*\(\s*N?'[^']*'\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", Opt);
+        private static readonly Regex Declare = new Regex(@"^DECLARE\s+(@\w+)\s+[^=]+$", Opt);
+        private static readonly Regex SetVariable = new Regex(@"^SET\s+(@\w+)\s*=(.+)$", Opt);
+        private static readonly Regex ExecuteSql = new Regex(@"^EXEC(?:UTE)?\s+sp_executesql\s+(.+)$", Opt);
+        // On the masked text (see Mask): a name qualified by dbo, with or without the database before it.
+        private static readonly Regex DboName = new Regex(@"(?<![\w.])(?:(\w+)\.)?(\w+)\.(?=\w)", Opt);
 
         private readonly string folder;
         private readonly SqliteConnection connection;
@@ -151,28 +157,6 @@ namespace SqlServerStandIn
             }
         }
 
-        /// <summary>After a failed request: ends an open transaction and detaches databases left attached.</summary>
-        public void CleanUp()
-        {
-            try
-            {
-                Run("ROLLBACK", null, null);
-            }
-            catch (TdsError)
-            {
-            }
-            List<StatementResult> list = new List<StatementResult>();
-            Run("PRAGMA database_list", null, list);
-            foreach (object[] row in list[0].Rows.Rows)
-            {
-                string alias = Convert.ToString(row[1]);
-                if (alias != "main" && alias != "temp")
-                {
-                    Run("DETACH DATABASE \"" + alias + "\"", null, null);
-                }
-            }
-        }
-
         private void DefineProcedure(string name, string rest)
         {
             Match asWord = Regex.Match(Mask(rest), @"\bAS\b", Opt);
@@ -200,18 +184,8 @@ namespace SqlServerStandIn
         private static List<string[]> ParseParameters(string text)
         {
             List<string[]> list = new List<string[]>();
-            string mask = Mask(text);
-            int depth = 0, start = 0;
-            for (int i = 0; i <= mask.Length; i++)
+            foreach (string piece in Split(text, ','))
             {
-                char c = i < mask.Length ? mask[i] : ',';
-                depth += c == '(' ? 1 : c == ')' ? -1 : 0;
-                if (c != ',' || depth != 0)
-                {
-                    continue;
-                }
-                string piece = text.Substring(start, i - start);
-                start = i + 1;
                 if (piece.Trim().Length == 0)
                 {
                     continue;
@@ -284,15 +258,27 @@ namespace SqlServerStandIn
 
         private void RunStatements(string sql, Dictionary<string, object> args, List<StatementResult> results)
         {
-            HashSet<string> selfAliases = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            foreach (string piece in Split(sql))
+            args = args ?? new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            foreach (string piece in Split(sql, ';'))
             {
                 string statement = StripTrivia(piece);
                 if (statement.Length == 0)
                 {
                     continue;
                 }
-                Match m = SetOption.Match(statement);
+                Match m = Declare.Match(statement);
+                if (m.Success)
+                {
+                    args[m.Groups[1].Value] = DBNull.Value;
+                    continue;
+                }
+                m = SetVariable.Match(statement);
+                if (m.Success)
+                {
+                    args[m.Groups[1].Value] = Evaluate(m.Groups[2].Value, args);
+                    continue;
+                }
+                m = SetOption.Match(statement);
                 if (m.Success)
                 {
                     // T-SQL session options; SQLite has no SET statement. Only NOCOUNT changes what is returned.
@@ -308,45 +294,101 @@ namespace SqlServerStandIn
                     Run("DELETE FROM " + ProcTable + " WHERE Name = @Name", new Dictionary<string, object> { { "@Name", Unquote(m.Groups[1].Value) } }, null);
                     continue;
                 }
-                m = Attach.Match(statement);
-                string target = m.Success ? AttachedName(m.Groups[1].Value.Trim(), args) : null;
-                if (target != null && target.Equals(Name, StringComparison.OrdinalIgnoreCase))
+                m = ExecuteSql.Match(statement);
+                if (m.Success)
                 {
-                    // SQLite cannot write to a file attached to itself: the alias names this database's own tables.
-                    selfAliases.Add(m.Groups[2].Value.Trim().Trim('[', ']', '"'));
+                    // EXEC sp_executesql @text, N'@p type, ...', value, ...: the text runs with only those parameters bound.
+                    List<string> parts = Split(m.Groups[1].Value, ',');
+                    List<string[]> declared = parts.Count > 1 ? ParseParameters(Convert.ToString(Evaluate(parts[1], args))) : new List<string[]>();
+                    if (parts.Count > 1 && parts.Count != declared.Count + 2)
+                    {
+                        throw new TdsError(8178, "sp_executesql expects one value for each declared parameter.");
+                    }
+                    Dictionary<string, object> inner = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                    for (int i = 0; i < declared.Count; i++)
+                    {
+                        inner[declared[i][0]] = Coerce(Evaluate(parts[i + 2], args), declared[i][1]);
+                    }
+                    RunStatements(Convert.ToString(Evaluate(parts[0], args)), inner, results);
                     continue;
                 }
-                if (target != null)
+                m = CreateIfMissing.Match(statement);
+                if (m.Success)
                 {
-                    statement = "ATTACH DATABASE '" + PathOf(target).Replace("'", "''") + "' AS " + m.Groups[2].Value;
+                    statement = "CREATE TABLE IF NOT EXISTS" + statement.Substring(m.Length);
                 }
-                m = Detach.Match(statement);
-                if (m.Success && selfAliases.Remove(m.Groups[1].Value))
-                {
-                    continue;
-                }
-                foreach (string alias in selfAliases)
-                {
-                    statement = Regex.Replace(statement, @"(?<![\w.])\[?" + Regex.Escape(alias) + @"\]?\s*\.", "main.", Opt);
-                }
-                Run(statement, args, results);
+                RunQualified(statement, args, results);
             }
         }
 
-        /// <summary>The database an ATTACH names when its expression is a plain name (no path), else null.</summary>
-        private static string AttachedName(string expr, Dictionary<string, object> args)
+        /// <summary>The value of N'text', @variable, a number or QUOTENAME(...), or of such terms joined by + (NULL if one is NULL).</summary>
+        private static object Evaluate(string expr, Dictionary<string, object> args)
         {
-            object value = null;
-            if (expr.StartsWith("@") && args != null && args.ContainsKey(expr))
+            List<string> terms = Split(expr, '+');
+            string text = "";
+            foreach (string piece in terms)
             {
-                value = args[expr];
+                string term = piece.Trim();
+                Match quoted = Regex.Match(term, @"^QUOTENAME\s*\((.*)\)$", Opt);
+                object value;
+                if (quoted.Success)
+                {
+                    value = Evaluate(quoted.Groups[1].Value, args);
+                    value = value is DBNull ? value : "[" + Convert.ToString(value).Replace("]", "]]") + "]";
+                }
+                else if (!term.StartsWith("@"))
+                {
+                    value = Literal(term);
+                }
+                else if (!args.TryGetValue(term, out value))
+                {
+                    throw new TdsError(137, "Must declare the scalar variable \"" + term + "\".");
+                }
+                if (terms.Count == 1 || value == null || value is DBNull)
+                {
+                    return terms.Count == 1 ? value : DBNull.Value;
+                }
+                text += Convert.ToString(value, CultureInfo.InvariantCulture);
             }
-            else if (Regex.IsMatch(expr, @"^N?'.*'$", Opt))
+            return text;
+        }
+
+        /// <summary>
+        /// Runs a statement whose dbo.&lt;name&gt; and [this database].dbo.&lt;name&gt; are this file's tables and
+        /// [db].dbo.&lt;name&gt; another database's, its file attached by that name for the statement.
+        /// </summary>
+        private void RunQualified(string sql, Dictionary<string, object> args, List<StatementResult> results)
+        {
+            List<string> attached = new List<string>();
+            StringBuilder text = new StringBuilder();
+            int at = 0;
+            try
             {
-                value = Literal(expr);
+                foreach (Match m in DboName.Matches(Mask(sql)))
+                {
+                    if (!Unquote(sql.Substring(m.Groups[2].Index, m.Groups[2].Length)).Equals("dbo", StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    string db = m.Groups[1].Success ? sql.Substring(m.Groups[1].Index, m.Groups[1].Length).Trim('[', ']').Replace("]]", "]") : Name;
+                    bool other = !db.Equals(Name, StringComparison.OrdinalIgnoreCase);
+                    if (other && !attached.Contains(db))
+                    {
+                        Run("ATTACH DATABASE @File AS \"" + db + "\"", new Dictionary<string, object> { { "@File", PathOf(db) } }, null);
+                        attached.Add(db);
+                    }
+                    text.Append(sql, at, m.Index - at).Append(other ? "\"" + db + "\"." : "main.");
+                    at = m.Index + m.Length;
+                }
+                Run(text.Append(sql, at, sql.Length - at).ToString(), args, results);
             }
-            string target = value as string;
-            return string.IsNullOrEmpty(target) || target == ":memory:" || target.IndexOfAny(new[] { '/', '\\' }) >= 0 ? null : target;
+            finally
+            {
+                foreach (string db in attached)
+                {
+                    Run("DETACH DATABASE \"" + db + "\"", null, null);
+                }
+            }
         }
 
         /// <summary>Runs one SQLite statement and records its result set and/or row count.</summary>
@@ -418,22 +460,19 @@ namespace SqlServerStandIn
             }
         }
 
-        /// <summary>The statements of a text, split at ';' outside quotes, comments and CREATE TRIGGER ... END.</summary>
-        private static List<string> Split(string sql)
+        /// <summary>The parts of a text split at a separator outside quotes, comments and parentheses.</summary>
+        private static List<string> Split(string sql, char separator)
         {
             List<string> list = new List<string>();
             string mask = Mask(sql);
-            int start = 0;
+            int start = 0, depth = 0;
             for (int i = 0; i < mask.Length; i++)
             {
-                if (mask[i] == ';')
+                depth += mask[i] == '(' ? 1 : mask[i] == ')' ? -1 : 0;
+                if (mask[i] == separator && depth == 0)
                 {
-                    string piece = mask.Substring(start, i - start);
-                    if (!TriggerHead.IsMatch(piece) || Regex.IsMatch(piece, @"\bEND\s*$", Opt))
-                    {
-                        list.Add(sql.Substring(start, i - start));
-                        start = i + 1;
-                    }
+                    list.Add(sql.Substring(start, i - start));
+                    start = i + 1;
                 }
             }
             list.Add(sql.Substring(start));

@@ -319,10 +319,6 @@ namespace SqlServerStandIn
             if (error != null)
             {
                 WriteError(w, error, procedure, 16);
-                if (database != null)
-                {
-                    database.CleanUp();
-                }
             }
             if (doneToken == DoneInProc && error == null)
             {

@@ -4,8 +4,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Resources;
 using System.Text;
 using System.Windows.Forms;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 using Sage.DigitalArchive;
 using Sage.DigitalArchive.Model;
 using Xunit;
@@ -82,6 +84,18 @@ namespace SageDigitalArchive.Tests
         }
 
         [Fact]
+        public void TheSchemaScripts_AreSqlServer2022TSql()
+        {
+            var resources = new ResourceManager("Sage.DigitalArchive.Properties.Resources", typeof(DocStoreServices).Assembly);
+            foreach (string name in new[] { "CDOCStore", "CDOCStore_v2", "CDOCStore_v3" })
+            {
+                IList<ParseError> errors;
+                new TSql160Parser(true).Parse(new StringReader(resources.GetString(name)), out errors);
+                Assert.Empty(errors);
+            }
+        }
+
+        [Fact]
         public void ImportItem_StoresEachFileWithSizeDateAndContents_AndLogsItsCreation()
         {
             string cs = NewArchive("import");
@@ -122,6 +136,14 @@ namespace SageDigitalArchive.Tests
 
             Assert.Empty(Items("containers", "C002"));
             Assert.Equal(2, _f.Call("containers", "CDOC_GetContainers", "@StoreGUID", StoreGUID("containers")).Count);
+        }
+
+        [Fact]
+        public void CreateContainer_OnANeverUsedStore_AddsItAtTheFirstCall()
+        {
+            string cs = NewArchive("newstore");
+            Assert.True(_services.CreateContainer(0, cs, Store, "C001", "Cliente 1"));
+            Assert.Empty(Items("newstore", "C001"));
         }
 
         [Fact]

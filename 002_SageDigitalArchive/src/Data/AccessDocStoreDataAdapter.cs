@@ -1639,8 +1639,11 @@ namespace Sage.DigitalArchive.Data
         {
             if (FindStore(store))
                 return true;
-            else
-                return UpdateStore(store);
+            else if (!UpdateStore(store))
+                return false;
+            // Written: the store is no longer new, so a container can be created under it.
+            store.IsNew = false;
+            return true;
         }
         /// <summary>
         /// Follows the same pattern for containers under container.Store: a stored container with

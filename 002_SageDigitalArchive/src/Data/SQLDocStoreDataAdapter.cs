@@ -1313,8 +1313,14 @@ namespace Sage.DigitalArchive.Data
             {
                 return true;
             }
-            // Inserts with whatever GUID the store object carries. IsNew is not changed here.
-            return this.UpdateStore(store);
+            // Inserts with whatever GUID the store object carries. Once written the store is no
+            // longer new, so a container can be created under it in the same call.
+            if (this.UpdateStore(store) == false)
+            {
+                return false;
+            }
+            store.IsNew = false;
+            return true;
         }
 
         // This method creates a new child Container in the repository.

@@ -2,18 +2,21 @@
 -- with the procedures that find, read, write and remove stores and containers and that read and
 -- write the contents of a document. GUIDs are kept as uniqueidentifier and compared with the text the
 -- adapter sends. Batches are separated by GO lines.
-CREATE TABLE IF NOT EXISTS CDOC_DocSetup (
+IF OBJECT_ID('CDOC_DocSetup') IS NULL
+CREATE TABLE CDOC_DocSetup (
 	ID int NOT NULL PRIMARY KEY,
 	Version int NOT NULL
 );
-CREATE TABLE IF NOT EXISTS CDOC_DocStores (
+IF OBJECT_ID('CDOC_DocStores') IS NULL
+CREATE TABLE CDOC_DocStores (
 	GUID uniqueidentifier NOT NULL PRIMARY KEY,
 	CorrelationID nvarchar(255) NOT NULL,
 	CorrelationDescription nvarchar(255) NULL,
 	Properties ntext NULL,
 	DBTS datetime NULL
 );
-CREATE TABLE IF NOT EXISTS CDOC_DocStoreContainers (
+IF OBJECT_ID('CDOC_DocStoreContainers') IS NULL
+CREATE TABLE CDOC_DocStoreContainers (
 	GUID uniqueidentifier NOT NULL PRIMARY KEY,
 	StoreGUID uniqueidentifier NOT NULL,
 	CorrelationID nvarchar(255) NOT NULL,
@@ -21,7 +24,8 @@ CREATE TABLE IF NOT EXISTS CDOC_DocStoreContainers (
 	Properties ntext NULL,
 	DBTS datetime NULL
 );
-CREATE TABLE IF NOT EXISTS CDOC_DocStoreItems (
+IF OBJECT_ID('CDOC_DocStoreItems') IS NULL
+CREATE TABLE CDOC_DocStoreItems (
 	GUID uniqueidentifier NOT NULL PRIMARY KEY,
 	ContainerGUID uniqueidentifier NOT NULL,
 	CorrelationID nvarchar(255) NOT NULL,

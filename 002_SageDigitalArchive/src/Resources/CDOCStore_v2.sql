@@ -1,7 +1,8 @@
 -- Document store, version 2: the history of the documents. Every write of a document adds a row to
 -- CDOC_DocStoreItemsLog (Task 1 created, 2 updated, 3 deleted) holding a copy of its properties,
 -- and the procedures that read, write, rename and remove documents and read their history.
-CREATE TABLE IF NOT EXISTS CDOC_DocStoreItemsLog (
+IF OBJECT_ID('CDOC_DocStoreItemsLog') IS NULL
+CREATE TABLE CDOC_DocStoreItemsLog (
 	ItemGUID uniqueidentifier NOT NULL,
 	Task int NOT NULL,
 	LogDate datetime NOT NULL,

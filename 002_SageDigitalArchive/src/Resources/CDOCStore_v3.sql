@@ -7,32 +7,37 @@ CREATE PROCEDURE CDOC_CopyStoreItems
 	@ItemCorrelationID nvarchar(255) = NULL
 AS
 BEGIN
-	ATTACH DATABASE @ToDBName AS ToDB;
-	INSERT INTO ToDB.CDOC_DocStores (GUID, CorrelationID, CorrelationDescription, Properties, DBTS)
+	-- The tables of the database named by @ToDBName are [name].dbo.<table> in text run by sp_executesql,
+	-- the values passed as its parameters. Built with @DB (nvarchar(max)), the text is not cut at 4000 characters.
+	DECLARE @DB nvarchar(max);
+	DECLARE @SQL nvarchar(max);
+	SET @DB = QUOTENAME(@ToDBName);
+	SET @SQL = N'INSERT INTO ' + @DB + N'.dbo.CDOC_DocStores (GUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStores s
-	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStores t WHERE t.GUID = s.GUID)
+	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStores t WHERE t.GUID = s.GUID)
 		AND EXISTS (SELECT GUID FROM CDOC_DocStoreContainers c WHERE c.StoreGUID = s.GUID AND c.CorrelationID = @ContainerCorrelationID);
-	INSERT INTO ToDB.CDOC_DocStoreContainers (GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS)
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreContainers (GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStoreContainers c
 	WHERE c.StoreGUID = @StoreGUID AND c.CorrelationID = @ContainerCorrelationID
-		AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreContainers t WHERE t.GUID = c.GUID);
-	INSERT INTO ToDB.CDOC_DocStoreItemsLog (ItemGUID, Task, LogDate, UserID, ContainerGUID, CorrelationID, CorrelationDescription, Properties,
+		AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreContainers t WHERE t.GUID = c.GUID);
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreItemsLog (ItemGUID, Task, LogDate, UserID, ContainerGUID, CorrelationID, CorrelationDescription, Properties,
 		StoreDate, DocSource, DocDate, DocSize, DocNotes, DocTags, LastDocExportDate, LastDocExportFile, LastDocViewDate, Category)
 	SELECT l.ItemGUID, l.Task, l.LogDate, l.UserID, l.ContainerGUID, l.CorrelationID, l.CorrelationDescription, l.Properties,
 		l.StoreDate, l.DocSource, l.DocDate, l.DocSize, l.DocNotes, l.DocTags, l.LastDocExportDate, l.LastDocExportFile, l.LastDocViewDate, l.Category
 	FROM CDOC_DocStoreItemsLog l JOIN CDOC_DocStoreItems i ON i.GUID = l.ItemGUID JOIN CDOC_DocStoreContainers c ON c.GUID = i.ContainerGUID
 	WHERE c.StoreGUID = @StoreGUID AND c.CorrelationID = @ContainerCorrelationID
 		AND (@ItemCorrelationID IS NULL OR i.CorrelationID = @ItemCorrelationID)
-		AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
-	INSERT INTO ToDB.CDOC_DocStoreItems (GUID, ContainerGUID, CorrelationID, CorrelationDescription, Properties, StoreDate, DocSource, DocDate,
+		AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreItems (GUID, ContainerGUID, CorrelationID, CorrelationDescription, Properties, StoreDate, DocSource, DocDate,
 		DocSize, DocNotes, DocTags, DocThumbnail, DocStorageType, DocContents, LastDocExportDate, LastDocExportFile, LastDocViewDate, DBTS, Category)
 	SELECT i.GUID, i.ContainerGUID, i.CorrelationID, i.CorrelationDescription, i.Properties, i.StoreDate, i.DocSource, i.DocDate,
 		i.DocSize, i.DocNotes, i.DocTags, i.DocThumbnail, i.DocStorageType, i.DocContents, i.LastDocExportDate, i.LastDocExportFile, i.LastDocViewDate, i.DBTS, i.Category
 	FROM CDOC_DocStoreItems i JOIN CDOC_DocStoreContainers c ON c.GUID = i.ContainerGUID
 	WHERE c.StoreGUID = @StoreGUID AND c.CorrelationID = @ContainerCorrelationID
 		AND (@ItemCorrelationID IS NULL OR i.CorrelationID = @ItemCorrelationID)
-		AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
-	DETACH DATABASE ToDB;
+		AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreItems t WHERE t.GUID = i.GUID)';
+	EXEC sp_executesql @SQL, N'@StoreGUID nvarchar(50), @ContainerCorrelationID nvarchar(255), @ItemCorrelationID nvarchar(255)',
+		@StoreGUID, @ContainerCorrelationID, @ItemCorrelationID;
 END
 GO
 IF OBJECT_ID('CDOC_CopyStoreContainers') IS NOT NULL DROP PROCEDURE CDOC_CopyStoreContainers
@@ -42,26 +47,30 @@ CREATE PROCEDURE CDOC_CopyStoreContainers
 	@StoreGUID nvarchar(50)
 AS
 BEGIN
-	ATTACH DATABASE @ToDBName AS ToDB;
-	INSERT INTO ToDB.CDOC_DocStores (GUID, CorrelationID, CorrelationDescription, Properties, DBTS)
+	-- The tables of the database named by @ToDBName are [name].dbo.<table> in text run by sp_executesql,
+	-- the values passed as its parameters. Built with @DB (nvarchar(max)), the text is not cut at 4000 characters.
+	DECLARE @DB nvarchar(max);
+	DECLARE @SQL nvarchar(max);
+	SET @DB = QUOTENAME(@ToDBName);
+	SET @SQL = N'INSERT INTO ' + @DB + N'.dbo.CDOC_DocStores (GUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStores s
-	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStores t WHERE t.GUID = s.GUID);
-	INSERT INTO ToDB.CDOC_DocStoreContainers (GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS)
+	WHERE s.GUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStores t WHERE t.GUID = s.GUID);
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreContainers (GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS)
 	SELECT GUID, StoreGUID, CorrelationID, CorrelationDescription, Properties, DBTS FROM CDOC_DocStoreContainers c
-	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreContainers t WHERE t.GUID = c.GUID);
-	INSERT INTO ToDB.CDOC_DocStoreItemsLog (ItemGUID, Task, LogDate, UserID, ContainerGUID, CorrelationID, CorrelationDescription, Properties,
+	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreContainers t WHERE t.GUID = c.GUID);
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreItemsLog (ItemGUID, Task, LogDate, UserID, ContainerGUID, CorrelationID, CorrelationDescription, Properties,
 		StoreDate, DocSource, DocDate, DocSize, DocNotes, DocTags, LastDocExportDate, LastDocExportFile, LastDocViewDate, Category)
 	SELECT l.ItemGUID, l.Task, l.LogDate, l.UserID, l.ContainerGUID, l.CorrelationID, l.CorrelationDescription, l.Properties,
 		l.StoreDate, l.DocSource, l.DocDate, l.DocSize, l.DocNotes, l.DocTags, l.LastDocExportDate, l.LastDocExportFile, l.LastDocViewDate, l.Category
 	FROM CDOC_DocStoreItemsLog l JOIN CDOC_DocStoreItems i ON i.GUID = l.ItemGUID JOIN CDOC_DocStoreContainers c ON c.GUID = i.ContainerGUID
-	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
-	INSERT INTO ToDB.CDOC_DocStoreItems (GUID, ContainerGUID, CorrelationID, CorrelationDescription, Properties, StoreDate, DocSource, DocDate,
+	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
+	INSERT INTO ' + @DB + N'.dbo.CDOC_DocStoreItems (GUID, ContainerGUID, CorrelationID, CorrelationDescription, Properties, StoreDate, DocSource, DocDate,
 		DocSize, DocNotes, DocTags, DocThumbnail, DocStorageType, DocContents, LastDocExportDate, LastDocExportFile, LastDocViewDate, DBTS, Category)
 	SELECT i.GUID, i.ContainerGUID, i.CorrelationID, i.CorrelationDescription, i.Properties, i.StoreDate, i.DocSource, i.DocDate,
 		i.DocSize, i.DocNotes, i.DocTags, i.DocThumbnail, i.DocStorageType, i.DocContents, i.LastDocExportDate, i.LastDocExportFile, i.LastDocViewDate, i.DBTS, i.Category
 	FROM CDOC_DocStoreItems i JOIN CDOC_DocStoreContainers c ON c.GUID = i.ContainerGUID
-	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ToDB.CDOC_DocStoreItems t WHERE t.GUID = i.GUID);
-	DETACH DATABASE ToDB;
+	WHERE c.StoreGUID = @StoreGUID AND NOT EXISTS (SELECT GUID FROM ' + @DB + N'.dbo.CDOC_DocStoreItems t WHERE t.GUID = i.GUID)';
+	EXEC sp_executesql @SQL, N'@StoreGUID nvarchar(50)', @StoreGUID;
 END
 GO
 -- Document store, version 3: copies of the containers and documents of a store, with their history,
