@@ -3,9 +3,8 @@
  * here. Only the members the working area calls, doing the real work:
  * - UISchemaValidatorClass.IsSchemaSignatureValid(fileName, key) checks the signature a configuration file
  *   carries on its last line, "<!-- Signature: HEX -->", where HEX is the lower-case HMAC-SHA256, keyed with
- *   the UTF-8 bytes of key, of every byte of the file before that line. Sign a file with:
- *     printf '<!-- Signature: %s -->\n' "$(head -n -1 FILE | openssl dgst -sha256 -hmac KEY -r | cut -c1-64)"
- *   appended after removing the old signature line (see README.md).
+ *   the UTF-8 bytes of key, of every byte of the file before that line. Sign a file with (see README.md):
+ *     sed -i '/^<!-- Signature: /d' FILE && printf '<!-- Signature: %s -->\n' "$(openssl dgst -sha256 -hmac KEY -r < FILE | cut -c1-64)" >> FILE
  * - COMDataAdapterClass.GetData(expression, connectionString) runs the expression on an ODBC connection and
  *   returns its first result set as DataSet XML with its schema.
  */
