@@ -4,10 +4,15 @@
  * (cached data kept as files in a folder), prints each Execute it receives and loads the page.
  * Run it from 001_SelteRix, where the Common working-area and Localization trees lie:
  *   WorkingAreaHost.exe [theme] [user=NAME] [groups=G1,G2] [cache=FOLDER] [preview[=PANEL]]
- * preview adds the layout preview of the theme's page beside it, with PANEL highlighted.
+ *                       [provider=ClientDataProvider connection=CONNECTIONSTRING] [config=FILE]
+ * preview adds the layout preview of the theme's page beside it, with PANEL highlighted. provider and
+ * connection name the company's database (default: a SQLite file through ODBC); config names the file
+ * whose text answers the shell's request for a stored page configuration.
  */
 using System;
+using System.Data.Common;
 using System.Data.Odbc;
+using System.Data.SqlClient;
 using System.IO;
 using System.Xml;
 using System.Windows.Forms;
@@ -21,12 +26,16 @@ namespace WorkingAreaHost
         public static void Main(string[] args)
         {
             string theme = "", preview = null, user = "maria", groups = "Users", cacheFolder = Path.Combine(Path.GetTempPath(), "WorkingAreaHostCache");
+            string provider = "OdbcProvider", connection = null, config = null;
             foreach (string arg in args)
             {
                 if (arg.StartsWith("user=")) user = arg.Substring(5);
                 else if (arg.StartsWith("groups=")) groups = arg.Substring(7);
                 else if (arg.StartsWith("cache=")) cacheFolder = arg.Substring(6);
                 else if (arg.StartsWith("preview")) preview = arg.Substring(Math.Min(arg.Length, 8));
+                else if (arg.StartsWith("provider=")) provider = arg.Substring(9);
+                else if (arg.StartsWith("connection=")) connection = arg.Substring(11);
+                else if (arg.StartsWith("config=")) config = arg.Substring(7);
                 else theme = arg;
             }
             Application.EnableVisualStyles();
@@ -34,7 +43,7 @@ namespace WorkingAreaHost
             form.Text = "Working area";
             form.Width = 1000;
             form.Height = 720;
-            ShellContainer container = CreateContainer(user, groups, cacheFolder);
+            ShellContainer container = CreateContainer(user, groups, cacheFolder, (ClientDataProviders)Enum.Parse(typeof(ClientDataProviders), provider), connection, config);
             container.Dock = DockStyle.Fill;
             form.Controls.Add(container);
             form.Shown += delegate { container.Shell.Load(theme, false); };
@@ -42,8 +51,9 @@ namespace WorkingAreaHost
             Application.Run(form);
         }
 
-        /// <summary>Creates the container, sets the shell's context and answers its events.</summary>
-        public static ShellContainer CreateContainer(string user, string groups, string cacheFolder)
+        /// <summary>Creates the container, sets the shell's context and answers its events (the stored page configuration from configFile, if named).</summary>
+        public static ShellContainer CreateContainer(string user, string groups, string cacheFolder,
+            ClientDataProviders provider = ClientDataProviders.OdbcProvider, string connectionString = null, string configFile = null)
         {
             ShellContainer container = new ShellContainer();
             ShellContext context = container.Shell.Context;
@@ -64,20 +74,26 @@ namespace WorkingAreaHost
             context.LicenseInfo.ContractType = "2";
             context.LicenseInfo.ContractExpirationDate = DateTime.Now.AddYears(1).ToShortDateString();
             Directory.CreateDirectory(cacheFolder);
-            // The company's database (SQLite, figures of 2026), built anew from the shipped script, read through ODBC.
+            // The company's database (figures of 2026), built anew from the shipped script: by default a SQLite
+            // file read through ODBC, else the database named (SqlNativeClientProvider: through SqlClient).
             string database = Path.Combine(cacheFolder, "DEMO.db");
             File.Delete(database);
-            context.CompanyInfo.ClientDataProvider = ClientDataProviders.OdbcProvider;
-            context.CompanyInfo.ConnectionString = "Driver=SQLite3;Database=" + database;
+            context.CompanyInfo.ClientDataProvider = provider;
+            context.CompanyInfo.ConnectionString = connectionString ?? "Driver=SQLite3;Database=" + database;
             context.CompanyInfo.CurrentYear = 2026;
             context.CompanyInfo.Logo = Path.GetFullPath(Path.Combine("Files", "Empresa", "Logo.png"));
-            using (OdbcConnection connection = new OdbcConnection(context.CompanyInfo.ConnectionString))
+            using (DbConnection connection = provider == ClientDataProviders.SqlNativeClientProvider
+                ? (DbConnection)new SqlConnection(context.CompanyInfo.ConnectionString) : new OdbcConnection(context.CompanyInfo.ConnectionString))
             {
                 connection.Open();
-                foreach (string statement in File.ReadAllText(Path.Combine("Files", "Empresa", "DEMO.sql")).Split(';'))
-                    if (statement.Trim() != "") new OdbcCommand(statement, connection).ExecuteNonQuery();
+                foreach (string statement in ("DROP TABLE IF EXISTS Documentos;DROP TABLE IF EXISTS Clientes;" + File.ReadAllText(Path.Combine("Files", "Empresa", "DEMO.sql"))).Split(';'))
+                {
+                    DbCommand command = connection.CreateCommand();
+                    command.CommandText = statement;
+                    if (statement.Trim() != "") command.ExecuteNonQuery();
+                }
             }
-            container.RequestConfiguration += delegate(out string configuration) { configuration = ""; };
+            container.RequestConfiguration += delegate(out string configuration) { configuration = configFile == null ? "" : File.ReadAllText(configFile); };
             container.RequestCachedData += delegate(string panelId, out string cachedData)
             {
                 string file = Path.Combine(cacheFolder, panelId + ".cache");

@@ -25,10 +25,11 @@ namespace SelteRix.Tests
         }
 
         /// <summary>Opens the host's window over the shipped files (or the given stored configuration) on the Data page.</summary>
-        ShellContainer Open(Form form, string configuration = null)
+        ShellContainer Open(Form form, string configuration = null, string connectionString = null)
         {
             TestPaths.UseShippedTree();
-            ShellContainer container = WorkingAreaHost.Program.CreateContainer("maria", "Users", _CacheFolder);
+            ShellContainer container = WorkingAreaHost.Program.CreateContainer("maria", "Users", _CacheFolder,
+                connectionString == null ? ClientDataProviders.OdbcProvider : ClientDataProviders.SqlNativeClientProvider, connectionString);
             if (configuration != null)
                 container.RequestConfiguration += delegate(out string stored) { stored = configuration; };
             container.Dock = DockStyle.Fill;
@@ -88,27 +89,15 @@ namespace SelteRix.Tests
         }
 
         [Fact]
-        public void TheSqlNativeClientRouteRunsTheGeneralCommandOnTheSqlServerStandIn()
+        public void TheHostPutsTheCompanyOnTheSqlServerStandInWhereTheGeneralCommandRunsThroughSqlClient()
         {
             using (SqlServerStandIn.TdsServer server = new SqlServerStandIn.TdsServer(Path.Combine(_CacheFolder, "sql"), 0))
             using (Form form = new Form())
             {
                 server.Start();
-                string connectionString = "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Empresa;User ID=sa;Password=x;";
-                using (System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(connectionString))
-                {
-                    connection.Open();
-                    new System.Data.SqlClient.SqlCommand(File.ReadAllText(Path.Combine(TestPaths.SelteRixFolder, "Files", "Empresa", "DEMO.sql")), connection).ExecuteNonQuery();
-                }
-                TestPaths.UseShippedTree();
-                ShellContainer container = WorkingAreaHost.Program.CreateContainer("maria", "Users", _CacheFolder);
-                container.Shell.Context.CompanyInfo.ClientDataProvider = ClientDataProviders.SqlNativeClientProvider;
-                container.Shell.Context.CompanyInfo.ConnectionString = connectionString;
-                container.Dock = DockStyle.Fill;
-                form.Controls.Add(container);
-                form.Show();
-                container.Shell.Load("Data", false);
+                ShellContainer container = Open(form, connectionString: "Data Source=127.0.0.1," + server.Port + ";Initial Catalog=Empresa;User ID=sa;Password=x;");
                 Assert.Contains("\nConstruções Atlântico, Lda.;5120.75\nOficina do Norte, S.A.;2310.00\nPapelaria Central, Lda.;1220.00\nMercearia Sol Nascente;219.00</script>", DataSetHtml(container, "Vendas por cliente"));
+                Assert.Equal("about:blank", DataSetHtml(container, "Últimos documentos"));
             }
         }
 

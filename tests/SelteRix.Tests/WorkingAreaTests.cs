@@ -14,10 +14,10 @@ namespace SelteRix.Tests
     public class WorkingAreaTests
     {
         /// <summary>Opens the host's window over the shipped files and loads the Default page.</summary>
-        internal static ShellContainer Open(Form form, string user = "maria", string groups = "Users", string baseFilesPath = null)
+        internal static ShellContainer Open(Form form, string user = "maria", string groups = "Users", string baseFilesPath = null, string configFile = null)
         {
             TestPaths.UseShippedTree();
-            ShellContainer container = WorkingAreaHost.Program.CreateContainer(user, groups, Path.Combine(Path.GetTempPath(), "SelteRixTestCache"));
+            ShellContainer container = WorkingAreaHost.Program.CreateContainer(user, groups, Path.Combine(Path.GetTempPath(), "SelteRixTestCache"), configFile: configFile);
             if (baseFilesPath != null)
                 container.Shell.Context.PathInfo.BaseFilesPath = baseFilesPath;
             container.Dock = DockStyle.Fill;
@@ -70,7 +70,7 @@ namespace SelteRix.Tests
             {
                 ShellContainer container = Open(form);
                 ProcessFlowDrawingPanel drawing = Find<ProcessFlowDrawingPanel>(container).Single();
-                Assert.Equal(6, ((ICollection)TestPaths.GetField(drawing, "_Items")).Count);
+                Assert.Equal(6, ((ICollection)TestPaths.GetField(drawing, "_Items")).Cast<object>().Count(i => (bool)TestPaths.GetField(i, "_HasIcon")));
                 ReportFinderPanelContainer reports = Find<ReportFinderPanelContainer>(container).Single();
                 Assert.Equal(new[] { "Vendas", "Contabilidade" }, reports.Reports.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 reports.Reports.SelectedNode = reports.Reports.Nodes[0].Nodes[1].Nodes[0];
@@ -150,6 +150,25 @@ namespace SelteRix.Tests
                 string message = errors.GetError((Control)TestPaths.GetField(container, "ErrorLabel"));
                 Assert.StartsWith("O ficheiro de configuração", message);
                 Assert.Contains("DEMO.PTG.WorkingAreaShell.xml", message);
+            }
+        }
+
+        [Fact]
+        public void TheHostsStoredPageIsShownAndAStoredErrorShowsTheDefaultPageWithTheChecksumWarning()
+        {
+            string stored = Path.Combine(Path.GetTempPath(), "SelteRixStoredPage.xml");
+            File.WriteAllText(stored, "<WorkingAreaShell><WorkingAreas><WorkingArea NavigationBarId=\"Default\"><Pages><Page><Panel><General Name=\"Tesouraria\" Gadget=\"ProcessFlowGadget\" PanelTemplate=\"Tesouraria\" />"
+                + "<Accesses><AllowedGroups><Group Name=\"Everyone\" /></AllowedGroups></Accesses></Panel></Page></Pages></WorkingArea></WorkingAreas></WorkingAreaShell>");
+            using (Form form = new Form())
+                Assert.Equal("Tesouraria", Find<PanelFrame>(Open(form, configFile: stored)).Single().Name);
+            File.WriteAllText(stored, "_ERROR_");
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form, configFile: stored);
+                Assert.Equal(new[] { "Ciclo de vendas", "Mapas" }, Find<PanelFrame>(container).Select(f => f.Name));
+                ErrorProvider errors = (ErrorProvider)TestPaths.GetField(container, "ShellErrorProvider");
+                Assert.Equal("A configuração personalizada não tem uma assinatura válida; foi usada a configuração de origem.",
+                    errors.GetError((Control)TestPaths.GetField(container, "ErrorLabel")));
             }
         }
     }
