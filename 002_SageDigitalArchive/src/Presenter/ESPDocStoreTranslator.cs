@@ -125,7 +125,7 @@ namespace Sage.DigitalArchive.Presenter
                     // to fill, plus a short tooltip text; here {0} takes the document name.
                     case "{REMOVER ITEM?}":
                         {
-                            translation = "¿Eliminar el documento '{0} del Archivo Digital?";
+                            translation = "¿Eliminar el documento '{0}' del Archivo Digital?";
                             tooltipTranslation = "¿Eliminar?";
                             break;
                         }

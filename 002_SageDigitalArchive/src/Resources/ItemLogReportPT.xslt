@@ -7,7 +7,6 @@
   <xsl:template match="/Report">
     <html>
       <head>
-        <meta http-equiv="Content-Type" content="text/html; charset=utf-8"/>
         <title>Histórico de documentos</title>
         <style type="text/css">
           body { font-family: Tahoma, Arial, sans-serif; font-size: 9pt; }

@@ -8,27 +8,17 @@
 namespace Sage.DigitalArchive.Presenter.DefaultView
 {
     using System;
-    using System.Drawing;
     using System.Windows.Forms;
 
     using Sage.DigitalArchive.Model;
 
-    internal class BindStoreReportView : Form
+    internal partial class BindStoreReportView : Form
     {
         private DocStoreContainer _container;
         private string _itemCorrelationID;
         private string _itemCorrelationDescription;
         private DocStoreItem _item;
         private IDocStoreTranslator _translator;
-
-        private WebBrowser reportWebBrowser = new WebBrowser();
-        private Label filterLabel = new Label();
-        private ListDropDown filterListDropDown = new ListDropDown();
-        private ContextMenuStrip filterContextMenuStrip = new ContextMenuStrip();
-        private Button refreshButton = new Button();
-        private Button printButton = new Button();
-        private Button closeButton = new Button();
-        private Panel topPanel = new Panel();
 
         /// <summary>
         /// The report's HTML as last built and given to the browser.
@@ -44,6 +34,10 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             _translator = translator;
 
             InitializeComponent();
+            filterListDropDown.LinkClicked += new LinkLabelLinkClickedEventHandler(filterListDropDown_LinkClicked);
+            refreshButton.Click += new EventHandler(refreshButton_Click);
+            printButton.Click += new EventHandler(printButton_Click);
+            closeButton.Click += new EventHandler(closeButton_Click);
 
             Text = DefaultDocStoreTranslator.Translate(translator, "{HISTÓRICO}", "{HISTÓRICO}") + " > " + container.LinkText;
             if (item != null)
@@ -84,39 +78,24 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             reportWebBrowser.DocumentText = Html;
         }
 
-        void InitializeComponent()
+        void filterListDropDown_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            filterLabel.AutoSize = true;
-            filterLabel.Location = new Point(8, 13);
-            filterListDropDown.Location = new Point(70, 8);
-            filterListDropDown.Size = new Size(180, 26);
-            filterListDropDown.ContextStrip = filterContextMenuStrip;
-            filterListDropDown.LinkClicked += delegate { OnRefreshReport(); };
+            OnRefreshReport();
+        }
 
-            refreshButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            refreshButton.Location = new Point(436, 8);
-            refreshButton.Size = new Size(80, 23);
-            refreshButton.Click += delegate { OnRefreshReport(); };
-            printButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            printButton.Location = new Point(522, 8);
-            printButton.Size = new Size(80, 23);
-            printButton.Click += delegate { reportWebBrowser.ShowPrintDialog(); };
-            closeButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            closeButton.Location = new Point(608, 8);
-            closeButton.Size = new Size(80, 23);
-            closeButton.Click += delegate { Close(); };
+        void refreshButton_Click(object sender, EventArgs e)
+        {
+            OnRefreshReport();
+        }
 
-            topPanel.Dock = DockStyle.Top;
-            topPanel.Size = new Size(696, 38);
-            topPanel.Controls.AddRange(new Control[] { filterLabel, filterListDropDown, refreshButton, printButton, closeButton });
-            reportWebBrowser.Dock = DockStyle.Fill;
+        void printButton_Click(object sender, EventArgs e)
+        {
+            reportWebBrowser.ShowPrintDialog();
+        }
 
-            AutoScaleDimensions = new SizeF(6F, 13F);
-            AutoScaleMode = AutoScaleMode.Font;
-            ClientSize = new Size(696, 466);
-            Controls.AddRange(new Control[] { reportWebBrowser, topPanel });
-            CancelButton = closeButton;
-            StartPosition = FormStartPosition.CenterParent;
+        void closeButton_Click(object sender, EventArgs e)
+        {
+            Close();
         }
     }
 }

@@ -171,21 +171,23 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             // RemoveContainerColumn
             // 
             this.RemoveContainerColumn.ActiveLinkColor = System.Drawing.Color.Purple;
-            this.RemoveContainerColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.AllCells;
+            // A set width: Mono's grid sizes AllCells columns before the rows are bound, to the header.
+            this.RemoveContainerColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.None;
             this.RemoveContainerColumn.HeaderText = "-";
             this.RemoveContainerColumn.Name = "RemoveContainerColumn";
             this.RemoveContainerColumn.ReadOnly = true;
             this.RemoveContainerColumn.Text = "{Remover}";
             this.RemoveContainerColumn.ToolTipText = "Remover todos os items da Entidade no Arquivo Digital  (Operação irreverssível)";
             this.RemoveContainerColumn.UseColumnTextForLinkValue = true;
-            this.RemoveContainerColumn.Width = 16;
+            this.RemoveContainerColumn.Width = 70;
             // 
             // propertyGrid1
             // 
             this.propertyGrid1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.propertyGrid1.Location = new System.Drawing.Point(0, 0);
             this.propertyGrid1.Name = "propertyGrid1";
-            this.propertyGrid1.PropertySort = System.Windows.Forms.PropertySort.Categorized;
+            // Not categorized: Mono's grid files the rows under the row captioned as their category ("Entidade").
+            this.propertyGrid1.PropertySort = System.Windows.Forms.PropertySort.Alphabetical;
             this.propertyGrid1.Size = new System.Drawing.Size(666, 175);
             this.propertyGrid1.TabIndex = 12;
             // 

@@ -111,7 +111,9 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         {
                 // The grid's data source is the DataView, so each bound item is a DataRowView;
                 // ItemArray[0] is the Container column because createContainersDataTable adds it
-                // first.
+                // first. While a row is being removed, Mono's grid enters a row with no bound item
+                // (RowsRemoved enters the current row afterwards).
+                if (containersDataGridView.Rows[e.RowIndex].DataBoundItem == null) return;
                 DataRow row = ((DataRowView)containersDataGridView.Rows[e.RowIndex].DataBoundItem).Row;
                 _currentContainer = (DocStoreContainer)row.ItemArray[0];
                 this.propertyGrid1.SelectedObject = this._translator.GetPropertyGridStoreContainer(_currentContainer);
@@ -120,10 +122,14 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void containersDataGridView_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
             // Rows leave the grid when a DataRowView is deleted; once the last one goes, the stale
-            // object is cleared from the property grid.
+            // object is cleared from the property grid, otherwise the current row is entered again.
             if (((DataGridView)sender).Rows.Count == 0)
             {
                 this.propertyGrid1.SelectedObject = null;
+            }
+            else if (containersDataGridView.CurrentRow != null)
+            {
+                containersDataGridView_RowEnter(sender, new DataGridViewCellEventArgs(0, containersDataGridView.CurrentRow.Index));
             }
         }
 
@@ -169,6 +175,9 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             this.containersDataGridView.Columns["IsNewColumn"].DataPropertyName = "IsNew";
             this.containersDataGridView.Columns["LinkTextColumn"].DataPropertyName = "LinkText";
             this.containersDataGridView.Columns["TotalItemsColumn"].DataPropertyName = "TotalItems";
+            // The remove link also carries its text as data, for grids that ignore
+            // UseColumnTextForLinkValue (Mono's).
+            this.containersDataGridView.Columns["RemoveContainerColumn"].DataPropertyName = "RemoveContainer";
             DefaultDocStoreTranslator.Translate(_translator, this.containersDataGridView);
             this.containersDataGridView.DataSource = createContainersDataView();
         }
@@ -181,6 +190,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             dt.Columns.Add("IsNew", typeof(bool));
             dt.Columns.Add("LinkText", typeof(string));
             dt.Columns.Add("TotalItems", typeof(int));
+            dt.Columns.Add("RemoveContainer", typeof(string));
             // The GUID text is the primary key, so two containers with the same GUID make Rows.Add
             // throw while filling.
             dt.PrimaryKey = new DataColumn[] { dt.Columns["ContainerGUID"] };
@@ -221,7 +231,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
             {
                 // Values follow the column order from createContainersDataTable; the GUID is
                 // stored as text, which is the key used for lookups.
-                containersDataTable.Rows.Add(container, container.GUID.ToString(), container.IsNew, container.LinkText, container.TotalItems);
+                containersDataTable.Rows.Add(container, container.GUID.ToString(), container.IsNew, container.LinkText, container.TotalItems, RemoveContainerColumn.Text);
             }
         }
 
