@@ -160,20 +160,26 @@ namespace SageDigitalArchive.Tests
         [Fact]
         public void StoreScreen_ListsTheContainersWithTheirTotals_AndRemovesOneAfterConfirmation()
         {
-            string cs = Archive("screens-store", "C001|FT 1|s1.txt", "C001|FT 2|s2.txt", "C002|FT 3|s3.txt");
+            string cs = Archive("screens-store", "C001|FT 1|s1.txt", "C001|FT 2|s2.txt", "C002|FT 3|s3.txt", "C003|FT 4|s4.txt");
             Presenter(Fill(cs)).View();
             Form form = Last("BindStoreView");
 
-            Assert.Equal(new[] { "Cliente C001, C001", "Cliente C002, C002" }, Column(form, "containersDataGridView", "LinkTextColumn"));
-            Assert.Equal(new[] { "2", "1" }, Column(form, "containersDataGridView", "TotalItemsColumn"));
+            Assert.Equal(new[] { "Cliente C001, C001", "Cliente C002, C002", "Cliente C003, C003" }, Column(form, "containersDataGridView", "LinkTextColumn"));
+            Assert.Equal(new[] { "2", "1", "1" }, Column(form, "containersDataGridView", "TotalItemsColumn"));
+            Assert.Equal(new[] { "Remover", "Remover", "Remover" }, Column(form, "containersDataGridView", "RemoveContainerColumn"));
 
             Answer(() => Click(form, "containersDataGridView", "LinkTextColumn", "Cliente C002, C002", "RemoveContainerColumn"), DialogResult.No);
-            Assert.Equal(2, Column(form, "containersDataGridView", "LinkTextColumn").Length);
+            Assert.Equal(3, Column(form, "containersDataGridView", "LinkTextColumn").Length);
             Answer(() => Click(form, "containersDataGridView", "LinkTextColumn", "Cliente C002, C002", "RemoveContainerColumn"), DialogResult.Yes);
 
-            Assert.Equal(new[] { "Cliente C001, C001" }, Column(form, "containersDataGridView", "LinkTextColumn"));
+            Assert.Equal(new[] { "Cliente C001, C001", "Cliente C003, C003" }, Column(form, "containersDataGridView", "LinkTextColumn"));
             Assert.All(_asked, q => Assert.Contains("Remover todos os documentos da entidade 'Cliente C002, C002'", q));
             Assert.Null(Fill(cs).Containers.FindByCorrelationID("C002"));
+            // The property grid shows the container of the row now current.
+            GridItem root = Find<PropertyGrid>(form, "propertyGrid1").SelectedGridItem;
+            while (root.Parent != null)
+                root = root.Parent;
+            Assert.Equal(new[] { "Entidade: Cliente C003, C003", "Nº Documentos: 1" }, root.GridItems.Cast<GridItem>().Select(i => i.Label + ": " + i.Value));
         }
 
         [Fact]
