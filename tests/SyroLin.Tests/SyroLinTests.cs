@@ -45,10 +45,15 @@ namespace SyroLin.Tests
             Assert.Equal(2, Directory.GetFiles(Path.Combine(_dir, "store", "LocalMachine", "MY")).Length);
         }
 
-        [Fact]
-        public void ImportPfxWithWrongPassword_ShowsPasswordMessage()
+        [Theory]
+        [InlineData("errada", "A chave especificada está errada. Não é possível desencriptar o certificado")]
+        [InlineData(null, "O ficheiro não contem nenhum certificado")]
+        public void ImportFailure_ShowsItsMessage_AndAddsNothing(string password, string expected)
         {
-            string pfx = MakePfx();
+            // A PFX with a wrong password, or a file that is no PFX, PEM or SPC.
+            string file = password != null ? MakePfx() : Path.Combine(_dir, "nota.txt");
+            if (password == null)
+                File.WriteAllText(file, "sem certificado");
             string message = null;
             Form import = null;
             string serial = Drive(() => new CertificateManager().ImportCertificate(), form =>
@@ -56,7 +61,7 @@ namespace SyroLin.Tests
                 if (import == null)
                 {
                     import = form;
-                    FillImport(form, pfx, "errada");
+                    FillImport(form, file, password ?? "");
                 }
                 else
                 {
@@ -67,8 +72,9 @@ namespace SyroLin.Tests
                     import.BeginInvoke(new Action(() => Click(import, "ButtonCancel")));
                 }
             });
-            Assert.Contains("A chave especificada está errada. Não é possível desencriptar o certificado", message);
+            Assert.Contains(expected, message);
             Assert.Equal("", serial);
+            Assert.False(Directory.Exists(Path.Combine(_dir, "store", "LocalMachine", "MY")));
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace SyroLin.Certificates
             List.ImportCertificate+= new EventHandler(
                 (object sender, EventArgs e) =>
                 {
-                    ImportCertificate cert = new ImportCertificate();
+                    using (ImportCertificate cert = new ImportCertificate())
                     if (cert.ShowDialog() == DialogResult.OK)
                     {
                         IList<TElX509Certificate> certs = _StoreManager.GetCertificatesByKeyUsage(CertificateStoreManager.CertificateStores.LocalMachine, keyUsage);
@@ -125,6 +125,8 @@ namespace SyroLin.Certificates
                     }
                 }
                 );
+            // Each dialog is disposed once it has answered.
+            using (List)
             if (List.ShowDialog() == DialogResult.OK)
             {
                 return Utils.Bytes2Hex(List.SelectedCertificate.SerialNumber);
@@ -140,7 +142,7 @@ namespace SyroLin.Certificates
         /// </summary>
         public string ImportCertificate()
         {
-            ImportCertificate cert = new ImportCertificate();
+            using (ImportCertificate cert = new ImportCertificate())
             if (cert.ShowDialog() == DialogResult.OK && cert.Certificate != null)
             {
                 return Utils.Bytes2Hex(cert.Certificate.SerialNumber);
@@ -157,8 +159,8 @@ namespace SyroLin.Certificates
         /// </summary>
         public void ShowCertificateInfo(string serialNumber)
         {
-            CertificateInfo info = new CertificateInfo(serialNumber);
-            info.ShowDialog();
+            using (CertificateInfo info = new CertificateInfo(serialNumber))
+                info.ShowDialog();
         }
 
         private void List_Shown(object sender, EventArgs e)

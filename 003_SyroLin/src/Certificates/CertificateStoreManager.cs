@@ -101,10 +101,12 @@ namespace SyroLin.Certificates
                     if (retVal != 0)
                     {
                         // In the same way, only a PEM format error moves on to SPC, which takes no
-                        // password.
+                        // password. Data that is no SPC either holds no certificate to add.
                         if (retVal == PemInvalidFormat)
                         {
                             retVal = Cert.LoadFromBufferSPC(raw, 0, raw.Length);
+                            if (retVal != 0)
+                                throw new Exception("O ficheiro não contem nenhum certificado");
                         }
                         else
                         {
