@@ -250,6 +250,24 @@ namespace SageDigitalArchive.Tests
         }
 
         [Fact]
+        public void Export_WritesACopyNotYetSeenAsModified()
+        {
+            DocStoreItem item = Stored(Archive("screens-export", "C001|FT 1|x1.txt"), "C001", "x1.txt");
+            Assert.True(item.Export(Path.Combine(_f.Folder, "cópia x1.txt")));
+            Assert.False((bool)Call(item, "DocEditSourceWasModified"));
+        }
+
+        [Fact]
+        public void Watcher_AddsADocumentWhoseFilesAreGone()
+        {
+            DocStoreItem item = Stored(Archive("screens-gone", "C001|FT 1|g1.txt"), "C001", "g1.txt");
+            File.Delete(Path.Combine(_f.Folder, "g1.txt"));
+            object watcher = Activator.CreateInstance(typeof(DocStore).Assembly.GetType("Sage.DigitalArchive.Model.DocSourceWatcher"), Any, null, new object[] { item.Container }, null);
+            Call(watcher, "Add", item);
+            Call(watcher, "Clear");
+        }
+
+        [Fact]
         public void CheckDirty_OffersToUpdateFromACopyChangedSinceItsExport()
         {
             string cs = Archive("screens-dirty", "C001|FT 1|d1.txt");
@@ -322,6 +340,22 @@ namespace SageDigitalArchive.Tests
         }
 
         [Fact]
+        public void HistoryReport_LoadsAsXml_AndReadsItsDatesBack()
+        {
+            DocStoreItem item = Stored(Archive("screens-report", "C001|FT 1|y1.txt"), "C001", "y1.txt");
+            Assert.True(item.Export(Path.Combine(_f.Folder, "cópia y1.txt")));
+            var report = new DocStoreReport(item);
+            string xml = report.ToXml();
+            new System.Xml.XmlDocument().LoadXml(xml);
+            Thread.Sleep(1100); // read back in a later second than the import's
+            var read = (DocStoreReport)new System.Xml.Serialization.XmlSerializer(typeof(DocStoreReport)).Deserialize(new StringReader(xml));
+
+            Func<DocStoreReport, string[]> dates = r => r.ReportItems[0].ItemLogs.Select(l => l.StoreDate + "|" + l.DocDate + "|" + l.LastDocExportDate).ToArray();
+            Assert.Equal(dates(report), dates(read));
+            Assert.NotEqual(DateTime.MinValue, read.ReportItems[0].ItemLogs.Last().LastDocExportDate);
+        }
+
+        [Fact]
         public void Spanish_CaptionsAndPrompts()
         {
             string cs = Archive("screens-esp", "C001|FT 1|p1.txt");
@@ -337,6 +371,25 @@ namespace SageDigitalArchive.Tests
 
             Assert.StartsWith("¿", Assert.Single(_asked).Split(new[] { ": " }, 2, StringSplitOptions.None)[1]);
             Assert.StartsWith("Historial", Last("BindStoreReportView").Text);
+        }
+
+        [Fact]
+        public void ContainerForm_WithoutOwnerHandlers_IgnoresTheControlsRequests()
+        {
+            DocStore store = Fill(Archive("screens-relay", "C001|FT 1|w1.txt"));
+            store.Open("C001");
+            var translator = Activator.CreateInstance(typeof(DocStore).Assembly.GetType("Sage.DigitalArchive.Presenter.DefaultDocStoreTranslator"), true);
+            var form = (Form)Activator.CreateInstance(typeof(DocStore).Assembly.GetType("Sage.DigitalArchive.Presenter.DefaultView.BindStoreContainerView"),
+                Any, null, new object[] { store.Containers.FindByCorrelationID("C001"), translator }, null);
+            form.Show();
+            Click(form, "itemsDataGridView", "DocNameColumn", "w1.txt", "DocNameColumn");
+        }
+
+        [Fact]
+        public void ListDropDown_WithoutAMenu_IgnoresItsButton()
+        {
+            using (var dropDown = new ListDropDown())
+                Call(dropDown, "btContextMenu_Click", Find<Button>(dropDown, "btContextMenu"), EventArgs.Empty);
         }
 
         [Fact]

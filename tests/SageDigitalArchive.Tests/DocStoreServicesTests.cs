@@ -126,6 +126,12 @@ namespace SageDigitalArchive.Tests
         }
 
         [Fact]
+        public void DocTypes_FindAPostScriptFileByItsWholeExtension()
+        {
+            Assert.Equal("PS", DocStore.RegisteredDocTypes.FindByDocName("carta.ps").Name);
+        }
+
+        [Fact]
         public void CreateContainer_AddsAContainer_AndRefusesOneThatExists()
         {
             string cs = NewArchive("containers");

@@ -133,7 +133,7 @@ namespace Sage.DigitalArchive.Data
 
         bool IDocStoreDataAdapter.Fill(DocStoreItemLogs logItems, DocStoreContainer container, bool getTaskCreate, bool getTaskUpdate, bool getTaskDelete)
         {
-            return FillLogContents(logItems, container);
+            return FillLogContents(logItems, container, getTaskCreate, getTaskUpdate, getTaskDelete);
         }
 
         bool IDocStoreDataAdapter.Fill(DocStoreItemLogs logItems, DocStoreContainer container)
@@ -880,6 +880,10 @@ namespace Sage.DigitalArchive.Data
                     else
                         filteredTasks = filteredTasks + " OR [Task] = 3";
                 }
+
+                // With no task wanted the group matches no row, as the SQL Server procedure does.
+                if (filteredTasks == string.Empty)
+                    filteredTasks = "1 = 0";
 
                 // The parentheses keep the OR group from binding to the container test. Without
                 // them, [Task] = 1 OR [Task] = 3 AND [ContainerGUID] = ... would return task 1

@@ -63,18 +63,19 @@ namespace Sage.DigitalArchive.Model
             _itemGUID.Add(item.GUID);
 
             // Looks for an existing watcher on the directory of the item's current edit source
-            // (export copy, original source or bare name, in that order).
+            // (export copy, original source or bare name, in that order; a bare name is in the
+            // current directory).
             FileSystemWatcher watcher = _watchers.Find(
                 delegate(FileSystemWatcher w)
                 {
-                    return w.Path.Equals(Path.GetDirectoryName(item.DocEditSource), StringComparison.InvariantCultureIgnoreCase);
+                    return w.Path.Equals(Path.GetDirectoryName(Path.GetFullPath(item.DocEditSource)), StringComparison.InvariantCultureIgnoreCase);
                 });
 
             if (watcher == null)
             {
                 // A new watcher has no filter, so it reports changes to any file directly in that
                 // folder but not in its subfolders.
-                watcher = new FileSystemWatcher(Path.GetDirectoryName(item.DocEditSource));
+                watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(item.DocEditSource)));
                 watcher.EnableRaisingEvents = true;
                 watcher.Changed += new FileSystemEventHandler(watcher_Changed);
                 _watchers.Add(watcher);

@@ -1,8 +1,8 @@
 /*
  * Represents one stored document and its content, thumbnail, category and export and view
  * bookkeeping. Content bytes are loaded on demand through the store and written out by Export;
- * View exports a temporary read-only copy and opens it with the shell. Export records the copy's
- * path, which becomes the DocEditSource that DocSourceWatcher follows. Import reads a file and
+ * View exports a temporary read-only copy and opens it with the shell. Export gives the copy the
+ * document's date and records its path, which becomes the DocEditSource that DocSourceWatcher follows. Import reads a file and
  * sets DocDate to the file's last write time, which DocEditSourceWasModified later compares
  * against. Store and Container are reached through the Items field, which must be set before these
  * members are used.
@@ -90,13 +90,14 @@ namespace Sage.DigitalArchive.Model
         {
             get
             {
-                if(DocThumbnail == null)
+                System.Drawing.Image thumbnail = DocThumbnail;
+                if(thumbnail == null)
                 {
                     return this.GetDocType().Icon;
                 }
                 else
                 {
-                    return DocThumbnail;
+                    return thumbnail;
                 }
             }
         }
@@ -154,6 +155,7 @@ namespace Sage.DigitalArchive.Model
                     icon.Save(iconCache, System.Drawing.Imaging.ImageFormat.Jpeg);
                     _thumbnailData = iconCache.ToArray();
                 }
+                icon.Dispose();
             }
         }
 
@@ -171,6 +173,7 @@ namespace Sage.DigitalArchive.Model
                     icon.Save(iconCache, icon.RawFormat);
                     _thumbnailData = iconCache.ToArray();
                 }
+                icon.Dispose();
             }
         }
       
@@ -375,6 +378,8 @@ namespace Sage.DigitalArchive.Model
                         ms.WriteTo(exportFile);
                         exportFile.Flush();
                     }
+                    // The copy carries the document's date, so only a later edit makes it newer.
+                    File.SetLastWriteTime(file, this.DocDate);
                 }
 
                 // Runs even when updateFile is false, so the export date and path can be recorded

@@ -2,9 +2,9 @@
  * Provides the shared state of stored documents and of their log entries: owning store and
  * container, dates, category, source path, notes, tags and size. Dates are marked XmlIgnore and
  * serialized instead through string wrappers that keep the original element names and write an
- * empty string for DateTime.MinValue, which stands for "never". Those wrappers have empty setters,
- * so after XML deserialization the dates keep the values set by initialize. GetDocType resolves
- * the registered document type from the file name.
+ * empty string for DateTime.MinValue, which stands for "never". Their setters read that text back,
+ * so XML deserialization restores the saved dates. GetDocType resolves the registered document type
+ * from the file name.
  */
 using System;
 using System.Xml.Serialization;
@@ -92,7 +92,7 @@ namespace Sage.DigitalArchive.Model
 
                 return this.StoreDate.ToString();
             }
-            set { }
+            set { this.StoreDate = (value.Length == 0) ? DateTime.MinValue : DateTime.Parse(value); }
         }
 
         [XmlElement(ElementName = "DocDate")]
@@ -106,7 +106,7 @@ namespace Sage.DigitalArchive.Model
 
                 return this.DocDate.ToString();
             }
-            set { }
+            set { this.DocDate = (value.Length == 0) ? DateTime.MinValue : DateTime.Parse(value); }
         }
 
         [XmlElement(ElementName = "LastDocViewDate")]
@@ -120,7 +120,7 @@ namespace Sage.DigitalArchive.Model
 
                 return this.LastDocViewDate.ToString();
             }
-            set { }
+            set { this.LastDocViewDate = (value.Length == 0) ? DateTime.MinValue : DateTime.Parse(value); }
         }
 
         [XmlElement(ElementName = "LastDocExportDate")]
@@ -134,7 +134,7 @@ namespace Sage.DigitalArchive.Model
 
                 return this.LastDocExportDate.ToString();
             }
-            set{}
+            set { this.LastDocExportDate = (value.Length == 0) ? DateTime.MinValue : DateTime.Parse(value); }
         }
         
         /// <summary>

@@ -121,13 +121,14 @@ namespace Sage.DigitalArchive.Model
 
         /// <summary>
         /// The writer is disposed before the stream is read, so all output is flushed. The bytes
-        /// are then decoded as UTF-8 to match the writer's encoding.
+        /// are then decoded as UTF-8 to match the writer's encoding, which writes no byte order
+        /// mark, so the text starts at the XML declaration.
         /// </summary>
         public String ToXml()
         {
             XmlSerializer xsSerializer = new XmlSerializer(typeof(DocStoreReport));
 
-            System.Xml.XmlWriterSettings settings = new System.Xml.XmlWriterSettings { Indent = true, IndentChars = "\t", Encoding = Encoding.UTF8 };
+            System.Xml.XmlWriterSettings settings = new System.Xml.XmlWriterSettings { Indent = true, IndentChars = "\t", Encoding = new UTF8Encoding(false) };
 
             System.IO.MemoryStream memStream = new System.IO.MemoryStream();
 

@@ -2,7 +2,7 @@
  * Builds the fixed registry of document types and resolves a file name to one of them. The
  * constructor adds each type with a pipe-separated list of upper-case extensions in Target, an
  * icon and a handler agent; only the image type gets DocTypeImageAgent. FindByDocName takes the
- * text from the last dot, upper-cases it and returns the first type whose Target contains it. It
+ * text from the last dot, upper-cases it and returns the first type whose Target lists it. It
  * falls back to the generic entry at index 0 whenever there is no extension or no match.
  */
 using System;
@@ -49,9 +49,9 @@ namespace Sage.DigitalArchive.Model
 
             var targetName = docName.Substring(dotIndex).ToUpper();
             // Items of a BindingList created with no arguments is a List<DocType>, which allows
-            // this cast. Matching is by substring and the first hit in insertion order wins, so
-            // ".MOD", listed under both video and audio, resolves to VID.
-            var result = ((List<DocType>)Items).Find(t => t.Target.ToUpper().Contains(targetName));
+            // this cast. Matching is by whole extension and the first hit in insertion order wins,
+            // so ".MOD", listed under both video and audio, resolves to VID.
+            var result = ((List<DocType>)Items).Find(t => t.Target.ToUpper().Split('|').Contains(targetName));
             if (result == null)
                 return Items[0]; // The default document
 

@@ -112,7 +112,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void bindStoreContainerViewControl1_ViewItem(object sender, ViewItemEventArgs e)
         {
             // Forwards the view request to the owner in the same way.
-            ViewItemEventHandler(this, e);
+            if (ViewItemEventHandler != null)
+                ViewItemEventHandler(this, e);
         }
         
         UpdateItemEventHandler UpdateItemEventHandler;
@@ -124,7 +125,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void bindStoreContainerViewControl1_UpdateItem(object sender, UpdateItemEventArgs e)
         {
             // Forwards the update request to the owner in the same way.
-            UpdateItemEventHandler(this, e);
+            if (UpdateItemEventHandler != null)
+                UpdateItemEventHandler(this, e);
         }
 
         ExportItemEventHandler ExportItemEventHandler;
@@ -136,7 +138,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void bindStoreContainerViewControl1_ExportItem(object sender, ExportItemEventArgs e)
         {
             // Forwards the export request to the owner in the same way.
-            ExportItemEventHandler(this, e);
+            if (ExportItemEventHandler != null)
+                ExportItemEventHandler(this, e);
         }
 
         ImportItemEventHandler ImportItemEventHandler;
@@ -148,7 +151,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void bindStoreContainerViewControl1_ImportItem(object sender, ImportItemEventArgs e)
         {
             // Forwards the import request to the owner in the same way.
-            ImportItemEventHandler(this, e);
+            if (ImportItemEventHandler != null)
+                ImportItemEventHandler(this, e);
         }
 
         RemoveItemEventHandler RemoveItemEventHandler;
@@ -160,7 +164,8 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
         void bindStoreContainerViewControl1_RemoveItem(object sender, RemoveItemEventArgs e)
         {
             // Forwards the remove request to the owner in the same way.
-            RemoveItemEventHandler(this, e);
+            if (RemoveItemEventHandler != null)
+                RemoveItemEventHandler(this, e);
         }
 
         #endregion

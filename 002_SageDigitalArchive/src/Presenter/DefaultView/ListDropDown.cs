@@ -45,7 +45,7 @@ namespace Sage.DigitalArchive.Presenter.DefaultView
 
         private void btContextMenu_Click(object sender, EventArgs e)
         {
-            _strip.Show((Button)sender,0, ((Button)sender).Height);
+            if (_strip != null) _strip.Show((Button)sender,0, ((Button)sender).Height);
         }
 
         private void linkItem_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
