@@ -2,10 +2,10 @@
  * Represents one stored document and its content, thumbnail, category and export and view
  * bookkeeping. Content bytes are loaded on demand through the store and written out by Export;
  * View exports a temporary read-only copy and opens it with the shell. Export gives the copy the
- * document's date and records its path, which becomes the DocEditSource that DocSourceWatcher follows. Import reads a file and
- * sets DocDate to the file's last write time, which DocEditSourceWasModified later compares
- * against. Store and Container are reached through the Items field, which must be set before these
- * members are used.
+ * document's date and records its path, which becomes the DocEditSource that DocSourceWatcher
+ * follows. Import reads a file and sets DocDate to the file's last write time, which
+ * DocEditSourceWasModified later compares against. Store and Container are reached through the
+ * Items field, which must be set before these members are used.
  */
 using System;
 using System.Collections.Generic;
