@@ -2,7 +2,8 @@
  * Lays panels out on a grid of equal cells, two columns and up to eight rows by default, with
  * panel sizes counted in whole cells and positions starting at 1. AddPanel places each panel at
  * the first position where the MatrixWorkspaceLayout says it fits. Load puts the frames into the
- * container and widens or lengthens growable panels into free cells, and Run wires gadget events
+ * container, widens or lengthens growable panels into free cells and lays them out at the current
+ * cell size, and Run wires gadget events
  * and starts every panel. Resize turns the window size into one cell size, and each panel's pixel
  * size and position come from that cell size, the margins, the padding and the container's scroll
  * offset.
@@ -491,6 +492,11 @@ namespace SelteRix
             {
                 GrowPanel(item);
             }
+
+            // Lays the grown panels out at the current cell size, since a later Resize that
+            // leaves the cell size as it is moves nothing.
+            ResizeAllPanels();
+            ResizeContainer();
         }
 
         public void Run()

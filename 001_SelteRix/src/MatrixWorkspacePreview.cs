@@ -121,6 +121,7 @@ namespace SelteRix
 			}
 			catch (Exception exception)
 			{
+				Container.ResumeLayout();
 				MessageBox.Show(exception.Message + "\n" + exception.StackTrace);
 			}
 		}

@@ -53,6 +53,7 @@ namespace SelteRix
         /// </summary>
         private static ColorBlend BorderGradientBlend;
         private static Image Spin;
+        private static readonly object SpinLock = new object();
 
         bool _SupportsRefresh;
         /// <summary>
@@ -233,6 +234,9 @@ namespace SelteRix
                 {
                     _Loading = false;
                     _SpinningThread.Abort();
+                    // Stops the frame callbacks that RunAnimation registered; ShowLoadingProgress
+                    // registers them again.
+                    ImageAnimator.StopAnimate(Spin, new EventHandler(OnFrameChanged));
                     NonClientArea.BackColor = System.Drawing.Color.White;
                     DoRefresh.Visible = _SupportsRefresh;
                     LoadingLabel.Visible = false;
@@ -290,6 +294,9 @@ namespace SelteRix
 
             // paint the stroke
             g.FillPath(pg, strokePath);
+            pg.Dispose();
+            renderArea.Dispose();
+            strokePath.Dispose();
 
             // OnFrameChanged invalidates the control, which leads here, so each animator tick
             // advances and draws one frame.
@@ -303,7 +310,10 @@ namespace SelteRix
                 {
                     // Draws straight onto the picture box, and drawing errors are ignored so
                     // painting goes on.
-                    LoadingProgress.CreateGraphics().DrawImage(Spin, new Point(0, 0));
+                    using (Graphics spin = LoadingProgress.CreateGraphics())
+                    {
+                        spin.DrawImage(Spin, new Point(0, 0));
+                    }
                 }
                 catch (Exception)
                 {
@@ -332,13 +342,16 @@ namespace SelteRix
         /// </summary>
         private void RunAnimation()
         {
-            // select which file to load
-            if (Spin == null)
+            // select which file to load; frames starting to load together load it once
+            lock (SpinLock)
             {
-                Assembly a = Assembly.GetExecutingAssembly();
-                // The GIF is read from a resource embedded in this assembly.
-                Stream s = a.GetManifestResourceStream("SelteRix.Spin.gif");
-                Spin = Image.FromStream(s);
+                if (Spin == null)
+                {
+                    Assembly a = Assembly.GetExecutingAssembly();
+                    // The GIF is read from a resource embedded in this assembly.
+                    Stream s = a.GetManifestResourceStream("SelteRix.Spin.gif");
+                    Spin = Image.FromStream(s);
+                }
             }
 
             // start the animation
@@ -591,7 +604,7 @@ namespace SelteRix
             this.Controls.Add(this.ClientArea);
             this.DoubleBuffered = true;
             this.ForeColor = System.Drawing.Color.OliveDrab;
-            this.Name = "PanelFrame";
+            base.Name = "PanelFrame";
             this.Size = new System.Drawing.Size(405, 227);
             this.ClientArea.ResumeLayout(false);
             this.ClientArea.PerformLayout();

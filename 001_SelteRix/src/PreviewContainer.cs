@@ -35,6 +35,10 @@ namespace SelteRix
 
 			if (disposing && (components != null))
 				components.Dispose();
+
+			// Also reached when the parent form or a Control reference disposes this container.
+			if (disposing)
+				_Workspace.Dispose();
 			
 			base.Dispose(disposing);
 		
@@ -154,10 +158,11 @@ namespace SelteRix
 			k.DeleteSubKey("Control", false);
 
 			// Next open up InprocServer32
-			k.OpenSubKey("InprocServer32", true);
+			RegistryKey inprocServer32 = k.OpenSubKey("InprocServer32", true);
      
-			// And delete the CodeBase key, again not throwing if missing 
-			k.DeleteSubKey("CodeBase", false);
+			// And delete the CodeBase value, again not throwing if missing 
+			inprocServer32.DeleteValue("CodeBase", false);
+			inprocServer32.Close();
     
 			// Finally close the main key
 			k.Close();

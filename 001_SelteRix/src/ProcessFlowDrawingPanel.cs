@@ -513,6 +513,7 @@ namespace SelteRix
             {
                 g.DrawLine(pen, StartItem.RightConnector, EndItem.LeftConnector);
             }
+            pen.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -212,6 +212,8 @@ namespace SelteRix
         {
             _IconLocation = iconLocation;
 
+            if (_Icon != null)
+                _Icon.Dispose();
             // The bitmap is button-sized and drawn at the item's corner. Icon positions inside it
             // are relative to the button, while the caption bounds are in panel coordinates.
             _Icon = new Bitmap(Convert.ToInt32(_Width), Convert.ToInt32(_Height));
@@ -260,8 +262,10 @@ namespace SelteRix
                 _IconLeft = (int)((_Width - icon.Width) / 2.0);
                 _IconWidth = icon.Width;
                 _IconHeight = icon.Height;
-                g.DrawImage(icon.ToBitmap(), new Rectangle(_IconLeft, _IconTop, _IconWidth, _IconHeight),
+                Bitmap iconImage = icon.ToBitmap();
+                g.DrawImage(iconImage, new Rectangle(_IconLeft, _IconTop, _IconWidth, _IconHeight),
                     0, 0, icon.Width, icon.Height, GraphicsUnit.Pixel, _IconAttributes);
+                iconImage.Dispose();
                 icon.Dispose();
                 _HasIcon = true;
             }
@@ -290,6 +294,10 @@ namespace SelteRix
 
         private void CreateHotImage()
         {
+            // A rebuild after an Enabled change replaces the previous hot bitmap, unless that
+            // was the normal one a disabled item shares.
+            if (_HotIcon != null && _HotIcon != _Icon)
+                _HotIcon.Dispose();
             // Enabled items get a gradient-filled, bordered bitmap four pixels taller than the
             // button, with the icon redrawn near its top.
             if (_Enabled)
@@ -320,8 +328,14 @@ namespace SelteRix
                     Icon icon = new Icon(_IconLocation, _IconSize);
                     // The icon is drawn at y = 2 inside a bitmap offset by _IconTop - 2, which
                     // puts it at _Top + _IconTop, the same spot as in the normal image.
-                    g.DrawImage(icon.ToBitmap(), Convert.ToInt32(Math.Floor((Convert.ToDouble(_HotIcon.Width) - Convert.ToDouble(_IconWidth)) / 2.0)), 2);
+                    Bitmap iconImage = icon.ToBitmap();
+                    g.DrawImage(iconImage, Convert.ToInt32(Math.Floor((Convert.ToDouble(_HotIcon.Width) - Convert.ToDouble(_IconWidth)) / 2.0)), 2);
+                    iconImage.Dispose();
+                    icon.Dispose();
                 }
+                bg.Dispose();
+                p.Dispose();
+                g.Dispose();
 
                 // Only create images for enabled commands, use the normal one for disabled ones
             }

@@ -38,7 +38,10 @@ namespace SelteRix
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
                 if (components != null) components.Dispose();
+                if (_BackgroundBrush != null) _BackgroundBrush.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -98,10 +101,12 @@ namespace SelteRix
         {
             DrawingPanel.ResizePanel();
             base.OnResize(e);
-            // The brush runs from y = 0 to the control's height. A 300 pixel tall control
-            // therefore shades from white at the top to _GradientBottom at y = 300. A new brush is
-            // created on every resize.
-            _BackgroundBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point(0, 0), new System.Drawing.Point(0, this.Size.Height), Color.White, _GradientBottom);
+            // The brush runs from y = 0 to the control's height, at least 1 pixel, as a brush
+            // needs two different points. A 300 pixel tall control therefore shades from white at
+            // the top to _GradientBottom at y = 300. A new brush replaces the old one on every
+            // resize.
+            if (_BackgroundBrush != null) _BackgroundBrush.Dispose();
+            _BackgroundBrush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point(0, 0), new System.Drawing.Point(0, Math.Max(1, this.Size.Height)), Color.White, _GradientBottom);
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)

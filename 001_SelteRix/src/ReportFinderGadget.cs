@@ -140,7 +140,7 @@ namespace SelteRix
                         TreeNode menuItem = nodes.Add(subMenu.Attributes["Title"].Value.Replace("&", ""));
                         menuItem.Tag = subMenu.Attributes["CommandData"].Value;
                         if (subMenu.Attributes["Image"] != null)
-                            _ReportImages.Add(subMenu.Attributes["CommandData"].Value, subMenu.Attributes["Image"].Value);
+                            _ReportImages[subMenu.Attributes["CommandData"].Value] = subMenu.Attributes["Image"].Value;
                         break;
                 }
             }

@@ -99,8 +99,10 @@ namespace SelteRix
         protected override void OnResize(EventArgs e)
         {
             // The gradient runs from white at the top to _GradientBottom at the control's current
-            // height, which is why it is rebuilt on every resize.
-            _BackgroundBrush = new LinearGradientBrush(new Point(0, 0), new Point(0, Size.Height), Color.White, _GradientBottom);
+            // height (at least 1 pixel, as a brush needs two different points), which is why it
+            // is rebuilt on every resize.
+            if (_BackgroundBrush != null) _BackgroundBrush.Dispose();
+            _BackgroundBrush = new LinearGradientBrush(new Point(0, 0), new Point(0, Math.Max(1, Size.Height)), Color.White, _GradientBottom);
             base.OnResize(e);
         }
 
@@ -186,6 +188,10 @@ namespace SelteRix
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (_BackgroundBrush != null))
+            {
+                _BackgroundBrush.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -246,13 +246,19 @@ namespace SelteRix
 
         public void SetPreviewPicture(string pictureFile)
         {
-            // A missing file, like a null name, clears the picture instead of throwing.
+            // A missing file, like a null name, clears the picture instead of throwing. The
+            // picture shown before is released, and the file is read into a copy and closed.
             PreviewPicture.BackgroundImage = null;
+            if (PreviewPicture.Image != null)
+                PreviewPicture.Image.Dispose();
             if (pictureFile != null)
             {
                 if (File.Exists(pictureFile))
                 {
-                    Image picture = Image.FromStream(File.OpenRead(pictureFile));
+                    Image picture;
+                    using (Stream stream = File.OpenRead(pictureFile))
+                    using (Image read = Image.FromStream(stream))
+                        picture = new Bitmap(read);
                     PreviewPicture.Image = picture;
                 }
                 else

@@ -67,11 +67,13 @@ namespace SelteRix
         /// <summary>
         /// Tears down in order: the disabled list and the current page reference, the cache
         /// service, the loaded pages, the gadgets, the remaining services, the context, the
-        /// container (only when this shell created it), and last the static localizer shared by
-        /// every shell.
+        /// container (only when this shell created it, once, as the container disposes its shell
+        /// too), and last the static localizer shared by every shell, once no loaded shell is
+        /// left.
         /// </summary>
         public void Dispose()
         {
+            this._Container.Resize -= new EventHandler(this.OnViewResize);
             this._DisabledCommands.Clear();
             this._Page = null;
             if (this._Services.Exists("Cache"))
@@ -84,9 +86,14 @@ namespace SelteRix
             this._Context.Dispose();
             if (this._CreatedContainer)
             {
+                this._CreatedContainer = false;
                 this._Container.Dispose();
             }
-            Localization.Dispose();
+            _LoadedShells.Remove(this);
+            if ((_LoadedShells.Count == 0) && (Localization != null))
+            {
+                Localization.Dispose();
+            }
         }
 
         /// <summary>
@@ -474,11 +481,12 @@ namespace SelteRix
                 licenseeName = "&nbsp;";
                 contractInfo = "&nbsp;";
             }
+            TextReader reader = null;
             try
             {
                 // Line breaks from the template are dropped, because each line is appended to
                 // content without a newline.
-                TextReader reader = new StreamReader(Path.Combine(CommonWorkingAreaFilesPath, "NonClientArea.htm.template"));
+                reader = new StreamReader(Path.Combine(CommonWorkingAreaFilesPath, "NonClientArea.htm.template"));
                 string content = "";
                 string line;
                 while ((line = reader.ReadLine()) != null)
@@ -513,6 +521,10 @@ namespace SelteRix
             }
             catch (Exception)
             {
+                if (reader != null)
+                {
+                    reader.Close();
+                }
                 // On any failure reading or filling the template, the header is cleared rather
                 // than left stale.
                 this._Container.LoadNonClientContent("");
@@ -563,6 +575,10 @@ namespace SelteRix
                 {
                     Localization = new Localizer();
                     Localization.Run(this);
+                }
+                if (!_LoadedShells.Contains(this))
+                {
+                    _LoadedShells.Add(this);
                 }
                 if ((theme == null) || (theme == ""))
                 {
@@ -809,11 +825,15 @@ namespace SelteRix
 
         /// <summary>
         /// Setting _FirstTimeRun again makes the next Load re-read the gadget list and the next Run
-        /// wire the services again.
+        /// wire the services again. The container, even one this shell created, stays alive for
+        /// that Load.
         /// </summary>
         public void Reset()
         {
+            bool createdContainer = this._CreatedContainer;
+            this._CreatedContainer = false;
             this.Dispose();
+            this._CreatedContainer = createdContainer;
             this._FirstTimeRun = true;
         }
 
@@ -953,10 +973,14 @@ namespace SelteRix
         private const string ContractBaseUrl = "http://www.corvana.example/default.aspx?action=Dispatcher";
         public const string WorkingAreaVersion = "1.0";
         /// <summary>
-        /// Static, so every shell in the process shares it. Load creates it, and Dispose disposes
-        /// it.
+        /// Static, so every shell in the process shares it. Load creates it, and the Dispose of
+        /// the last loaded shell disposes it.
         /// </summary>
         internal static Localizer Localization;
+        /// <summary>
+        /// Shells that have loaded and are not yet disposed, all reading Localization.
+        /// </summary>
+        private static List<WorkingAreaShell> _LoadedShells = new List<WorkingAreaShell>();
         private Gadgets _AvailableGadgets;
         private ShellContainer _Container;
         private ShellContext _Context;

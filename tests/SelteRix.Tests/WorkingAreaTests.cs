@@ -5,6 +5,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -14,19 +16,38 @@ namespace SelteRix.Tests
     public class WorkingAreaTests
     {
         /// <summary>Opens the host's window over the shipped files and loads the Default page.</summary>
-        internal static ShellContainer Open(Form form, string user = "maria", string groups = "Users", string baseFilesPath = null, string configFile = null)
+        internal static ShellContainer Open(Form form, string user = "maria", string groups = "Users", string baseFilesPath = null, string configFile = null, Size? size = null)
         {
             TestPaths.UseShippedTree();
             ShellContainer container = WorkingAreaHost.Program.CreateContainer(user, groups, Path.Combine(Path.GetTempPath(), "SelteRixTestCache"), configFile: configFile);
             if (baseFilesPath != null)
                 container.Shell.Context.PathInfo.BaseFilesPath = baseFilesPath;
             container.Dock = DockStyle.Fill;
-            form.Size = new Size(1000, 700);
+            form.Size = size ?? new Size(1000, 700);
             form.Controls.Add(container);
             form.Show();
             container.Shell.Load("", false);
             TestPaths.WaitFor(() => false, 300);
             return container;
+        }
+
+        /// <summary>Copies the shipped signed files to a folder of the given name, edits one of them and signs it again.</summary>
+        static string SignedCopy(string name, string file, Func<string, string> edit)
+        {
+            string copy = Path.Combine(Path.GetTempPath(), name), shipped = Path.Combine(TestPaths.SelteRixFolder, "Files", "UI", "WorkingArea");
+            if (Directory.Exists(copy)) Directory.Delete(copy, true);
+            foreach (string source in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(copy, "UI", "WorkingArea", source.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(source, target);
+            }
+            string edited = Path.Combine(copy, "UI", "WorkingArea", file), text = File.ReadAllText(edited);
+            text = edit(text.Substring(0, text.IndexOf("<!-- Signature: ")));
+            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes("DEMO.PTG")))
+                text += "<!-- Signature: " + BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLower() + " -->\n";
+            File.WriteAllText(edited, text);
+            return copy;
         }
 
         internal static IEnumerable<T> Find<T>(Control root) where T : Control
@@ -79,6 +100,24 @@ namespace SelteRix.Tests
         }
 
         [Fact]
+        public void AReportListedInTwoMenusWithItsImageShowsInBothAndItsThumbnail()
+        {
+            string copy = SignedCopy("SelteRixReportTwice", Path.Combine("ReportFinderGadget", "DEMO.PTG.ReportFinderGadget.xml"), text => text.Replace(
+                "<MenuItem Title=\"Balancete\"", "<MenuItem Title=\"Faturas do ano\" CommandData=\"DEMO.Mapa;FaturasEmitidas#ligacao;Imprimir\" Image=\"Faturas\" /><MenuItem Title=\"Balancete\""));
+            using (Form form = new Form())
+            using (Timer closer = new Timer { Interval = 3000 })
+            {
+                // A failed page build shows a message box; closing it lets the case fail instead of wait.
+                closer.Tick += delegate { foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) open.Close(); };
+                closer.Start();
+                ReportFinderPanelContainer reports = Find<ReportFinderPanelContainer>(Open(form, baseFilesPath: copy)).Single();
+                Assert.Equal(new[] { "Faturas do ano", "Balancete" }, reports.Reports.Nodes[1].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                reports.Reports.SelectedNode = reports.Reports.Nodes[1].Nodes[0];
+                Assert.Equal(160, Find<ReportFinderImagePanel>(reports).Single().Image.Width);
+            }
+        }
+
+        [Fact]
         public void ClickingAProcessItemAndOpeningAReportReachTheHost()
         {
             using (Form form = new Form())
@@ -110,6 +149,70 @@ namespace SelteRix.Tests
                 Assert.DoesNotContain("Recibo", Printed(() => ClickItem(drawing, "DEMO.Vendas.Recibo"), "Recibo"));
                 container.Shell.EnableLink("DEMO.Vendas.Recibo", true);
                 Assert.Contains("data=DEMO.Vendas.Recibo", Printed(() => ClickItem(drawing, "DEMO.Vendas.Recibo"), "Recibo"));
+            }
+        }
+
+        [Fact]
+        public void AProcessFlowCollapsedToNoHeightAndShownAgainKeepsItsDiagram()
+        {
+            using (Form form = new Form())
+            {
+                ProcessFlowPanelContainer flow = Find<ProcessFlowPanelContainer>(Open(form)).Single();
+                ProcessFlowDrawingPanel drawing = Find<ProcessFlowDrawingPanel>(flow).Single();
+                flow.Height = 0;
+                flow.Height = 120;
+                Assert.Same(flow, drawing.Parent);
+            }
+        }
+
+        [Fact]
+        public void APageLoadedInASmallWindowHasItsPanelsOneBelowTheOther()
+        {
+            using (Form form = new Form())
+            {
+                PanelFrame[] frames = Find<PanelFrame>(Open(form, size: new Size(500, 330))).OrderBy(f => f.Name).ToArray();
+                Assert.Equal(new[] { "Ciclo de vendas", "Mapas" }, frames.Select(f => f.Name));
+                Assert.True(frames[1].Top > frames[0].Bottom, frames[0].Bounds + " " + frames[1].Bounds);
+            }
+        }
+
+        [Fact]
+        public void AShellWithItsOwnContainerLoadsItsPageAgainAfterReset()
+        {
+            TestPaths.UseShippedTree();
+            WorkingAreaShell shell = new WorkingAreaShell();
+            shell.Context.ApplicationInfo.Code = "DEMO";
+            shell.Context.PathInfo.BaseFilesPath = shell.Context.PathInfo.CustomFilesPath = "Files";
+            shell.Context.UserInfo.UserName = "maria";
+            using (Form form = new Form())
+            {
+                form.Size = new Size(1000, 700);
+                form.Controls.Add(shell.Container);
+                form.Show();
+                shell.Load("", false);
+                shell.Reset();
+                shell.Load("", false);
+                Assert.Same(form, shell.Container.Parent);
+                Assert.Equal(new[] { "Ciclo de vendas", "Mapas" }, Find<PanelFrame>(shell.Container).Select(f => f.Name));
+            }
+        }
+
+        [Fact]
+        public void DisposingOneShellLeavesTheLocalizedTextsOfAnother()
+        {
+            using (Form other = new Form())
+            using (Form form = new Form())
+            {
+                Open(other);
+                ShellContainer container = Open(form);
+                container.Shell.Load("Data", false);
+                PanelFrame frame = Find<PanelFrame>(container).Single(f => f.Name == "Vendas por cliente");
+                PanelFrame.OnRequestCacheInformation request = (PanelFrame.OnRequestCacheInformation)TestPaths.GetField(frame, "RequestCacheInformation");
+                string tip = null;
+                Assert.True(TestPaths.WaitFor(() => { request(out tip); return tip != null; }, 20000));
+                other.Dispose();
+                request(out tip);
+                Assert.StartsWith("Última atualização: ", tip);
             }
         }
 
