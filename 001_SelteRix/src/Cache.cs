@@ -407,16 +407,22 @@ namespace SelteRix
                     // Guarda a thread associada a essa atualização
                     _RefreshingThread = Thread.CurrentThread;
 
-                    // Clearing before raising Refresh means a GetData made while handling Refresh
-                    // goes to the source rather than the stored copy.
-                    Clear();
-                    if (Refresh != null)
+                    try
                     {
-                        Refresh(this);
+                        // Clearing before raising Refresh means a GetData made while handling Refresh
+                        // goes to the source rather than the stored copy.
+                        Clear();
+                        if (Refresh != null)
+                        {
+                            Refresh(this);
+                        }
                     }
-                    _Refreshing = false;
-                    // Não precisa [mais] guardar qual é o thread atual, ele só foi guardado durante a atualização
-                    _RefreshingThread = null;
+                    finally
+                    {
+                        _Refreshing = false;
+                        // Não precisa [mais] guardar qual é o thread atual, ele só foi guardado durante a atualização
+                        _RefreshingThread = null;
+                    }
                 }
                 refresh = true;
             }
@@ -457,16 +463,21 @@ namespace SelteRix
                     Clear();
                 }
 
-                // Repassa o evento, para ser atendido pelo cliente
-                if (Refresh != null)
+                try
                 {
-                    Refresh(this);
+                    // Repassa o evento, para ser atendido pelo cliente
+                    if (Refresh != null)
+                    {
+                        Refresh(this);
+                    }
                 }
-
-                // Informa quem perguntar que não mais está sendo feita uma atualização, nem referência ao thread que estava fazendo
-                _Refreshing = false;
-                // Não precisa [mais] guardar qual é o thread atual, ele só foi guardado durante a atualização
-                _RefreshingThread = null;
+                finally
+                {
+                    // Informa quem perguntar que não mais está sendo feita uma atualização, nem referência ao thread que estava fazendo
+                    _Refreshing = false;
+                    // Não precisa [mais] guardar qual é o thread atual, ele só foi guardado durante a atualização
+                    _RefreshingThread = null;
+                }
                 refresh = true;
             }
             // limpa o flag independentemente de ter conseguido atualizar

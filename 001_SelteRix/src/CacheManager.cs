@@ -48,12 +48,15 @@ namespace SelteRix
 		{
 			cache.LoadCachedData += new Cache.OnLoadCachedData(Cache_LoadCachedData);
 			cache.SaveCachedData += new Cache.OnSaveCachedData(Cache_SaveCachedData);
-			_Caches.Add(cache);
+			// Locked against the timer's check, which runs on a pool thread
+			lock (_Caches)
+				_Caches.Add(cache);
 		}
 
 		internal void UnregisterCache(Cache cache)
 		{
-			_Caches.Remove(cache);
+			lock (_Caches)
+				_Caches.Remove(cache);
 		}
 
 		public void RefreshContents()
@@ -67,7 +70,7 @@ namespace SelteRix
 		public static string GetMD5Hash (string inputString)
 		{
 			
-			byte[] bytOriginal =  ASCIIEncoding.ASCII.GetBytes(inputString.ToCharArray());
+			byte[] bytOriginal =  Encoding.UTF8.GetBytes(inputString.ToCharArray());
 			byte[] bytHashed = _MD5Digester.ComputeHash(bytOriginal);
 
 			StringBuilder sHashed = new StringBuilder();
@@ -144,7 +147,11 @@ namespace SelteRix
 
 		private void CheckCacheRequirements(object state, bool timedOut)
 		{
-			foreach (Cache cache in _Caches)
+			// A copy, so the refreshes run without holding the lock
+			Cache[] caches;
+			lock (_Caches)
+				caches = _Caches.ToArray();
+			foreach (Cache cache in caches)
 			{
 				if (cache.RawNextUpdateIn.Ticks < 0)
 					cache.DoRefresh();
@@ -177,9 +184,13 @@ namespace SelteRix
 		public void Dispose()
 		{
 			Pause();
-			foreach (Cache cache in _Caches)
-				cache.Dispose();
-			_Caches.Clear();
+			_CheckCacheHandle.Close();
+			lock (_Caches)
+			{
+				foreach (Cache cache in _Caches)
+					cache.Dispose();
+				_Caches.Clear();
+			}
 		}
 
 		#endregion

@@ -132,8 +132,10 @@ namespace SelteRix
             }
 
             // Ends the worker if it is still running and clears the reference, which tells
-            // OnSendDataSetData that no build is pending.
-            _LoadDataSetThread.Abort();
+            // OnSendDataSetData that no build is pending. A load notice that comes after
+            // OnSendDataSetData has already wound the build up finds no worker.
+            if (_LoadDataSetThread != null)
+                _LoadDataSetThread.Abort();
             _LoadDataSetThread = null;
 
             // The end of loading is signalled before any error, so listeners see the load finish
@@ -280,41 +282,48 @@ namespace SelteRix
                     _JavascriptData = "";
                 }
 
-                while ((line = src.ReadLine()) != null)
+                try
                 {
-                    // @Path becomes the template folder with forward slashes, for example C:\A\B
-                    // becomes C:/A/B, so the page can refer to files beside its template.
-                    line = line.Replace("@Path", Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name).Replace('\\', '/'));
-                    // Chart and list placeholders are replaced only when that view is configured;
-                    // otherwise they stay in the text unchanged.
-                    if (_HasChartView)
+                    while ((line = src.ReadLine()) != null)
                     {
-                        line = line.Replace("@ChartView", chartView);
-                        line = line.Replace("@ChartType", typeOfChart);
+                        // @Path becomes the template folder with forward slashes, for example C:\A\B
+                        // becomes C:/A/B, so the page can refer to files beside its template.
+                        line = line.Replace("@Path", Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name).Replace('\\', '/'));
+                        // Chart and list placeholders are replaced only when that view is configured;
+                        // otherwise they stay in the text unchanged.
+                        if (_HasChartView)
+                        {
+                            line = line.Replace("@ChartView", chartView);
+                            line = line.Replace("@ChartType", typeOfChart);
+                        }
+                        if (_HasListView)
+                        {
+                            line = line.Replace("@Javascript", _JavascriptData);
+                            line = line.Replace("@ListView", listView);
+                        }
+
+                        // @MenuLinks is always replaced, with an empty string when there are no links.
+                        line = line.Replace("@MenuLinks", linksView);
+
+                        // find resource
+                        int startResource = line.IndexOf("@Resource:");
+                        if (startResource >= 0)
+                        {
+                            int resourceId        = int.Parse(line.Substring(startResource + 10, 5));
+                            string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId, new string[0]);
+                            line = line.Replace("@Resource:" + resourceId.ToString(), resourceString);
+                        }
+
+
+                        // Lines are joined without their line breaks.
+                        html += line;
                     }
-                    if (_HasListView)
-                    {
-                        line = line.Replace("@Javascript", _JavascriptData);
-                        line = line.Replace("@ListView", listView);
-                    }
-
-                    // @MenuLinks is always replaced, with an empty string when there are no links.
-                    line = line.Replace("@MenuLinks", linksView);
-
-                    // find resource
-                    int startResource = line.IndexOf("@Resource:");
-                    if (startResource >= 0)
-                    {
-                        int resourceId        = int.Parse(line.Substring(startResource + 10, 5));
-                        string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId, new string[0]);
-                        line = line.Replace("@Resource:" + resourceId.ToString(), resourceString);
-                    }
-
-
-                    // Lines are joined without their line breaks.
-                    html += line;
                 }
-                src.Close();
+                finally
+                {
+                    // Closed also when a line fails, such as a bad resource id.
+                    src.Close();
+                }
 
                 // Each build writes a new, uniquely named temporary file; its path is kept so
                 // LoadingCompleted can delete it.

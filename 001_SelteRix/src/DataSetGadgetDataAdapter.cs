@@ -119,8 +119,10 @@ namespace SelteRix
                 // Carrega os dados
                 TryLoadData();
             }
-            catch (Exception e)
+            catch (Exception e) when (!(e is ThreadAbortException))
             {
+                // An aborted load (a newer request for the panel or Dispose stopped it) ends here
+                // without a retry or a reply.
                 // The first error message depends on whether this load was a refresh or a read of
                 // the cached copy. The exception is kept in _DataException so that a successful
                 // retry still reports it to the panel.
@@ -154,7 +156,7 @@ namespace SelteRix
 
                         TryLoadData();
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is ThreadAbortException))
                     {
                         // The final exception wraps a new Exception that carries the retry's
                         // message, with the first failure as its inner exception. Both causes
@@ -203,7 +205,8 @@ namespace SelteRix
                         _RefreshingContents = true;
                         // Setting _RefreshingContents makes LoadDataInBackground report and retry
                         // a failure of this reload as it would a requested refresh. Clear makes
-                        // the next GetData bypass the stored copy.
+                        // the next GetData bypass the stored copy, which is closed first.
+                        cachedData.Close();
                         _Cache.Clear();
                         try
                         {
@@ -410,11 +413,12 @@ namespace SelteRix
                         break;
                     case ClientDataProviders.OdbcProvider:
                         {
+                            OdbcConnection connection = null;
                             try
                             {
                                 string connectionString = _Shell.Context.CompanyInfo.ConnectionString;
 
-                                OdbcConnection connection = new OdbcConnection(connectionString);
+                                connection = new OdbcConnection(connectionString);
                                 connection.Open();
 
                                 // Unlike the SQL Server and OLE DB branches, ODBC rows are copied
@@ -472,6 +476,12 @@ namespace SelteRix
                             catch (Exception e)
                             {
                                 eventArgs.DataException = e;
+                            }
+                            finally
+                            {
+                                // Closing the connection also releases a reader a failure left open.
+                                if (connection != null)
+                                    connection.Close();
                             }
                         }
                         break;
@@ -567,8 +577,8 @@ namespace SelteRix
             _Disposing = true;
 
             // Uma requisição não foi completada e o painel acabou de ser fechado, 
-            // mata o thread em execução
-            if (_RequestDataThread != null)
+            // mata o thread em execução (a não ser que seja este, que está a entregar a sua resposta)
+            if (_RequestDataThread != null && _RequestDataThread != Thread.CurrentThread)
             {
                 _RequestDataThread.Abort();
             }

@@ -177,7 +177,8 @@ namespace SelteRix
 											val = val.Replace("}","");
 											prologueExpression = parameterExpression.Substring(0, idx) + val;
 											prologueExpression += parameterExpression.Substring(idx + 1, idx2 - idx - 1);
-											val = Values[1];
+											// One value (or none) is a range from that value to itself
+											val = Values[Values.Length > 1 ? 1 : 0];
 											val = val.Replace("{","");
 											val = val.Replace("}","");
 											

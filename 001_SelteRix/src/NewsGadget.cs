@@ -136,8 +136,7 @@ namespace SelteRix
 			const string subtitleBulletSpecialC = "çáàãâäéèêëíìîïóòõôöúùûüñ ";
 			const string subtitleBulletBasicC = "caaaaaeeeeiiiiooooouuuun_";
 			
-			// Any failure here, such as a missing template or bad XML, makes the method return
-			// null instead of throwing.
+			// Any failure here, such as a missing template or bad XML, is passed on to the caller.
 			try
 			{
 				// Every channel title in the feed gets its own CSS class and bullet image.
@@ -179,7 +178,7 @@ namespace SelteRix
 			}
 			catch (Exception)
 			{
-				returnXml = null;
+				throw;
 			}
 
 			return returnXml;
@@ -212,6 +211,7 @@ namespace SelteRix
 						_RefreshingContents = true;
 						// ...so we clear the cache and ask it again for the feed data, which 
 						// will cause it to reload the data from the web, and not the cache
+						cachedFeedStream.Close();
 						_Cache.Clear();
 						try
 						{
@@ -370,10 +370,12 @@ namespace SelteRix
 		/// </summary>
 		private void RefreshContent()
 		{
-			// ...raise pending completion event...
+			// ...raise pending completion event (which clears the refresh flag, kept for this pass)...
 			if (_LoadFeedThread != null)
 			{
+				bool refreshing = _RefreshingContents;
 				LoadingCompleted();
+				_RefreshingContents = refreshing;
 			}
             // ...ask for other background loads...
             if (StartBackgroundLoad != null)

@@ -181,10 +181,11 @@ namespace SelteRix
         {
             if (Execute != null)
             {
-                // BeginInvoke runs the handlers asynchronously on a thread-pool thread, so this
-                // call returns at once. The handlers must not touch this control's UI without
-                // marshalling.
-                Execute.BeginInvoke(linkCaption, commandId, commandData, null, null);
+                // BeginInvoke runs each handler asynchronously on a thread-pool thread, so this
+                // call returns at once. A delegate with several handlers can't be begun as one.
+                // The handlers must not touch this control's UI without marshalling.
+                foreach (OnExecute handler in Execute.GetInvocationList())
+                    handler.BeginInvoke(linkCaption, commandId, commandData, null, null);
             }
         }
 
@@ -374,9 +375,10 @@ namespace SelteRix
         #region IDispose
         protected override void Dispose(bool disposing)
         {
-            // The shell is disposed first and on every call, whatever the value of disposing,
-            // before the child components and the base control.
-            _Shell.Dispose();
+            // The shell is disposed first, before the child components and the base control, but
+            // not from the finalizer (disposing false), where it may be finalized already.
+            if (disposing)
+                _Shell.Dispose();
 
             if (disposing && (components != null))
             {

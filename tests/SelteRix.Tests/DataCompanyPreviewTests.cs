@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -88,6 +89,64 @@ namespace SelteRix.Tests
             }
         }
 
+        /// <summary>A click on the refresh button of the panel's frame.</summary>
+        static void Refresh(Control container, string title)
+        {
+            Control button = Frame(container, title).Controls.Find("DoRefresh", true)[0];
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>The gadget behind a DataSet panel (the panel is the target of its container's Execute).</summary>
+        static object Gadget(Control container, string title)
+        {
+            DataSetPanelContainer panel = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, title)).Single();
+            return TestPaths.GetField(((Delegate)TestPaths.GetField(panel, "Execute")).Target, "_Gadget");
+        }
+
+        [Fact]
+        public void ARefreshWhileTheEarlierLoadWaitsForTheSourceStopsThatLoadWithoutItsReply()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                DataSetHtml(container, "Vendas por cliente");
+                DataSetHtml(container, "Últimos documentos");
+                RaiseBrowserEvent(Frame(container, "Vendas por cliente"), "OnDocumentCompleted", new WebBrowserDocumentCompletedEventArgs(new Uri("about:blank")));
+                int replies = 0;
+                ((EventBroker)container.Shell.Services["Events"]).SubscribeEvent("SendDataSetData", delegate { Interlocked.Increment(ref replies); });
+                // The shared source lock is held, so the first refresh's load waits for it.
+                lock (container.Shell.Services["Semaphor"])
+                {
+                    Refresh(container, "Vendas por cliente");
+                    Thread first = (Thread)TestPaths.GetField(TestPaths.GetField(Gadget(container, "Vendas por cliente"), "_DataAdapter"), "_RequestDataThread");
+                    Assert.True(TestPaths.WaitFor(() => first.ThreadState == ThreadState.WaitSleepJoin));
+                    Refresh(container, "Vendas por cliente");
+                }
+                Assert.True(TestPaths.WaitFor(() => replies > 0, 10000));
+                TestPaths.WaitFor(() => replies > 1, 2000);
+                Assert.Equal(1, replies);
+            }
+        }
+
+        [Fact]
+        public void ThePagesLoadedNoticesAfterARefreshReplyEndTheLoading()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                DataSetPanelContainer panel = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, "Vendas por cliente")).Single();
+                DataSetHtml(container, "Vendas por cliente");
+                string first = panel.LoadedDocument;
+                // The refresh's reply comes before the browser told the first page was loaded.
+                Refresh(container, "Vendas por cliente");
+                Assert.True(TestPaths.WaitFor(() => panel.LoadedDocument != first, 20000));
+                RaiseBrowserEvent(panel, "OnDocumentCompleted", new WebBrowserDocumentCompletedEventArgs(new Uri(first)));
+                RaiseBrowserEvent(panel, "OnDocumentCompleted", new WebBrowserDocumentCompletedEventArgs(new Uri(panel.LoadedDocument)));
+                Assert.False(((Control)TestPaths.GetField(Frame(container, "Vendas por cliente"), "LoadingLabel")).Visible);
+                Assert.True(panel.Visible);
+            }
+        }
+
         [Fact]
         public void TheHostPutsTheCompanyOnTheSqlServerStandInWhereTheGeneralCommandRunsThroughSqlClient()
         {
@@ -117,6 +176,24 @@ namespace SelteRix.Tests
                 Assert.Contains("href=\"sage:DEMO.Empresa.Utilizadores/Utilizadores\"", html);
                 Assert.Contains("Execute: caption=Utilizadores id= data=DEMO.Empresa.Utilizadores",
                     WorkingAreaTests.Printed(() => Click(panel, "about:blank", "sage:DEMO.Empresa.Utilizadores/Utilizadores"), "Execute"));
+            }
+        }
+
+        [Fact]
+        public void EveryHandlerOfTheContainersExecuteReceivesALinkClick()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                string second = null;
+                container.Execute += delegate(string caption, string id, string data) { second = caption + "|" + data; };
+                DataSetHtml(container, "Últimos documentos");
+                DataSetHtml(container, "Vendas por cliente");
+                DataSetPanelContainer sales = WorkingAreaTests.Find<DataSetPanelContainer>(Frame(container, "Vendas por cliente")).Single();
+                Assert.Contains("Execute: caption= id= data=DEMO.Vendas.Fatura",
+                    WorkingAreaTests.Printed(() => Click(sales, sales.LoadedDocument, "sage:DEMO.Vendas.Fatura"), "Execute"));
+                Assert.True(TestPaths.WaitFor(() => second != null));
+                Assert.Equal("|DEMO.Vendas.Fatura", second);
             }
         }
 
@@ -162,6 +239,24 @@ namespace SelteRix.Tests
                 string braga = DataSetHtml(Open(form, PageWithLocalidade("Braga")), "Vendas por cliente");
                 Assert.Contains("<div class=\"nodata\">Não existem dados para apresentar.</div>", braga);
                 Assert.Contains("href=\"sage:DEMO.Vendas.Clientes\">Clientes</a>", braga);
+            }
+        }
+
+        [Fact]
+        public void ARangeParameterGivenOneValueRunsFromThatValueToItself()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                GenericGadget gadget = (GenericGadget)((Gadgets)TestPaths.GetField(container.Shell, "_AvailableGadgets"))["DataSetGadget"];
+                XmlElement parameter = (XmlElement)((DataSetPanelTemplate)gadget.PanelTemplates["VendasClientes"]).AdditionalConfiguration
+                    .SelectSingleNode("DataSet[@Id='OdbcProvider']/Command/Parameters/Parameter");
+                parameter.SetAttribute("ValueMultiplicity", "Range");
+                parameter.SetAttribute("Expression", "AND c.Localidade BETWEEN '@' AND '@'");
+                IWorkingAreaPanel panel = gadget.CreatePanel("VendasClientes", "<Parameters><Parameter Name=\"Localidade\" Value=\"Porto\" /></Parameters>", "Vendas");
+                XmlNode configuration = (XmlNode)TestPaths.GetField(panel, "AdditionalConfiguration");
+                Assert.Contains("AND c.Localidade BETWEEN 'Porto' AND 'Porto' GROUP BY",
+                    configuration.SelectSingleNode("DataSet[@Id='OdbcProvider']/Command/@Expression").Value);
             }
         }
 

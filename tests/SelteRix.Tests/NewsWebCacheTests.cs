@@ -138,6 +138,35 @@ namespace SelteRix.Tests
             }
         }
 
+        static void FailFetch(object cache)
+        {
+            throw new WebException("The feed could not be fetched.");
+        }
+
+        [Fact]
+        public void ARefreshWhoseHandlerFailedDoesNotStopTheNextRefresh()
+        {
+            using (Form form = new Form())
+            {
+                ShellContainer container = Open(form);
+                NewsHtml(container);
+                NewsPanelContainer news = WorkingAreaTests.Find<NewsPanelContainer>(container).Single();
+                // A second handler of the panel's cache Refresh fails, as a synchronous fetch would.
+                object cache = TestPaths.GetField(TestPaths.GetField(((Delegate)TestPaths.GetField(news, "LoadingCompleted")).Target, "_Gadget"), "_Cache");
+                EventInfo refreshed = cache.GetType().GetEvent("Refresh");
+                Delegate failing = Delegate.CreateDelegate(refreshed.EventHandlerType, typeof(NewsWebCacheTests).GetMethod("FailFetch", BindingFlags.Static | BindingFlags.NonPublic));
+                refreshed.AddEventHandler(cache, failing);
+                Control refresh = FrameOf(news).Controls.Find("DoRefresh", true)[0];
+                MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.IsType<WebException>(Assert.Throws<TargetInvocationException>(() => click.Invoke(refresh, new object[] { EventArgs.Empty })).InnerException);
+                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 2, 10000));
+
+                refreshed.RemoveEventHandler(cache, failing);
+                click.Invoke(refresh, new object[] { EventArgs.Empty });
+                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 3, 10000));
+            }
+        }
+
         [Fact]
         public void RefreshButtonTooltipTellsTheCacheTimesInTheLocalizedTexts()
         {
