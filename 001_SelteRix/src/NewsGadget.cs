@@ -320,8 +320,9 @@ namespace SelteRix
 		/// </summary>
 		public void LoadingCompleted()
 		{
-			// reset..
-			_LoadFeedThread.Abort();
+			// reset.. (a repeated load notice finds no worker)
+			if (_LoadFeedThread != null)
+				_LoadFeedThread.Abort();
 			_LoadFeedThread = null;
 
             // ...raise completion event...
