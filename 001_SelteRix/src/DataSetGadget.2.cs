@@ -222,6 +222,7 @@ namespace SelteRix
             string chartView   = "";
             string listView    = "";
             string linksView   = "";
+            TextReader src     = null;
             _JavascriptData              = "";
 
             try
@@ -263,7 +264,7 @@ namespace SelteRix
 
                 // Templates are read from the gadget's folder under the common working area files
                 // path.
-                TextReader src        = new StreamReader(Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name + "\\" + htmlTemplate));
+                src                   = new StreamReader(Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name + "\\" + htmlTemplate));
                 string line           = "";
                 string [] headers;
 
@@ -282,48 +283,41 @@ namespace SelteRix
                     _JavascriptData = "";
                 }
 
-                try
+                while ((line = src.ReadLine()) != null)
                 {
-                    while ((line = src.ReadLine()) != null)
+                    // @Path becomes the template folder with forward slashes, for example C:\A\B
+                    // becomes C:/A/B, so the page can refer to files beside its template.
+                    line = line.Replace("@Path", Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name).Replace('\\', '/'));
+                    // Chart and list placeholders are replaced only when that view is configured;
+                    // otherwise they stay in the text unchanged.
+                    if (_HasChartView)
                     {
-                        // @Path becomes the template folder with forward slashes, for example C:\A\B
-                        // becomes C:/A/B, so the page can refer to files beside its template.
-                        line = line.Replace("@Path", Path.Combine(WorkingAreaShell.CommonWorkingAreaFilesPath, _Name).Replace('\\', '/'));
-                        // Chart and list placeholders are replaced only when that view is configured;
-                        // otherwise they stay in the text unchanged.
-                        if (_HasChartView)
-                        {
-                            line = line.Replace("@ChartView", chartView);
-                            line = line.Replace("@ChartType", typeOfChart);
-                        }
-                        if (_HasListView)
-                        {
-                            line = line.Replace("@Javascript", _JavascriptData);
-                            line = line.Replace("@ListView", listView);
-                        }
-
-                        // @MenuLinks is always replaced, with an empty string when there are no links.
-                        line = line.Replace("@MenuLinks", linksView);
-
-                        // find resource
-                        int startResource = line.IndexOf("@Resource:");
-                        if (startResource >= 0)
-                        {
-                            int resourceId        = int.Parse(line.Substring(startResource + 10, 5));
-                            string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId, new string[0]);
-                            line = line.Replace("@Resource:" + resourceId.ToString(), resourceString);
-                        }
-
-
-                        // Lines are joined without their line breaks.
-                        html += line;
+                        line = line.Replace("@ChartView", chartView);
+                        line = line.Replace("@ChartType", typeOfChart);
                     }
+                    if (_HasListView)
+                    {
+                        line = line.Replace("@Javascript", _JavascriptData);
+                        line = line.Replace("@ListView", listView);
+                    }
+
+                    // @MenuLinks is always replaced, with an empty string when there are no links.
+                    line = line.Replace("@MenuLinks", linksView);
+
+                    // find resource
+                    int startResource = line.IndexOf("@Resource:");
+                    if (startResource >= 0)
+                    {
+                        int resourceId        = int.Parse(line.Substring(startResource + 10, 5));
+                        string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId, new string[0]);
+                        line = line.Replace("@Resource:" + resourceId.ToString(), resourceString);
+                    }
+
+
+                    // Lines are joined without their line breaks.
+                    html += line;
                 }
-                finally
-                {
-                    // Closed also when a line fails, such as a bad resource id.
-                    src.Close();
-                }
+                src.Close();
 
                 // Each build writes a new, uniquely named temporary file; its path is kept so
                 // LoadingCompleted can delete it.
@@ -349,6 +343,9 @@ namespace SelteRix
             }
             catch (Exception ex)
             {
+                // A line that fails, such as a bad resource id, would leave the template open.
+                if (src != null)
+                    src.Close();
                 Exception inner = new Exception(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorPreparingDataSetPanelView, new string[0]), ex);
                 _DataException = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorViewingDataSetPanel, new string[0]), inner);
                 _Panel.LoadDataSetDocument("about:blank");
