@@ -257,6 +257,8 @@ namespace SelteRix.Tests
                 XmlNode configuration = (XmlNode)TestPaths.GetField(panel, "AdditionalConfiguration");
                 Assert.Contains("AND c.Localidade BETWEEN 'Porto' AND 'Porto' GROUP BY",
                     configuration.SelectSingleNode("DataSet[@Id='OdbcProvider']/Command/@Expression").Value);
+                // The panel is on no page, so nothing else releases its frame and browser.
+                panel.Dispose();
             }
         }
 
