@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using NewsServer;
@@ -153,11 +152,7 @@ namespace SelteRix.Tests
                 NewsHtml(container);
                 NewsPanelContainer news = WorkingAreaTests.Find<NewsPanelContainer>(container).Single();
                 // A second handler of the panel's cache Refresh fails, as a synchronous fetch would.
-                object gadget = TestPaths.GetField(((Delegate)TestPaths.GetField(news, "LoadingCompleted")).Target, "_Gadget");
-                object cache = TestPaths.GetField(gadget, "_Cache");
-                // Each fetch is let finish: one aborted while it reads keeps its connection, and
-                // two such leave no connection for the later tests' fetches.
-                Action fetched = () => ((Thread)TestPaths.GetField(gadget, "_LoadFeedThread")).Join(10000);
+                object cache = TestPaths.GetField(TestPaths.GetField(((Delegate)TestPaths.GetField(news, "LoadingCompleted")).Target, "_Gadget"), "_Cache");
                 EventInfo refreshed = cache.GetType().GetEvent("Refresh");
                 Delegate failing = Delegate.CreateDelegate(refreshed.EventHandlerType, typeof(NewsWebCacheTests).GetMethod("FailFetch", BindingFlags.Static | BindingFlags.NonPublic));
                 refreshed.AddEventHandler(cache, failing);
@@ -165,12 +160,10 @@ namespace SelteRix.Tests
                 MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
                 Assert.IsType<WebException>(Assert.Throws<TargetInvocationException>(() => click.Invoke(refresh, new object[] { EventArgs.Empty })).InnerException);
                 Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 2, 10000));
-                fetched();
 
                 refreshed.RemoveEventHandler(cache, failing);
                 click.Invoke(refresh, new object[] { EventArgs.Empty });
                 Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 3, 10000));
-                fetched();
             }
         }
 
