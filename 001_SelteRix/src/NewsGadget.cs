@@ -78,8 +78,10 @@ namespace SelteRix
             {
                 TryLoadFeed();
 			}
-			catch (Exception e)
+			catch (Exception e) when (!(e is ThreadAbortException))
             {
+				// An aborted pass (a newer refresh or Dispose stopped it) ends here without a
+				// retry or a reply.
 				// The message depends on the pass type: a failed refresh versus a failed load from
 				// cache.
 				if (_RefreshingContents)
@@ -110,7 +112,7 @@ namespace SelteRix
                         // over the first failure, and the panel is given an empty string.
                         TryLoadFeed();
 					}
-					catch (Exception fe)
+					catch (Exception fe) when (!(fe is ThreadAbortException))
                     {
                         // inform panel about the error...
                         _NewsException = new NewsGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorLoadingNews), new Exception(fe.Message, _NewsException));
@@ -288,29 +290,42 @@ namespace SelteRix
 				feedUri += "?tag=" + _Panel.FeedFilter;
 			}
 			HttpWebRequest feedRequest = (HttpWebRequest)HttpWebRequest.Create(feedUri);
-			// GetResponse throws on network failure or an error status, and the exception reaches
-			// the cache's caller.
-			HttpWebResponse feedResponse = (HttpWebResponse)feedRequest.GetResponse();
-			Stream feedStream = feedResponse.GetResponseStream();
-
-			// hook an UTF8 decoder on the remote data
-			TextReader feedData = new StreamReader(feedStream, Encoding.UTF8);
-			Stream cacheStream = new MemoryStream();
-			TextWriter cacheWriter = new StreamWriter(cacheStream, Encoding.UTF8);
-            string line;
-			// Decodes the remote bytes as UTF-8 whatever charset the server declares and rewrites
-			// them line by line, which also normalises the line endings.
-			while ((line = feedData.ReadLine()) != null)
+			HttpWebResponse feedResponse = null;
+			try
 			{
-				cacheWriter.WriteLine(line);
-			}
+				// GetResponse throws on network failure or an error status, and the exception reaches
+				// the cache's caller.
+				feedResponse = (HttpWebResponse)feedRequest.GetResponse();
+				Stream feedStream = feedResponse.GetResponseStream();
 
-            // we normalize all channels to UTF8, to avoid encoding problems
-            cacheWriter.Flush();
-            // Closing the reader also closes the response stream.
-            feedData.Close();
-            // Returned without rewinding; the position is at the end of the written data.
-            return cacheStream;
+				// hook an UTF8 decoder on the remote data
+				TextReader feedData = new StreamReader(feedStream, Encoding.UTF8);
+				Stream cacheStream = new MemoryStream();
+				TextWriter cacheWriter = new StreamWriter(cacheStream, Encoding.UTF8);
+                string line;
+				// Decodes the remote bytes as UTF-8 whatever charset the server declares and rewrites
+				// them line by line, which also normalises the line endings.
+				while ((line = feedData.ReadLine()) != null)
+				{
+					cacheWriter.WriteLine(line);
+				}
+
+                // we normalize all channels to UTF8, to avoid encoding problems
+                cacheWriter.Flush();
+                // Closing the reader also closes the response stream.
+                feedData.Close();
+                // Returned without rewinding; the position is at the end of the written data.
+                return cacheStream;
+			}
+			finally
+			{
+				// A fetch stopped halfway, as a newer refresh or the panel closing aborts its thread,
+				// gives its connection back; the client keeps only two per server.
+				if (feedResponse != null)
+					feedResponse.Close();
+				else
+					feedRequest.Abort();
+			}
 		}
 
 		/// <summary>

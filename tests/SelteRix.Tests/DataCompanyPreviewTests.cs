@@ -22,7 +22,12 @@ namespace SelteRix.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(_CacheFolder)) Directory.Delete(_CacheFolder, true);
+            // A panel that was saving its data as the window closed may still write its cache file.
+            for (int tries = 0; Directory.Exists(_CacheFolder); tries++)
+            {
+                try { Directory.Delete(_CacheFolder, true); }
+                catch (IOException) when (tries < 20) { Thread.Sleep(100); }
+            }
         }
 
         /// <summary>Opens the host's window over the shipped files (or the given stored configuration) on the Data page.</summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using NewsServer;
@@ -152,18 +153,26 @@ namespace SelteRix.Tests
                 NewsHtml(container);
                 NewsPanelContainer news = WorkingAreaTests.Find<NewsPanelContainer>(container).Single();
                 // A second handler of the panel's cache Refresh fails, as a synchronous fetch would.
-                object cache = TestPaths.GetField(TestPaths.GetField(((Delegate)TestPaths.GetField(news, "LoadingCompleted")).Target, "_Gadget"), "_Cache");
+                object gadget = TestPaths.GetField(((Delegate)TestPaths.GetField(news, "LoadingCompleted")).Target, "_Gadget");
+                object cache = TestPaths.GetField(gadget, "_Cache");
+                // Each fetch is let finish before the next click and the close, which would abort it:
+                // a fetch aborted in flight keeps its HTTP connection from the later tests.
+                Action finished = () => ((Thread)TestPaths.GetField(gadget, "_LoadFeedThread")).Join(10000);
                 EventInfo refreshed = cache.GetType().GetEvent("Refresh");
                 Delegate failing = Delegate.CreateDelegate(refreshed.EventHandlerType, typeof(NewsWebCacheTests).GetMethod("FailFetch", BindingFlags.Static | BindingFlags.NonPublic));
                 refreshed.AddEventHandler(cache, failing);
                 Control refresh = FrameOf(news).Controls.Find("DoRefresh", true)[0];
                 MethodInfo click = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                int fetched = _Server.RequestCount;
                 Assert.IsType<WebException>(Assert.Throws<TargetInvocationException>(() => click.Invoke(refresh, new object[] { EventArgs.Empty })).InnerException);
-                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 2, 10000));
+                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount > fetched, 10000));
+                finished();
 
                 refreshed.RemoveEventHandler(cache, failing);
+                fetched = _Server.RequestCount;
                 click.Invoke(refresh, new object[] { EventArgs.Empty });
-                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount == 3, 10000));
+                Assert.True(TestPaths.WaitFor(() => _Server.RequestCount > fetched, 10000));
+                finished();
             }
         }
 
