@@ -16,6 +16,7 @@ using Org.BouncyCastle.X509;
 using SBCustomCertStorage;
 using SBWinCertStorage;
 using SBX509;
+using SyroLin.Certificates;
 
 namespace SyroLin
 {
@@ -95,7 +96,7 @@ namespace SyroLin
             Storage.SystemStores.Add("MY");
 
             TElCertificateLookup Lookup = new TElCertificateLookup();
-            Lookup.Criteria = 1024;
+            Lookup.Criteria = (int)LookupCriteria.SerialNumber;
             Lookup.SerialNumber = Utils.Hex2Bytes(serialNumber);
 
             int Pos = Storage.FindFirst(Lookup);

@@ -81,7 +81,7 @@ namespace SyroLin.Certificates
                 Storage.SystemStores.EndUpdate();
             }
 
-            Lookup.Criteria = 1024;
+            Lookup.Criteria = (int)LookupCriteria.SerialNumber;
             // The hex text is read two characters at a time, so "0A1B" becomes {0x0A, 0x1B}.
             Lookup.SerialNumber = Utils.Hex2Bytes(serialNumber);
 
