@@ -12,32 +12,32 @@ namespace SyroLin
         {
             // Two hex digits make one byte, so an odd trailing character is ignored: "ABC" gives
             // {0xAB}.
-            int TamArray = hex.Length/2;
-            byte[] Ret = new System.Byte[TamArray];
-            for (int i = 0; (i < TamArray); i++)
+            int length = hex.Length/2;
+            byte[] bytes = new System.Byte[length];
+            for (int i = 0; (i < length); i++)
             {
-                Ret[i] = System.Convert.ToByte(hex.Substring((int)(i * 2), 2), 16);
+                bytes[i] = System.Convert.ToByte(hex.Substring(i * 2, 2), 16);
             }
-            return Ret;
+            return bytes;
         }
 
-        public static string Bytes2Hex(byte[] p)
+        public static string Bytes2Hex(byte[] bytes)
         {
-            char[] c = new char[p.Length * 2];
+            char[] chars = new char[bytes.Length * 2];
 
-            byte b;
-            for (int y = 0, x = 0; y < p.Length; ++y, ++x)
+            byte nibble;
+            for (int y = 0, x = 0; y < bytes.Length; ++y, ++x)
             {
-                b = ((byte)(p[y] >> 4));
+                nibble = ((byte)(bytes[y] >> 4));
                 // 0x37 plus a nibble from 10 to 15 gives 'A' to 'F', and 0x30 plus 0 to 9 gives
                 // '0' to '9'. So 0xAF becomes "AF", in uppercase and always two characters per
                 // byte.
-                c[x] = (char)(b > 9 ? b + 0x37 : b + 0x30);
-                b = ((byte)(p[y] & 0xF));
-                c[++x] = (char)(b > 9 ? b + 0x37 : b + 0x30);
+                chars[x] = (char)(nibble > 9 ? nibble + 0x37 : nibble + 0x30);
+                nibble = ((byte)(bytes[y] & 0xF));
+                chars[++x] = (char)(nibble > 9 ? nibble + 0x37 : nibble + 0x30);
             }
 
-            return new string(c);
+            return new string(chars);
         }
     }
 }
