@@ -112,8 +112,8 @@ namespace SyroLin.Certificates
             List.ImportCertificate+= new EventHandler(
                 (object sender, EventArgs e) =>
                 {
-                    using (ImportCertificate cert = new ImportCertificate())
-                    if (cert.ShowDialog() == DialogResult.OK)
+                    using (ImportCertificate dialog = new ImportCertificate())
+                    if (dialog.ShowDialog() == DialogResult.OK)
                     {
                         IList<TElX509Certificate> certs = _StoreManager.GetCertificatesByKeyUsage(CertificateStoreManager.CertificateStores.LocalMachine, keyUsage);
                         List.Certificates.Clear();
@@ -142,10 +142,10 @@ namespace SyroLin.Certificates
         /// </summary>
         public string ImportCertificate()
         {
-            using (ImportCertificate cert = new ImportCertificate())
-            if (cert.ShowDialog() == DialogResult.OK && cert.Certificate != null)
+            using (ImportCertificate dialog = new ImportCertificate())
+            if (dialog.ShowDialog() == DialogResult.OK && dialog.Certificate != null)
             {
-                return Utils.Bytes2Hex(cert.Certificate.SerialNumber);
+                return Utils.Bytes2Hex(dialog.Certificate.SerialNumber);
             }
             else
             {
@@ -166,13 +166,13 @@ namespace SyroLin.Certificates
         private void List_Shown(object sender, EventArgs e)
         {
             CertificateList list = (CertificateList)sender;
-            TElWinCertStorage user = new TElWinCertStorage();
-            user.AccessType = TSBStorageAccessType.atLocalMachine;
-            user.SystemStores.Add("MY");
-            for (int i = 0; i < user.Count; )
+            TElWinCertStorage storage = new TElWinCertStorage();
+            storage.AccessType = TSBStorageAccessType.atLocalMachine;
+            storage.SystemStores.Add("MY");
+            for (int i = 0; i < storage.Count; )
             {
                 TElX509Certificate cert = new TElX509Certificate();
-                user.get_Certificates(i++).Clone(cert, false);
+                storage.get_Certificates(i++).Clone(cert, false);
                 list.Certificates.Add(cert);
             }
         }
