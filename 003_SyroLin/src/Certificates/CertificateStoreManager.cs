@@ -183,8 +183,7 @@ namespace SyroLin.Certificates
         /// </summary>
         public IList<TElX509Certificate> GetCertificatesByKeyUsage(CertificateStores store, KeyUsage keyUsage)
         {
-            TElCertificateLookup lookup = null;            
-            lookup = new TElCertificateLookup(); 
+            TElCertificateLookup lookup = new TElCertificateLookup();
             lookup.Criteria = (int)LookupCriteria.KeyUsage;
             lookup.KeyUsage = (int)keyUsage;
             lookup.KeyUsageLookupOptions = 0;
