@@ -110,20 +110,20 @@ namespace SyroLin.Certificates
         /// </summary>
         private static string GetCertDisplayName(TElX509Certificate Cert)
         {
-            string S = null;
+            string name = null;
             try
             {
-                S = Cert.SubjectName.CommonName;
-                if (S == "")
+                name = Cert.SubjectName.CommonName;
+                if (name == "")
                 {
-                    S = Cert.SubjectName.Organization;
+                    name = Cert.SubjectName.Organization;
                 }
             }
             catch
             {
-                S = "";
+                name = "";
             }
-            return S;
+            return name;
         }
 
         private void BuildInterface()
