@@ -450,14 +450,14 @@ namespace SyroLin.Certificates
                     ofsTBL = AddSt(ofsTBL, GetNameConstraint(Ext.get_PermittedSubtrees(i), ""), "\r\n");
                 }
             }
-            result = (String)ofsTBL;
+            result = ofsTBL;
             return result;
         }
         public static string GetIssuerAlternativeNameValue(TElAlternativeNameExtension Ext)
         {
             // Issuer and subject alternative names are formatted the same way, through
             // GetGeneralNames over the extension's Content.
-            return ExtensionEncoder.GetGeneralNames(((SBX509Ext.TElAlternativeNameExtension)Ext).Content, "");
+            return ExtensionEncoder.GetGeneralNames(Ext.Content, "");
         }
         public static string GetNetscapeCertType(TElNetscapeCertTypeExtension Ext)
         {
@@ -528,7 +528,7 @@ namespace SyroLin.Certificates
         public static string GetSubjectAltNameValue(TElAlternativeNameExtension Ext)
         {
             string result = null;
-            result = ExtensionEncoder.GetGeneralNames(((SBX509Ext.TElAlternativeNameExtension)Ext).Content, "");
+            result = ExtensionEncoder.GetGeneralNames(Ext.Content, "");
             return result;
         }
     }
