@@ -48,16 +48,16 @@ namespace SyroLin.Certificates
         /// Each byte is written in lowercase hex without zero padding and followed by a space. So
         /// {0x0A, 0x1F} becomes "a 1f ", and null becomes "".
         /// </summary>
-        public static string BuildHexString(byte[] St)
+        public static string BuildHexString(byte[] bytes)
         {
-            if ((St == null))
+            if ((bytes == null))
             {
                 return "";
             }
             string result = "";
-            for (int i = 0; i <= (St.Length - 1); i++)
+            for (int i = 0; i <= (bytes.Length - 1); i++)
             {
-                result = result + St[i].ToString("x") + " ";
+                result = result + bytes[i].ToString("x") + " ";
             }
             return result;
         }
@@ -189,29 +189,29 @@ namespace SyroLin.Certificates
             }
             return result;
         }
-        public static string GetNameConstraint(TElNameConstraint C, string StartTag)
+        public static string GetNameConstraint(TElNameConstraint constraint, string StartTag)
         {
             System.Collections.Hashtable Hash = new System.Collections.Hashtable();
             // The general-name text ends in "\r\n". AddSt's collapse therefore keeps Minimum and
             // Maximum on the next lines with no blank line between them.
-            string result = GetGeneralName(ref Hash, C.Base, StartTag);
-            result = AddSt(result, "Minimum=" + C.Minimum.ToString(), "\r\n");
-            result = AddSt(result, "Maximum=" + C.Maximum.ToString(), "\r\n");
+            string result = GetGeneralName(ref Hash, constraint.Base, StartTag);
+            result = AddSt(result, "Minimum=" + constraint.Minimum.ToString(), "\r\n");
+            result = AddSt(result, "Maximum=" + constraint.Maximum.ToString(), "\r\n");
 
             return result;
         }
         public static string GetAuthorityInformationAccess(TElAuthorityInformationAccessExtension Ext)
         {
             string result = "";
-            string SMeth = "";
+            string methods = "";
             System.Collections.Hashtable Hash = new Hashtable();
 
             for (int i = 0; i <= (Ext.Count - 1); i++)
             {
                 GetGeneralName(ref Hash, Ext.get_AccessDescriptions(i).AccessLocation, "Access Location.");
-                SMeth = AddSt(SMeth, SBUtils.__Global.OIDToStr(Ext.get_AccessDescriptions(i).AccessMethod), ", ");
+                methods = AddSt(methods, SBUtils.__Global.OIDToStr(Ext.get_AccessDescriptions(i).AccessMethod), ", ");
             }
-            result = AddSt(GetHashTableText(ref Hash), "Access Method=" + SMeth, "\r\n");
+            result = AddSt(GetHashTableText(ref Hash), "Access Method=" + methods, "\r\n");
             return result;
         }
         /// <summary>
@@ -285,69 +285,69 @@ namespace SyroLin.Certificates
         {
             string result = null;
             string Reason = null;
-            string DPoint = "";
+            string points = "";
             for (int i = 0; i <= (Ext.Count - 1); i++)
             {
-                TElDistributionPoint DP = Ext.get_DistributionPoints(i);
+                TElDistributionPoint point = Ext.get_DistributionPoints(i);
                 // The separator is empty because each general-name text already ends with "\r\n".
-                DPoint = AddSt(DPoint, GetGeneralNames(DP.CRLIssuer, "CRL Issuer."), "");
-                DPoint = AddSt(DPoint, GetGeneralNames(DP.Name, "Name."), "");
+                points = AddSt(points, GetGeneralNames(point.CRLIssuer, "CRL Issuer."), "");
+                points = AddSt(points, GetGeneralNames(point.Name, "Name."), "");
                 // Reasons are reset for each distribution point, so labels from one point never
                 // carry over to the next.
                 Reason = "";
                 // A label is added when the point's ReasonFlags contain the matching value. The
                 // labels always come out in the fixed order of these checks, whatever order the
                 // flags are stored in.
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)1))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)1))
                 {
                     Reason = AddSt(Reason, "Unspecified", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)2))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)2))
                 {
                     Reason = AddSt(Reason, "Key Compromise", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)4))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)4))
                 {
                     Reason = AddSt(Reason, "CA Compromise", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)8))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)8))
                 {
                     Reason = AddSt(Reason, "Affiliation Changed", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)16))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)16))
                 {
                     Reason = AddSt(Reason, "Superseded", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)32))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)32))
                 {
                     Reason = AddSt(Reason, "Cessation Of Operation", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)64))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)64))
                 {
                     Reason = AddSt(Reason, "Certificate Hold", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)128))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)128))
                 {
                     Reason = AddSt(Reason, "Obsolete1", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)256))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)256))
                 {
                     Reason = AddSt(Reason, "Remove From CRL", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)512))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)512))
                 {
                     Reason = AddSt(Reason, "Privilege Withdrawn", ", ");
                 }
-                if (new System.Collections.ArrayList(DP.ReasonFlags).Contains((short)1024))
+                if (new System.Collections.ArrayList(point.ReasonFlags).Contains((short)1024))
                 {
                     Reason = AddSt(Reason, "AA Compromise", ", ");
                 }
                 if ((Reason != ""))
                 {
-                    DPoint = AddSt(DPoint, "Reason=" + Reason, "\r\n");
+                    points = AddSt(points, "Reason=" + Reason, "\r\n");
                 }
             }
-            result = DPoint;
+            result = points;
             return result;
         }
         public static string GetExtendedKeyUsageValue(TElExtendedKeyUsageExtension Ext)
@@ -431,26 +431,26 @@ namespace SyroLin.Certificates
         public static string GetNameConstraints(TElNameConstraintsExtension Ext)
         {
             string result = null;
-            string ofsTBL = "";
+            string constraints = "";
             // Each group gets a header line, then one block per subtree. Groups with a count of 0
             // are left out completely.
             if ((Ext.ExcludedCount > 0))
             {
-                ofsTBL = AddSt(ofsTBL, "Excluded : ", "\r\n");
+                constraints = AddSt(constraints, "Excluded : ", "\r\n");
                 for (int i = 0; i <= (Ext.ExcludedCount - 1); i++)
                 {
-                    ofsTBL = AddSt(ofsTBL, GetNameConstraint(Ext.get_ExcludedSubtrees(i), ""), "\r\n");
+                    constraints = AddSt(constraints, GetNameConstraint(Ext.get_ExcludedSubtrees(i), ""), "\r\n");
                 }
             }
             if ((Ext.PermittedCount > 0))
             {
-                ofsTBL = AddSt(ofsTBL, "Permitted : ", "\r\n");
+                constraints = AddSt(constraints, "Permitted : ", "\r\n");
                 for (int i = 0; i <= (Ext.PermittedCount - 1); i++)
                 {
-                    ofsTBL = AddSt(ofsTBL, GetNameConstraint(Ext.get_PermittedSubtrees(i), ""), "\r\n");
+                    constraints = AddSt(constraints, GetNameConstraint(Ext.get_PermittedSubtrees(i), ""), "\r\n");
                 }
             }
-            result = ofsTBL;
+            result = constraints;
             return result;
         }
         public static string GetIssuerAlternativeNameValue(TElAlternativeNameExtension Ext)
@@ -461,35 +461,35 @@ namespace SyroLin.Certificates
         }
         public static string GetNetscapeCertType(TElNetscapeCertTypeExtension Ext)
         {
-            int T = Ext.CertType;
+            int certType = Ext.CertType;
             string result = "";
             // Each bit adds one label. For example, CertType 3 gives "SSL Client, SSL Server", and
             // 0 gives "".
-            if (((T & 1)) != 0)
+            if (((certType & 1)) != 0)
             {
                 result = AddSt(result, "SSL Client", ", ");
             }
-            if (((T & 2)) != 0)
+            if (((certType & 2)) != 0)
             {
                 result = AddSt(result, "SSL Server", ", ");
             }
-            if (((T & 4)) != 0)
+            if (((certType & 4)) != 0)
             {
                 result = AddSt(result, "S/MIME", ", ");
             }
-            if (((T & 8)) != 0)
+            if (((certType & 8)) != 0)
             {
                 result = AddSt(result, "Object Signing", ", ");
             }
-            if (((T & 16)) != 0)
+            if (((certType & 16)) != 0)
             {
                 result = AddSt(result, "SSL CA", ", ");
             }
-            if (((T & 32)) != 0)
+            if (((certType & 32)) != 0)
             {
                 result = AddSt(result, "S/MIME CA", ", ");
             }
-            if (((T & 64)) != 0)
+            if (((certType & 64)) != 0)
             {
                 result = AddSt(result, "Object Signing CA", ", ");
             }
