@@ -68,9 +68,8 @@ namespace SyroLin.Certificates
         /// </summary>
         public static string GetRDNValue(TElRelativeDistinguishedName Value)
         {
-            string result = null;
+            string result = "";
             int i = 0;
-            result = "";
             for (i = 0; i <= (Value.Count - 1); i++)
             {
                 result = AddSt(result, (SBUtils.__Global.OIDToStr(Value.get_OIDs(i)) + '=' + BuildHexString(Value.get_Values(i))), ", ");
@@ -182,7 +181,6 @@ namespace SyroLin.Certificates
             System.Collections.Hashtable Hash = new Hashtable();
             string result = "";
             int i = 0;
-            i = 0;
             for (i = 0; i <= (Names.Count - 1); i++)
             {
                 result = GetGeneralName(ref Hash, Names.get_Names(i), StartTag);
@@ -220,8 +218,7 @@ namespace SyroLin.Certificates
         /// </summary>
         public static string GetAuthorityKeyIdentifierValue(TElAuthorityKeyIdentifierExtension Ext)
         {
-            string result = null;
-            result = "";
+            string result = "";
             if ((Ext.AuthorityCertSerial != null))
             {
                 result = AddSt(result, "Authority Cert Serial=" + BuildHexString(Ext.AuthorityCertSerial), "\r\n");
@@ -352,9 +349,7 @@ namespace SyroLin.Certificates
         }
         public static string GetExtendedKeyUsageValue(TElExtendedKeyUsageExtension Ext)
         {
-            string result = null;
-
-            result = "";
+            string result = "";
             if ((Ext.ServerAuthentication))
             {
                 result = AddSt(result, "Server authentication", ", ");
@@ -386,8 +381,7 @@ namespace SyroLin.Certificates
         }
         public static string GetKeyUsageValue(TElKeyUsageExtension Ext)
         {
-            string result = null;
-            result = "";
+            string result = "";
             // The flags are tested in a fixed order and joined with ", ". A key usage with no
             // flags set gives "".
             if ((Ext.DigitalSignature))
@@ -527,8 +521,7 @@ namespace SyroLin.Certificates
         }
         public static string GetSubjectAltNameValue(TElAlternativeNameExtension Ext)
         {
-            string result = null;
-            result = ExtensionEncoder.GetGeneralNames(Ext.Content, "");
+            string result = ExtensionEncoder.GetGeneralNames(Ext.Content, "");
             return result;
         }
     }
