@@ -40,7 +40,7 @@ namespace Sage.DigitalArchive.Data
         int IDocStoreDataAdapter.ID()
         {
             // Always returns the constant 1 without touching the database.
-            return 1;
+            return (int)DocStoreDataLayerID.Access;
         }
 
         bool IDocStoreDataAdapter.Create()

@@ -44,7 +44,7 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         int IDocStoreDataAdapter.ID()
         {
-            return 2;
+            return (int)DocStoreDataLayerID.SQLServer;
         }
 
 
