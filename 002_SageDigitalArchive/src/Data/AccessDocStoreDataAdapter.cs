@@ -224,13 +224,13 @@ namespace Sage.DigitalArchive.Data
 
             // Guid.Empty here means either no match or a failed lookup, and both end the call with
             // false.
-            Guid _containerGUID = FindContainerGUID(store, containerCorrelationID);
-            if (_containerGUID == Guid.Empty)
+            Guid containerGUID = FindContainerGUID(store, containerCorrelationID);
+            if (containerGUID == Guid.Empty)
                 return false;
 
             // Renames every item in that container whose CorrelationID equals itemCorrelationID;
             // no log rows are written for the rename.
-            return UpdateItemCorrelationID(_containerGUID, itemCorrelationID, itemNewCorrelationID);
+            return UpdateItemCorrelationID(containerGUID, itemCorrelationID, itemNewCorrelationID);
         }
 
         bool IDocStoreDataAdapter.RemoveContainer(DocStore store, string containerCorrelationID)
@@ -238,13 +238,13 @@ namespace Sage.DigitalArchive.Data
             if (store.IsNew)
                 return false;
 
-            Guid _containerGUID = FindContainerGUID(store, containerCorrelationID);
-            if (_containerGUID == Guid.Empty)
+            Guid containerGUID = FindContainerGUID(store, containerCorrelationID);
+            if (containerGUID == Guid.Empty)
                 return false;
 
             // Deletes by the resolved GUID through the Guid overload, the same statement the
             // container-object overload reaches.
-            return RemoveContainer(_containerGUID);
+            return RemoveContainer(containerGUID);
         }
 
         bool IDocStoreDataAdapter.RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID)
@@ -273,7 +273,7 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private Guid FindStoreGUID(string storeCorrelationID)
         {
-            Guid _storeGUID = Guid.Empty;
+            Guid storeGUID = Guid.Empty;
             OleDbConnection cnn = new OleDbConnection(_cnnString);
             OleDbCommand sel = cnn.CreateCommand();
             sel.CommandType = CommandType.Text;
@@ -292,9 +292,9 @@ namespace Sage.DigitalArchive.Data
                 // ExecuteScalar returns null when no row matches, and that case maps to
                 // Guid.Empty, the not-found value every caller tests against.
                 if (result == null)
-                    _storeGUID = Guid.Empty;
+                    storeGUID = Guid.Empty;
                 else
-                    _storeGUID = new Guid(Convert.ToString(result));
+                    storeGUID = new Guid(Convert.ToString(result));
             }
             catch (OleDbException e)
             {
@@ -309,7 +309,7 @@ namespace Sage.DigitalArchive.Data
                 cnn.Dispose();
                 sel.Dispose();
             }
-            return _storeGUID;
+            return storeGUID;
         }
 
         /// <summary>
@@ -319,11 +319,11 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private bool FindStore(DocStore store)
         {
-            Guid _storeGUID = FindStoreGUID(store.CorrelationID);
+            Guid storeGUID = FindStoreGUID(store.CorrelationID);
 
-            if (_storeGUID != Guid.Empty)
+            if (storeGUID != Guid.Empty)
             {
-                store.GUID = _storeGUID;
+                store.GUID = storeGUID;
                 store.IsNew = false;
                 // A failed reload makes this return false, so CreateStore falls through to
                 // UpdateStore, which then updates the stored row that has this GUID.
@@ -342,7 +342,7 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private Guid FindContainerGUID(DocStore store, string containerCorrelationID)
         {
-            Guid _containerGUID = Guid.Empty;
+            Guid containerGUID = Guid.Empty;
             OleDbConnection cnn = new OleDbConnection(_cnnString);
             OleDbCommand sel = cnn.CreateCommand();
             sel.CommandType = CommandType.Text;
@@ -356,9 +356,9 @@ namespace Sage.DigitalArchive.Data
                 cnn.Open();
                 object result = sel.ExecuteScalar();
                 if (result == null)
-                    _containerGUID = Guid.Empty;
+                    containerGUID = Guid.Empty;
                 else
-                    _containerGUID = new Guid(Convert.ToString(result));
+                    containerGUID = new Guid(Convert.ToString(result));
             }
             catch (OleDbException e)
             {
@@ -371,7 +371,7 @@ namespace Sage.DigitalArchive.Data
                 cnn.Dispose();
                 sel.Dispose();
             }
-            return _containerGUID;
+            return containerGUID;
         }
 
         /// <summary>
@@ -382,11 +382,11 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private bool FindContainer(DocStoreContainer container)
         {
-            Guid _containerGUID = FindContainerGUID(container.Store, container.CorrelationID);
+            Guid containerGUID = FindContainerGUID(container.Store, container.CorrelationID);
 
-            if (_containerGUID != Guid.Empty)
+            if (containerGUID != Guid.Empty)
             {
-                container.GUID = _containerGUID;
+                container.GUID = containerGUID;
                 container.IsNew = false;
                 return FillStoreContainers(container.Containers, container.CorrelationID);
             }
@@ -402,7 +402,7 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private int GetVersion()
         {
-            int _versionNo = 1;
+            int version = 1;
             OleDbConnection cnn = new OleDbConnection(_cnnString);
             OleDbCommand sel = cnn.CreateCommand();
             sel.CommandType = CommandType.Text;
@@ -411,12 +411,12 @@ namespace Sage.DigitalArchive.Data
             try
             {
                 cnn.Open();
-                _versionNo = Convert.ToInt32(sel.ExecuteScalar());
+                version = Convert.ToInt32(sel.ExecuteScalar());
             }
             catch (Exception e)
             {
                 Console.WriteLine(this.ToString() + ":" + e.Message);                    
-                return _versionNo;  // return default anyway
+                return version;  // return default anyway
             }
             finally
             {
@@ -425,7 +425,7 @@ namespace Sage.DigitalArchive.Data
                 sel.Dispose();
             }
 
-            return _versionNo;
+            return version;
         }
 
         /// <summary>
@@ -1081,15 +1081,15 @@ namespace Sage.DigitalArchive.Data
         {
             bool found = false;
 
-            Guid _containerGUID = FindContainerGUID(store, containerCorrelationID);
+            Guid containerGUID = FindContainerGUID(store, containerCorrelationID);
 
-            if (_containerGUID != Guid.Empty)
+            if (containerGUID != Guid.Empty)
             {
                 OleDbConnection cnn = new OleDbConnection(_cnnString);
                 OleDbCommand sel = cnn.CreateCommand();
                 sel.CommandType = CommandType.Text;
                 sel.CommandText = "SELECT [GUID] From [CDOC_DocStoreItems] Where ContainerGUID = @ContainerGUID And CorrelationID = @CorrelationID";
-                sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = _containerGUID.ToString();
+                sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = containerGUID.ToString();
                 sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorretationID;
 
                 try
@@ -1118,7 +1118,7 @@ namespace Sage.DigitalArchive.Data
                     sel = cnn.CreateCommand();
                     sel.CommandType = CommandType.Text;
                     sel.CommandText = "Delete * From [CDOC_DocStoreItems] Where ContainerGUID = @ContainerGUID And CorrelationID = @CorrelationID";
-                    sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = _containerGUID.ToString();
+                    sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = containerGUID.ToString();
                     sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorretationID;
                     // Deletes every row in the container with that CorrelationID in one statement,
                     // so items are removed even when their logging step was skipped.
@@ -1679,15 +1679,15 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private bool CopyStoreItems(DocStore store, string toDataSource, string containerCorrelationID, string itemCorrelationID)
         {
-            Guid _containerGUID = FindContainerGUID(store, containerCorrelationID);
-            if (_containerGUID == Guid.Empty)
+            Guid containerGUID = FindContainerGUID(store, containerCorrelationID);
+            if (containerGUID == Guid.Empty)
                 return false;
 
             AccessDocStoreDataAdapter target = new AccessDocStoreDataAdapter(toDataSource);
             try
             {
                 store.Open(containerCorrelationID);
-                DocStoreContainer container = store.Containers.FindByGUID(_containerGUID);
+                DocStoreContainer container = store.Containers.FindByGUID(containerGUID);
                 DocStoreItems items = container.Items;
                 if (!string.IsNullOrEmpty(itemCorrelationID))
                     items = items.FindByCorrelationID(itemCorrelationID);
