@@ -247,11 +247,11 @@ namespace Sage.DigitalArchive.Data
             return RemoveContainer(containerGUID);
         }
 
-        bool IDocStoreDataAdapter.RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID)
+        bool IDocStoreDataAdapter.RemoveItems(DocStore store, string containerCorrelationID, string itemCorrelationID)
         {
             // No IsNew check here; RemoveItems itself returns false when the container cannot be
             // resolved.
-            return RemoveItems(store, containerCorrelationID, itemCorretationID);
+            return RemoveItems(store, containerCorrelationID, itemCorrelationID);
         }
 
         bool IDocStoreDataAdapter.CopyStoreItems(DocStore store, string toDataSource, string containerCorrelationID, string itemCorrelationID)
@@ -1077,7 +1077,7 @@ namespace Sage.DigitalArchive.Data
         /// all with one statement on the same connection. Returns false when the container is not
         /// found or an OleDbException occurs, and true otherwise, also when no item matched.
         /// </summary>
-        private bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID)
+        private bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorrelationID)
         {
             bool found = false;
 
@@ -1090,7 +1090,7 @@ namespace Sage.DigitalArchive.Data
                 sel.CommandType = CommandType.Text;
                 sel.CommandText = "SELECT [GUID] From [CDOC_DocStoreItems] Where ContainerGUID = @ContainerGUID And CorrelationID = @CorrelationID";
                 sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = containerGUID.ToString();
-                sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorretationID;
+                sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorrelationID;
 
                 try
                 {
@@ -1102,7 +1102,7 @@ namespace Sage.DigitalArchive.Data
                             // The item is rebuilt with the requested CorrelationID and an empty
                             // description; FillStoreItem does not set the description, so these
                             // Delete log rows carry an empty CorrelationDescription.
-                            DocStoreItem item = new DocStoreItem(new Guid(Reader.GetString(Reader.GetOrdinal("GUID"))), itemCorretationID, string.Empty);
+                            DocStoreItem item = new DocStoreItem(new Guid(Reader.GetString(Reader.GetOrdinal("GUID"))), itemCorrelationID, string.Empty);
                             // Only items whose metadata loaded are logged. LogItem runs while this
                             // reader and its connection are still open, on a connection of its
                             // own.
@@ -1119,7 +1119,7 @@ namespace Sage.DigitalArchive.Data
                     sel.CommandType = CommandType.Text;
                     sel.CommandText = "Delete * From [CDOC_DocStoreItems] Where ContainerGUID = @ContainerGUID And CorrelationID = @CorrelationID";
                     sel.Parameters.Add("@ContainerGUID", OleDbType.WChar).Value = containerGUID.ToString();
-                    sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorretationID;
+                    sel.Parameters.Add("@CorrelationID", OleDbType.WChar).Value = itemCorrelationID;
                     // Deletes every row in the container with that CorrelationID in one statement,
                     // so items are removed even when their logging step was skipped.
                     sel.ExecuteNonQuery();

@@ -65,7 +65,7 @@ namespace Sage.DigitalArchive.Data
 		bool Remove(DocStoreContainer container);
 		bool Remove(DocStoreItem item);
 		bool RemoveContainer(DocStore store, string containerCorrelationID);
-		bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID);
+		bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorrelationID);
 
 		#endregion
 

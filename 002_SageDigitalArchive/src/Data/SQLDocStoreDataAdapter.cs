@@ -278,11 +278,11 @@ namespace Sage.DigitalArchive.Data
             return false;
         }
 
-        bool IDocStoreDataAdapter.RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID)
+        bool IDocStoreDataAdapter.RemoveItems(DocStore store, string containerCorrelationID, string itemCorrelationID)
         {
             // No IsNew check is made here. The container lookup happens inside the private
             // RemoveItems.
-            return this.RemoveItems(store, containerCorrelationID, itemCorretationID);
+            return this.RemoveItems(store, containerCorrelationID, itemCorrelationID);
         }
 
         bool IDocStoreDataAdapter.CopyStoreItems(DocStore store, string toDataSource, string containerCorrelationID, string itemCorrelationID)
@@ -950,7 +950,7 @@ namespace Sage.DigitalArchive.Data
 
         // This method removes items and its content
 
-        private bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorretationID)
+        private bool RemoveItems(DocStore store, string containerCorrelationID, string itemCorrelationID)
         {
             // Stays false when the container is not found. Otherwise it reflects the delete's row
             // count.
@@ -975,7 +975,7 @@ namespace Sage.DigitalArchive.Data
                 command.Parameters[1].Value = containerGUID.ToString();
                 // The item correlation ID is sent as given. A null leaves the parameter without a
                 // value rather than sending SQL NULL.
-                command.Parameters[2].Value = itemCorretationID;
+                command.Parameters[2].Value = itemCorrelationID;
                 try
                 {
                     sqlConnection.Open();
