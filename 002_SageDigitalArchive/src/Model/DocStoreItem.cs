@@ -286,7 +286,7 @@ namespace Sage.DigitalArchive.Model
             catch (Exception ex)
             {
                 Console.WriteLine(this.ToString() + ":" + ex.Message);
-                this.SetContentData((byte[])null);
+                this.SetContentData(null);
                 
                 return false;
             }

@@ -335,7 +335,7 @@ namespace Sage.DigitalArchive.Presenter
     /// </summary>
     internal static void Translate(IDocStoreTranslator translator, DataGridViewColumn item)
     {
-      String translation = item.HeaderText as string;
+      String translation = item.HeaderText;
       String tooltipTranslation = item.ToolTipText;
 
       // A null header skips the translator, whose StartsWith would throw, and null is written
@@ -355,7 +355,7 @@ namespace Sage.DigitalArchive.Presenter
     /// </summary>
     internal static void Translate(IDocStoreTranslator translator, DataGridViewLinkColumn item)
     {
-      String translation = item.Text as string;
+      String translation = item.Text;
       String tooltipTranslation = String.Empty;
 
       if (translation != null)
