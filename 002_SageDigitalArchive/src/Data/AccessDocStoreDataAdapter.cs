@@ -1631,9 +1631,8 @@ namespace Sage.DigitalArchive.Data
         /// </summary>
         private bool Create()
         {
-            bool bRet = true;
             GetVersion();
-            return bRet;
+            return true;
         }
         /// <summary>
         /// Adopts a stored store with the same CorrelationID, taking its GUID and reloading it;

@@ -41,14 +41,12 @@ namespace Sage.DigitalArchive.Model
         {
             // BindingList's default constructor wraps a List, so the cast gives access to
             // List.Find; returns null when nothing matches.
-            DocStoreContainer match = ((List<DocStoreContainer>)this.Items).Find(c => c.GUID.Equals(guid));
-            return match;
+            return ((List<DocStoreContainer>)this.Items).Find(c => c.GUID.Equals(guid));
         }
 
         public DocStoreContainer FindByCorrelationID(string correlationID)
         {
-            DocStoreContainer match = ((List<DocStoreContainer>)this.Items).Find(c => c.CorrelationID.Equals(correlationID, StringComparison.OrdinalIgnoreCase));
-            return match;
+            return ((List<DocStoreContainer>)this.Items).Find(c => c.CorrelationID.Equals(correlationID, StringComparison.OrdinalIgnoreCase));
         }        
 
         /// <summary>

@@ -158,9 +158,7 @@ namespace Sage.DigitalArchive.Model
 		{
 			// The cast holds because every base list is a List<DocStoreItem>, either the one
 			// passed in or BindingList's default. Find returns null when nothing matches.
-			DocStoreItem item = ((List<DocStoreItem>)this.Items).Find(i => i.GUID.Equals(guid));
-
-			return item;
+			return ((List<DocStoreItem>)this.Items).Find(i => i.GUID.Equals(guid));
 		}
 
 		/// <summary>
@@ -170,9 +168,7 @@ namespace Sage.DigitalArchive.Model
 		/// <returns></returns>
 		public DocStoreItem FindBySource(string source)
 		{
-			DocStoreItem item = ((List<DocStoreItem>)this.Items).Find(i => i.DocSource.Equals(source, StringComparison.InvariantCultureIgnoreCase));
-
-			return item;
+			return ((List<DocStoreItem>)this.Items).Find(i => i.DocSource.Equals(source, StringComparison.InvariantCultureIgnoreCase));
 		}
 
 		/// <summary>
@@ -182,9 +178,7 @@ namespace Sage.DigitalArchive.Model
 		/// <returns></returns>
 		public DocStoreItem FindByName(string name)
 		{
-			DocStoreItem item = ((List<DocStoreItem>)this.Items).Find(i => i.DocName.Equals(name, StringComparison.InvariantCultureIgnoreCase));
-
-			return item;
+			return ((List<DocStoreItem>)this.Items).Find(i => i.DocName.Equals(name, StringComparison.InvariantCultureIgnoreCase));
 		}
 		
 		/// <summary>

@@ -137,9 +137,7 @@ namespace Sage.DigitalArchive.Model
                 xsSerializer.Serialize(xmlTextWriter, this);
             }
 
-            String result = System.Text.Encoding.UTF8.GetString(memStream.ToArray());
-
-            return result;
+            return System.Text.Encoding.UTF8.GetString(memStream.ToArray());
         }
 
         /// <summary>
