@@ -39,7 +39,7 @@ namespace Sage.DigitalArchive.Data
 
         int IDocStoreDataAdapter.ID()
         {
-            // Always returns the constant 1 without touching the database.
+            // Always returns the Access layer's ID without touching the database.
             return (int)DocStoreDataLayerID.Access;
         }
 
