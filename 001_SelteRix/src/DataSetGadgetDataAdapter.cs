@@ -223,15 +223,15 @@ namespace SelteRix
                 }
 
                 // Carrega os dados de XML em um DataSet
-                DataSet _CachedXml = new DataSet();
+                DataSet dataSet = new DataSet();
                 // When the stream came from ReloadDataFromTheSource it contains the schema as
                 // well, so column types are restored along with the rows.
-                _CachedXml.ReadXml(cachedData);
+                dataSet.ReadXml(cachedData);
 
                 DataSetDataArgs eventArgs = new DataSetDataArgs();
 
                 // Recupera os dados e a referência a este Data Set
-                eventArgs.DataSet = _CachedXml;
+                eventArgs.DataSet = dataSet;
                 eventArgs.RecipientPanel = _Panel;
                 // Holds the first failure when this call is the retry in LoadDataInBackground.
                 // Otherwise it is null, because that method clears it before the first attempt.
@@ -262,13 +262,13 @@ namespace SelteRix
         private Stream ReloadDataFromTheSource()
         {
             // Obtém os dados da fonte
-            DataSet _CachedXml = this.ReloadData();
+            DataSet dataSet = this.ReloadData();
 
             // Escreve eles em XML
             Stream cachedData = new MemoryStream();
             // WriteSchema stores the table structure with the rows, so ReadXml in TryLoadData can
             // rebuild the same column types from a cached copy.
-            _CachedXml.WriteXml(cachedData, XmlWriteMode.WriteSchema);
+            dataSet.WriteXml(cachedData, XmlWriteMode.WriteSchema);
 
             // Volta o Stream para a posição inicial
             cachedData.Seek(0, SeekOrigin.Begin);
@@ -286,10 +286,10 @@ namespace SelteRix
         private Stream ReloadDataFromCOMProxy()
         {
             // Protege a reconstituição do cache por vários eventos simultâneos, tanto de atualização quanto paseio
-            Semaphor _Semaphor = (Semaphor)_Shell.Services["Semaphor"];
+            Semaphor semaphor = (Semaphor)_Shell.Services["Semaphor"];
             // Locking the shared Semaphor service object serializes this with ReloadData for every
             // adapter of the same shell, so only one source load runs at a time.
-            lock (_Semaphor)
+            lock (semaphor)
             {
                 Stream cachedData = null;
                 XmlNode command = (XmlNode)_Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='COMProxy']/Command");
@@ -303,8 +303,8 @@ namespace SelteRix
                     try
                     {
                         // Busca o conteúdo do arquivo para formar o XML
-                        SelteRixVB.ICOMDataAdapter _DataLoader = new COMDataAdapterClass();
-                        string xmlContent = _DataLoader.GetData(expression, _Shell.Context.CompanyInfo.ConnectionString);
+                        SelteRixVB.ICOMDataAdapter dataLoader = new COMDataAdapterClass();
+                        string xmlContent = dataLoader.GetData(expression, _Shell.Context.CompanyInfo.ConnectionString);
                         cachedData = new MemoryStream();
                         // The writer is flushed but not disposed, because disposing a StreamWriter
                         // closes the memory stream it writes to.
@@ -334,12 +334,12 @@ namespace SelteRix
         private DataSet ReloadData()
         {
             // Protege a reconstituição do cache por vários eventos simultâneos, tanto de atualização quanto paseio
-            Semaphor _Semaphor = (Semaphor)_Shell.Services["Semaphor"];
+            Semaphor semaphor = (Semaphor)_Shell.Services["Semaphor"];
             // Runs the configured query on the company database and returns the result as a
             // DataSet, under the same shell-wide lock as the COM route. Each provider branch only
             // records its error in eventArgs.DataException, and the error is thrown after the
             // switch.
-            lock (_Semaphor)
+            lock (semaphor)
             {
                 // Recupera o comando XML da definição do gadget
                 // Primeiro tenta com o provedor específico, se não houver usa o comando geral
@@ -533,14 +533,13 @@ namespace SelteRix
         /// </summary>
         private void RequestDataSetDataHandler(object sender, EventArgs eventArguments)
         {
-            // This local hides the field, so the comparison below names this._Panel explicitly.
-            DataSetPanel _Panel;
+            DataSetPanel requestingPanel;
 
             // Obtém o painel que respondeu o evento
-            _Panel = (DataSetPanel)sender;
+            requestingPanel = (DataSetPanel)sender;
 
             // Verifica se é para esse painel mesmo
-            if (_Panel.Equals(this._Panel))
+            if (requestingPanel.Equals(this._Panel))
             {
                 // Se estiver rodando algum outro thread para procurar os dados, aborta ele
                 if (_RequestDataThread != null)
