@@ -93,7 +93,7 @@ namespace SelteRix
         /// </summary>
         void Cache_RequestNewData(Cache sender, out Stream newData)
         {
-            XmlNode command = (XmlNode)_Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='COMProxy']/Command");
+            XmlNode command = _Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='COMProxy']/Command");
             if (command == null)
             {
                 newData = this.ReloadDataFromTheSource();
@@ -292,7 +292,7 @@ namespace SelteRix
             lock (semaphor)
             {
                 Stream cachedData = null;
-                XmlNode command = (XmlNode)_Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='COMProxy']/Command");
+                XmlNode command = _Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='COMProxy']/Command");
                 // Called only after Cache_RequestNewData has found this node. A missing Expression
                 // attribute throws here, outside the try below.
                 string expression = command.Attributes["Expression"].Value;
@@ -350,10 +350,10 @@ namespace SelteRix
                     // A DataSet element whose Id equals the provider enum name, for example
                     // Id='OdbcProvider', takes priority over the generic DataSet/Command. This
                     // lets one template carry different SQL for each provider.
-                    command = (XmlNode)_Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='" + _Shell.Context.CompanyInfo.ClientDataProvider.ToString() + "']/Command");
+                    command = _Panel.AdditionalConfiguration.SelectSingleNode("DataSet[@Id='" + _Shell.Context.CompanyInfo.ClientDataProvider.ToString() + "']/Command");
                     if (command == null)
                     {
-                        command = (XmlNode)_Panel.AdditionalConfiguration.SelectSingleNode("DataSet/Command");
+                        command = _Panel.AdditionalConfiguration.SelectSingleNode("DataSet/Command");
                     }
 
                     syntax = command.Attributes["Expression"].Value;
@@ -366,8 +366,7 @@ namespace SelteRix
                     // A missing command node or Expression attribute ends up here. The panel's
                     // whole configuration XML is appended to the message to show what was
                     // searched.
-                    DataSetGadgetException ex = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(LocalizationResourceIds.ErrorDataSetTemplateSyntax) + " " + _Panel.AdditionalConfiguration.OuterXml, e);
-                    throw ex;
+                    throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(LocalizationResourceIds.ErrorDataSetTemplateSyntax) + " " + _Panel.AdditionalConfiguration.OuterXml, e);
                 }
 
                 DataSet cachedData = null;
