@@ -217,7 +217,7 @@ namespace SelteRix
                 }
             }
 
-            DataSet clientData = ((DataSetDataArgs)eventArguments).DataSet;
+            DataSet clientData = args.DataSet;
             string html        = "";
             string chartView   = "";
             string listView    = "";
@@ -524,10 +524,10 @@ namespace SelteRix
                 descriptionField = descriptions.Attributes["Field"].Value;
             }
 
-            string typeSeries   = "";
+            string seriesField  = "";
 
             if (series != null)
-                typeSeries      = series.Attributes["Field"].Value;
+                seriesField     = series.Attributes["Field"].Value;
 
             // Maps each formatted category to a map of series to formatted value; allSeries holds
             // each series name once, in the order first met.
@@ -543,15 +543,15 @@ namespace SelteRix
                     chartData.Add(categoryString, new Dictionary<string, string>());
                 }
 
-                string series2String = FormatValue(row[typeSeries], clientData.Tables[0].Columns[typeSeries].DataType, "");
+                string seriesString = FormatValue(row[seriesField], clientData.Tables[0].Columns[seriesField].DataType, "");
 
-                string value2String  = FormatValue(row[valueField], clientData.Tables[0].Columns[valueField].DataType, values.Attributes["Format"]==null?"":values.Attributes["Format"].Value);
-                value2String         = value2String.Replace(',', '.');
+                string valueString  = FormatValue(row[valueField], clientData.Tables[0].Columns[valueField].DataType, values.Attributes["Format"]==null?"":values.Attributes["Format"].Value);
+                valueString         = valueString.Replace(',', '.');
                 // Each category and series pair must occur only once: a duplicate makes Add throw,
                 // and BuildChartView then reports the whole chart as failed.
-                chartData[categoryString].Add(series2String, value2String);
-                if (!allSeries.Contains(series2String))
-                    allSeries.Add(series2String);
+                chartData[categoryString].Add(seriesString, valueString);
+                if (!allSeries.Contains(seriesString))
+                    allSeries.Add(seriesString);
             }
 
             // Fills gaps so every category has every series. The filler is FormatValue of an empty
@@ -583,9 +583,9 @@ namespace SelteRix
 
                 result       += category;
 
-                foreach (string categoryItem in allSeries)
+                foreach (string seriesName in allSeries)
                 {
-                    result   += ";" + chartData[category][categoryItem];
+                    result   += ";" + chartData[category][seriesName];
                 }
             }
 
