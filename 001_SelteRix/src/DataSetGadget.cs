@@ -210,7 +210,7 @@ namespace SelteRix
             _DataException = (DataSetGadgetException)args.DataException;
             if (_DataException != null)
             {
-                if (!_DataException.Data.Contains("TemporaryException"))
+                if (!_DataException.Data.Contains(WorkingAreaShell.RecoverableExceptionId))
                 {
                     _Panel.LoadDataSetDocument("about:blank");
                     return;

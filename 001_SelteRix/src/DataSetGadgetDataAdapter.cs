@@ -136,7 +136,7 @@ namespace SelteRix
                 }
                 // Marks the first failure as temporary. When the retry succeeds, this exception
                 // travels with the data set in eventArgs.DataException.
-                _DataException.Data.Add("TemporaryException", true);
+                _DataException.Data.Add(WorkingAreaShell.RecoverableExceptionId, true);
 
                 // O cache deve estar inválido, apaga e tenta novamente (esperançoso)
                 if (!_Disposing)

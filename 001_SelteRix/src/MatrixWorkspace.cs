@@ -525,7 +525,7 @@ namespace SelteRix
         {
             // An exception flagged with the TemporaryException key in Data keeps the panel content
             // visible, and any other exception hides it; both show the error on the frame.
-            if (!panelException.Data.Contains("TemporaryException"))
+            if (!panelException.Data.Contains(WorkingAreaShell.RecoverableExceptionId))
             {
                 panel.Container.Visible = false;
             }

@@ -94,7 +94,7 @@ namespace SelteRix
 				}
                 // If the retry succeeds, this first exception remains in _NewsException and
                 // LoadingCompleted still reports it.
-                _NewsException.Data.Add("TemporaryException", true);
+                _NewsException.Data.Add(WorkingAreaShell.RecoverableExceptionId, true);
                 if (!_Disposing)
                 {
                     // try to refresh reloading everything

@@ -102,7 +102,7 @@ namespace SelteRix
                 // Errors not flagged "TemporaryException" in Data are shown in full: the outer
                 // message in the description label and the chained inner messages on the title's
                 // error icon.
-                if (!error.Data.Contains("TemporaryException"))
+                if (!error.Data.Contains(WorkingAreaShell.RecoverableExceptionId))
                 {
                     // Reads the first two inner exceptions directly, so such an error must be
                     // wrapped at least twice. With messages "A", "B", "C" for the first, second
