@@ -38,11 +38,11 @@ namespace SelteRix
 		public bool IsSignalRed(string processName)
 		{
 
-			bool flag = false;
+			bool isRed = false;
 			if (_Processes.ContainsKey(processName))
-				flag = _Processes[processName];
+				isRed = _Processes[processName];
 
-			return flag;
+			return isRed;
 
 		}
 		
@@ -52,11 +52,11 @@ namespace SelteRix
 			get
 			{
 
-				bool flag = false;
+				bool isRed = false;
 				if (_Processes.ContainsKey(processName))
-					flag = _Processes[processName];
+					isRed = _Processes[processName];
 
-				return flag;
+				return isRed;
 
 			}
 			set
