@@ -47,12 +47,12 @@ namespace SelteRix
             // A linear search by reference. It returns the first matching name, or an empty string
             // when the gadget is not in the collection.
             string result = "";
-            IWorkingAreaGadget dummy;
+            IWorkingAreaGadget storedGadget;
             foreach (string name in _Gadgets.Keys)
             {
-                if (_Gadgets.TryGetValue(name, out dummy))
+                if (_Gadgets.TryGetValue(name, out storedGadget))
                 {
-                    if (dummy == gadget)
+                    if (storedGadget == gadget)
                     {
                         result = name;
                         break;
@@ -75,7 +75,7 @@ namespace SelteRix
             gadgetType result;
             // For value-type gadgets, default is non-null and is used as is. For reference types,
             // default is null, so a new instance is created with the parameterless constructor.
-            if ((gadgetType)(default(gadgetType)) != null)
+            if (default(gadgetType) != null)
                 result = default(gadgetType);
             else
                 result = new gadgetType();
