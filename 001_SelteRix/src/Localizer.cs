@@ -15,7 +15,7 @@ namespace SelteRix
 {
     internal class Localizer
     {
-        private Dictionary<int, string> _ResourcesManager;
+        private Dictionary<int, string> _ResourceStrings;
         private bool _Loaded;
         /// <summary>
         /// Set by Run from the shell's application language, even when loading fails.
@@ -24,7 +24,7 @@ namespace SelteRix
 
         public Localizer()
         {
-            _ResourcesManager = new Dictionary<int, string>();
+            _ResourceStrings = new Dictionary<int, string>();
         }
 
         public string LanguageCode 
@@ -39,9 +39,9 @@ namespace SelteRix
             {
                 int key = (int)resourceId;
                 // An id missing from a loaded table gives an empty string.
-                if (_ResourcesManager.ContainsKey(key))
+                if (_ResourceStrings.ContainsKey(key))
                 {
-                    localized = _ResourcesManager[key];
+                    localized = _ResourceStrings[key];
                     // Placeholder %n takes the nth argument: Page %1 of %2 with 3 and 7 becomes
                     // Page 3 of 7. Extra arguments are ignored, and unmatched placeholders stay as
                     // they are.
@@ -80,7 +80,7 @@ namespace SelteRix
                     int key = int.Parse(resNode.Attributes["resId"].Value);
                     // A duplicate resId makes Dictionary.Add throw; the catch then leaves the
                     // localizer unloaded, with the entries read so far kept.
-                    _ResourcesManager.Add(key, resNode.Attributes["ResString"].Value);
+                    _ResourceStrings.Add(key, resNode.Attributes["ResString"].Value);
                 }
                 _Loaded = true;
             }
@@ -101,7 +101,7 @@ namespace SelteRix
 
         public void Dispose()
         {
-            _ResourcesManager.Clear();
+            _ResourceStrings.Clear();
             // The shell rebuilds the shared localizer only when the language differs, so a
             // disposed (emptied) one must not match any language.
             _LanguageCode = null;
