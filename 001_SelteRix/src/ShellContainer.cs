@@ -367,8 +367,8 @@ namespace SelteRix
 
             // The event goes through the shell's "Events" service instead of this control's
             // Execute event, so the broker decides who receives "Execute".
-            EventBroker particpant = (EventBroker)_Shell.Services["Events"];
-            particpant.FireEvent("Execute", _Shell, args);
+            EventBroker broker = (EventBroker)_Shell.Services["Events"];
+            broker.FireEvent("Execute", _Shell, args);
         }
         #endregion
 
