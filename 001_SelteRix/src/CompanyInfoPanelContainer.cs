@@ -67,16 +67,16 @@ namespace SelteRix
                     // The first path segment is the command name. When a second segment exists, it
                     // becomes the caption with %20 turned into spaces, and the last character of
                     // the first segment is stripped.
-                    string objName = e.Url.Segments[0];
+                    string commandName = e.Url.Segments[0];
                     string caption = "";
                     if (e.Url.Segments.Length > 1)
                     {
                         caption = e.Url.Segments[1].Replace("%20", " ");
-                        objName = objName.Remove(objName.Length - 1);      // Make sure that we remove the : from the command name
+                        commandName = commandName.Remove(commandName.Length - 1);      // Make sure that we remove the : from the command name
                     }
                     // Argument order is caption, then command name. With a single segment the
                     // caption is empty and the command name keeps its last character.
-                    if (Execute != null) Execute(caption, objName);
+                    if (Execute != null) Execute(caption, commandName);
                 }
             }
             // Cleared on every navigation, so only the first navigation after LoadDocument is
