@@ -23,7 +23,6 @@ namespace SelteRix
     /// </summary>
     public class WorkingAreaShell : IShell
     {
-        // Methods
         public event DoExecute Execute;
 
         /// <summary>
@@ -918,7 +917,6 @@ namespace SelteRix
             this.ValidateConfigurationSignature(configurationFileName, this._Context.ApplicationInfo.Code);
         }
 
-        // Properties
         public static string CommonWorkingAreaFilesPath
         {
             get
@@ -959,7 +957,6 @@ namespace SelteRix
             }
         }
 
-        // Fields
         private static string _CommonWorkingAreaFilesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Corvana\2070\UI\WorkingArea 1.0");
         public const string RecoverableExceptionId = "TemporaryException";
         /// <summary>
@@ -1007,7 +1004,6 @@ namespace SelteRix
         private string _Theme;
         private Services _Services;
 
-        // Nested Types
         public delegate void DoExecute(string linkCaption, string commandId, string commandData);
 
         internal enum LocalizationResourceIds
