@@ -884,8 +884,7 @@ namespace SelteRix
             ExecuteEventArgs args = (ExecuteEventArgs) eventArguments;
             if (!this._DisabledCommands.Contains(args.CommandData))
             {
-                string commandData = args.CommandData;
-                if ((commandData != null) && (commandData == "WorkingArea.Refresh"))
+                if (args.CommandData == "WorkingArea.Refresh")
                 {
                     this.RefreshCachedData();
                 }
