@@ -309,7 +309,7 @@ namespace SelteRix
                     if (startResource >= 0)
                     {
                         int resourceId        = int.Parse(line.Substring(startResource + 10, 5));
-                        string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId, new string[0]);
+                        string resourceString = WorkingAreaShell.Localization.GetResourceString((WorkingAreaShell.LocalizationResourceIds) resourceId);
                         line = line.Replace("@Resource:" + resourceId.ToString(), resourceString);
                     }
 
@@ -338,7 +338,7 @@ namespace SelteRix
                 // failure, such as a missing template or a bad resource id, is wrapped twice: an
                 // inner preparing-view message inside an outer viewing message. Either way a blank
                 // page is loaded so the error is still reported.
-                _DataException = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingDataSetPanel, new string[0]), ex);
+                _DataException = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingDataSetPanel), ex);
                 _Panel.LoadDataSetDocument("about:blank");
             }
             catch (Exception ex)
@@ -346,8 +346,8 @@ namespace SelteRix
                 // A line that fails, such as a bad resource id, would leave the template open.
                 if (src != null)
                     src.Close();
-                Exception inner = new Exception(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorPreparingDataSetPanelView, new string[0]), ex);
-                _DataException = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorViewingDataSetPanel, new string[0]), inner);
+                Exception inner = new Exception(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorPreparingDataSetPanelView), ex);
+                _DataException = new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorViewingDataSetPanel), inner);
                 _Panel.LoadDataSetDocument("about:blank");
             }
         }
@@ -495,7 +495,7 @@ namespace SelteRix
                 // Any failure, such as an unknown column or a missing Field attribute, becomes a
                 // DataSetGadgetException with a localized message for BuildDataSetData to report.
                 result = "";
-                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingChartView, new string[0]), ex);
+                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingChartView), ex);
             }
             return result;
         }
@@ -731,7 +731,7 @@ namespace SelteRix
             catch (Exception ex)
             {
                 result = "";
-                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingListView, new string[0]), ex);
+                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingListView), ex);
             }
 
             return result;
@@ -764,7 +764,7 @@ namespace SelteRix
             catch (Exception ex)
             {
                 result = "";
-                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingLinksView, new string[0]), ex);
+                throw new DataSetGadgetException(WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.ErrorBuildingLinksView), ex);
             }
 
             return result;
@@ -783,7 +783,7 @@ namespace SelteRix
                 DateTime lastUpdated   = _Cache.LastUpdate;
                 if (lastUpdated > DateTime.MinValue)
                 {
-                    cacheInformation   = WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.LastUpdated, new string[0]) + " " + lastUpdated.ToString("dd-MM-yyyy HH:mm") + ".\n";
+                    cacheInformation   = WorkingAreaShell.Localization.GetResourceString(WorkingAreaShell.LocalizationResourceIds.LastUpdated) + " " + lastUpdated.ToString("dd-MM-yyyy HH:mm") + ".\n";
                     cacheInformation  += _Cache.NextUpdateIn;
                 }
             }

@@ -324,7 +324,7 @@ namespace SelteRix
             {
                 if (storedShellConfiguration == "_ERROR_")
                 {
-                    exception = new ConfigurationException(Localization.GetResourceString(LocalizationResourceIds.ErrorInvalidCustomizationChecksum, new string[0]));
+                    exception = new ConfigurationException(Localization.GetResourceString(LocalizationResourceIds.ErrorInvalidCustomizationChecksum));
                 }
                 else
                 {
