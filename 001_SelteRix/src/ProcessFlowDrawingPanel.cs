@@ -274,8 +274,7 @@ namespace SelteRix
         /// </summary>
         private Rectangle ProcessBranch(XmlNode branchNode)
         {
-            Rectangle branchBounds = ProcessBranch(branchNode, new Rectangle(), new Point(), new Rectangle(), new Stack<ProcessFlowItemDefinition>());
-            return branchBounds;
+            return ProcessBranch(branchNode, new Rectangle(), new Point(), new Rectangle(), new Stack<ProcessFlowItemDefinition>());
         }
 
         /// <summary>
@@ -316,11 +315,11 @@ namespace SelteRix
                         // Example: a top-level branch with two items and then a fork puts the fork
                         // at (2, 0).
                         Point newOffset = new Point(forkBounds.X + itemOffset, forkBounds.Y + offset.Y);
-                        Rectangle forkBounds2 = this.ProcessFork(node, newOffset, retRect, tempPreviousConnections);
-                        retRect.Width = Math.Max(forkBounds2.Width + itemOffset, retRect.Width);
+                        Rectangle nestedForkBounds = this.ProcessFork(node, newOffset, retRect, tempPreviousConnections);
+                        retRect.Width = Math.Max(nestedForkBounds.Width + itemOffset, retRect.Width);
                         // A fork takes as many slots as its widest branch, so the next item starts
                         // after it.
-                        itemOffset += forkBounds2.Width;
+                        itemOffset += nestedForkBounds.Width;
                         break;
                     case "SequenceItem":
                         this.BuildItem(node, itemOffset, forkBounds, retRect, parentBranchBounds, tempPreviousConnections, true);
