@@ -207,13 +207,13 @@ namespace SelteRix
         public void OpenReport(string reportName, string reportCommand)
         {
             // Remove hyperlink data
-            int lenght = reportCommand.IndexOf('#');
-            if (lenght >= 0)
+            int start = reportCommand.IndexOf('#');
+            if (start >= 0)
             {
-                int end = reportCommand.IndexOf(';', lenght);
+                int end = reportCommand.IndexOf(';', start);
                 if (end < 0)
                     end = reportCommand.Length;
-                reportCommand = reportCommand.Remove(lenght, end - lenght);
+                reportCommand = reportCommand.Remove(start, end - start);
             }
 
             ExecuteEventArgs e = new ExecuteEventArgs();
