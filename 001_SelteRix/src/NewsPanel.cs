@@ -1,7 +1,7 @@
 /*
  * Wraps a news feed view in the generic panel frame. The panel creates its own NewsGadget and
  * NewsPanelContainer, puts the container in the frame's client area, and relays the container's
- * loading-completed notice to the gadget. LoadNews passes a feed address straight to the
+ * loading-completed notice to the gadget. LoadNews passes the rendered feed HTML straight to the
  * container, and Resize keeps the container filling the client area.
  */
 using System.Windows.Forms;
@@ -79,9 +79,9 @@ namespace SelteRix
 
         #region NewsPanel Specific Methods
 
-        public void LoadNews(string feedUri)
+        public void LoadNews(string newsHtml)
         {
-            this._Container.LoadNews(feedUri);
+            this._Container.LoadNews(newsHtml);
         }
 
         #endregion

@@ -64,13 +64,13 @@ namespace SelteRix
             InitializeComponent();
         }
                       
-        public void LoadNews(string feedUri)
+        public void LoadNews(string newsHtml)
         {
             // The flag lets exactly one navigation, the one for the new document text, go ahead;
             // Navigating resets it.
             _LoadingNews = true;
-            _NewsHtml = feedUri;
-			NewsBrowser.DocumentText = feedUri;
+            _NewsHtml = newsHtml;
+			NewsBrowser.DocumentText = newsHtml;
 		}
 
         /// <summary>
