@@ -23,7 +23,6 @@ namespace SelteRix
     /// </summary>
     public class WorkingAreaShell : IShell
     {
-        // Methods
         public event DoExecute Execute;
 
         /// <summary>
@@ -325,7 +324,7 @@ namespace SelteRix
             {
                 if (storedShellConfiguration == "_ERROR_")
                 {
-                    exception = new ConfigurationException(Localization.GetResourceString(LocalizationResourceIds.ErrorInvalidCustomizationChecksum, new string[0]));
+                    exception = new ConfigurationException(Localization.GetResourceString(LocalizationResourceIds.ErrorInvalidCustomizationChecksum));
                 }
                 else
                 {
@@ -885,8 +884,7 @@ namespace SelteRix
             ExecuteEventArgs args = (ExecuteEventArgs) eventArguments;
             if (!this._DisabledCommands.Contains(args.CommandData))
             {
-                string commandData = args.CommandData;
-                if ((commandData != null) && (commandData == "WorkingArea.Refresh"))
+                if (args.CommandData == "WorkingArea.Refresh")
                 {
                     this.RefreshCachedData();
                 }
@@ -918,7 +916,6 @@ namespace SelteRix
             this.ValidateConfigurationSignature(configurationFileName, this._Context.ApplicationInfo.Code);
         }
 
-        // Properties
         public static string CommonWorkingAreaFilesPath
         {
             get
@@ -959,7 +956,6 @@ namespace SelteRix
             }
         }
 
-        // Fields
         private static string _CommonWorkingAreaFilesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), @"Corvana\2070\UI\WorkingArea 1.0");
         public const string RecoverableExceptionId = "TemporaryException";
         /// <summary>
@@ -1007,43 +1003,42 @@ namespace SelteRix
         private string _Theme;
         private Services _Services;
 
-        // Nested Types
         public delegate void DoExecute(string linkCaption, string commandId, string commandData);
 
         internal enum LocalizationResourceIds
         {
-            LoadingLabel = 0x2711,
-            NoCacheInformation = 0x2712,
-            CacheNotUpdated = 0x2713,
-            CacheWillBeUpdated = 0x2714,
-            CacheShouldHaveBeenUpdated = 0x2715,
-            Day = 0x2716,
-            Hour = 0x2717,
-            Minute = 0x2718,
-            LessThan1Minute = 0x2719,
-            And = 0x271a,
-            LastUpdated = 0x271b,
-            RefreshCommand = 0x271c,
-            CustomizeCommand = 0x271d,
-            NoDataTemplateText = 0x271e,
-            ErrorInvalidChecksum = 0x4e21,
-            ErrorInvalidCustomizationChecksum = 0x4e22,
-            ErrorTooManyPanels = 0x4e23,
-            ErrorRefreshingNews = 0x4e24,
-            ErrorLoadingCachedNews = 0x4e25,
-            ErrorLoadingNews = 0x4e26,
-            ErrorRefreshingDataSet = 0x4e27,
-            ErrorLoadingCachedDataSet = 0x4e28,
-            ErrorLoadingDataSet = 0x4e29,
-            ErrorLoadingProxyDataSet = 0x4e2a,
-            ErrorDataSetTemplateSyntax = 0x4e2b,
-            ErrorBuildingDataSetPanel = 0x4e2c,
-            ErrorPreparingDataSetPanelView = 0x4e2d,
-            ErrorViewingDataSetPanel = 0x4e2e,
-            ErrorBuildingChartView = 0x4e2f,
-            ErrorBuildingListView = 0x4e30,
-            ErrorBuildingLinksView = 0x4e31,
-            ErrorNavigatingSite = 0x4e32,
+            LoadingLabel = 10001,
+            NoCacheInformation = 10002,
+            CacheNotUpdated = 10003,
+            CacheWillBeUpdated = 10004,
+            CacheShouldHaveBeenUpdated = 10005,
+            Day = 10006,
+            Hour = 10007,
+            Minute = 10008,
+            LessThan1Minute = 10009,
+            And = 10010,
+            LastUpdated = 10011,
+            RefreshCommand = 10012,
+            CustomizeCommand = 10013,
+            NoDataTemplateText = 10014,
+            ErrorInvalidChecksum = 20001,
+            ErrorInvalidCustomizationChecksum = 20002,
+            ErrorTooManyPanels = 20003,
+            ErrorRefreshingNews = 20004,
+            ErrorLoadingCachedNews = 20005,
+            ErrorLoadingNews = 20006,
+            ErrorRefreshingDataSet = 20007,
+            ErrorLoadingCachedDataSet = 20008,
+            ErrorLoadingDataSet = 20009,
+            ErrorLoadingProxyDataSet = 20010,
+            ErrorDataSetTemplateSyntax = 20011,
+            ErrorBuildingDataSetPanel = 20012,
+            ErrorPreparingDataSetPanelView = 20013,
+            ErrorViewingDataSetPanel = 20014,
+            ErrorBuildingChartView = 20015,
+            ErrorBuildingListView = 20016,
+            ErrorBuildingLinksView = 20017,
+            ErrorNavigatingSite = 20018,
         }
     }
 }
